@@ -1,0 +1,53 @@
+using System;
+
+namespace Lunar.Audio.Midi.Event {
+    /**
+    *
+    * @brief	Class of MIDI system common events
+    *
+    */
+
+    public class SystemCommonEvent : MidiEvent {
+        /**
+        * 
+        * @brief	Constructor
+        * @param	delta	Delta time since last event in the track
+        * @param	status	Status of the message
+        * @param	data1	First byte of the message
+        * @param	data2	Second byte of the message
+        */
+
+        public SystemCommonEvent(int delta, byte status, byte data1, byte data2) : base(delta, status, data1, data2) { }
+
+        /**
+         * @brief	Channel of the event
+         * @return 	-1
+         */
+
+        override public int Channel { get { return -1; } }
+
+        /**
+         * 
+         * @brief	Command of the event
+         * @return	Command of the event	
+         */
+
+        override public int Command { get { return (message & 0xFF); } }
+
+
+        /**
+         * 
+         * @brief	Converts the parameters of the event to String
+         * @return	String containing the parameters of the event
+         * 
+         */
+
+        public override string ToString() {
+            // Command here is the full status byte, so the enum lookup uses all eight bits, and
+            // Channel is -1 because these messages carry no channel.
+            String s = "SystemCommon: ";
+            s += Enum.GetName(typeof(SystemCommonTypeEnum), Command);
+            return s;
+        }
+    }
+}

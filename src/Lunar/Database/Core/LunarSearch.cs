@@ -1,0 +1,9 @@
+namespace Lunar.Database.Core
+{
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	public class LunarSearch
+	{
+	}
+}

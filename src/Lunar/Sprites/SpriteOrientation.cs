@@ -1,0 +1,11 @@
+namespace Lunar.Sprites
+{
+	/// <summary>
+	/// Axis along which sprite frames are laid out.
+	/// </summary>
+	public enum SpriteOrientation
+    {
+        Horizontal,
+        Vertical
+    }
+}

@@ -1,0 +1,344 @@
+using Lunar.Core;
+using Lunar.Files;
+using Lunar.XML;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Lunar.Tilemap
+{
+
+	public partial class TileStreamer
+	{
+		public ITileStreamerListener listener;
+		protected int _currentFloor;
+
+		private Dictionary<ChunkKey, TileChunk> _chunks = new Dictionary<ChunkKey, TileChunk>();
+
+		//Private data
+
+		//Last read position
+		private Vector2 lastPos = Vector2.zero;
+
+		//World data
+		ChunkKey currentPos;
+
+		//Current chunk position
+		protected TileChunk _centerChunk;
+		private int _currentX;
+		private int _currentY;
+
+		//Loader callback
+		private System.Func<TileChunk, bool> _loader;
+
+		/// <summary>
+		/// The loader fills a chunk and reports whether it is ready.
+		/// </summary>
+		public TileStreamer(System.Func<TileChunk, bool> loader)
+		{
+			_loader = loader;
+		}
+
+		//Floor data
+		private int lastFloor;
+		public int currentFloor
+		{
+			set { ChangeFloor(value); }
+			get { return _currentFloor; }
+		}
+
+
+		/// <summary>
+		/// Map lookup
+		/// </summary>
+		public TileChunk currentChunk
+		{
+			get
+			{
+				return _centerChunk;
+			}
+		}
+		/// <summary>
+		/// The centre chunk is returned directly when cached; every other offset goes through the
+		/// chunk cache and creates an empty chunk if it is missing.
+		/// </summary>
+		public TileChunk GetRelativeChunk(int ofsX, int ofsY)
+		{
+			if(ofsX == 0 && ofsY == 0)
+			{
+				if(currentChunk != null)
+				{
+					return currentChunk;
+				}
+			}
+			ChunkKey key = new ChunkKey( currentX + ofsX, currentY + ofsY, _currentFloor);
+			return LoadChunk(key);
+		}
+		public TileChunk GetRelativeChunk(ChunkKey key, int ofsX, int ofsY)
+		{
+			key = new ChunkKey(key.X + ofsX, key.Y + ofsY, key.Floor);
+			return LoadChunk(key);
+		}
+
+		public int currentX
+		{
+			get { return _currentX; }
+		}
+		public int currentY
+		{
+			get { return _currentY; }
+		}
+
+		public ChunkKey currentKey
+		{
+			get
+			{
+				return new ChunkKey(_currentX, _currentY, _currentFloor);
+			}
+		}
+		private bool _ready = false;
+
+		/**
+		 * Load tile chunk into memory
+		 */
+		public bool LoadChunk(TileChunk chunk)
+		{
+			return _loader( chunk);
+		}
+
+		public void WarpToEntity(GameEntity entity)
+		{
+			float tx, ty;
+			entity.GetPosition(out tx, out ty);
+			WarpToPosition(tx, ty);
+		}
+		public void WarpToPosition(float x, float y)
+		{
+			int tx, ty;
+			ChunkKey key;
+
+			GetLocalTileCoords(x,y, out tx, out ty, out key);
+			WarpToChunk(key);
+		}
+		public void WarpToChunk(ChunkKey key)
+		{
+			WarpToChunk(key.X, key.Y);
+		}
+			/// <summary>
+			/// Clears _centerChunk and moves the position without loading or notifying; Update
+			/// reloads the chunk only when its arguments differ from this new position or the floor
+			/// changed.
+			/// </summary>
+			public void WarpToChunk(int cx, int cy)
+		{
+			if (cx == _currentX && cy == _currentY && _ready)
+			{
+				return;
+			}
+			_centerChunk = null;
+			_currentX = cx;
+			_currentY = cy;
+
+
+		}
+		/// <summary>
+		/// Main function that determines when a new chunk has to be created. Chunks will only be created as necessary. 
+		/// </summary>
+		public void Update(int newPosX, int newPosY)
+		{
+			if (!_ready
+				|| newPosX != _currentX
+				|| newPosY != _currentY
+				|| lastFloor != _currentFloor)
+			{
+				_ready = true;
+				lastFloor = _currentFloor;
+
+				//Relative position
+				_currentX = newPosX;
+				_currentY = newPosY;
+
+				_centerChunk = LoadChunk(new ChunkKey(_currentX, _currentY, _currentFloor) );
+				Debug.Log("Changed chunk to " + _currentX + ", " + _currentY + " (Floor " + _currentFloor + ")");
+				if (listener != null)
+				{
+					listener.OnChunkChange();
+				}
+			}
+		}
+
+		public TileChunk GetChunk( ChunkKey key)
+		{ 
+			if(_chunks.ContainsKey( key))
+			{
+				return _chunks[key];
+			}
+			return null;
+		}
+
+		public bool IsChunkLoaded(ChunkKey key)
+		{
+			return GetChunk(key) != null;
+		}
+		/// <summary>
+		/// Chunks are cached per key, so later calls for the same key return the same object until
+		/// Clear.
+		/// </summary>
+		private TileChunk LoadChunk(ChunkKey key)
+		{
+			TileChunk chunk;
+			if ( key.X == 4 && key.Y == 5 && key.Floor == -1)
+			{
+				key.X.ToString();
+			}
+			chunk = GetChunk(key);
+			if (chunk != null)
+			{
+				return chunk;
+			}
+
+			chunk = CreateChunk(key);
+			if( chunk == null)
+			{
+				return null;
+			}
+			_chunks[key] = chunk;
+
+			return chunk;
+		}
+		public void Clear()
+		{
+			_chunks.Clear();
+			_ready = false;
+		}
+
+
+		/// <summary>
+		/// Floors negative coordinates, so -5 maps to chunk -1; an exact negative multiple such as
+		/// -10 maps to -2.
+		/// </summary>
+		public ChunkKey WorldPosToChunkPos(int posX, int posY)
+		{
+			float w = 10f;
+			float h = 10f;
+			float fx = posX / (float)w;
+			float fy = posY / (float)h;
+
+			int ix = (int)fx;
+			int iy = (int)fy;
+			if (fx < 0)
+			{
+				ix--;
+			}
+			if (fy < 0)
+			{
+				iy--;
+			}
+			return new ChunkKey(ix, iy, currentFloor);
+		}
+
+		//
+		// Data retrieval
+		//
+		public void GetChunkCoords( int tx, int ty, out int cx, out int cy)
+		{
+			cx = tx / 10;
+			cy = ty / 10;
+			if (tx < 0)
+			{
+				cx--;
+			}
+			if (ty < 0)
+			{
+				cy--;
+			}
+		}
+		public float GetTileWeight(int tx, int ty, int floor)
+		{
+			int cx, cy;
+			GetChunkCoords(tx, ty, out cx, out cy);
+			TileChunk chunk = LoadChunk(new ChunkKey(cx, cy, floor));
+			if (chunk == null)
+			{
+				return -1.0f;
+			}
+			// The extra decrement on negative input shifts the local tile; tx -5 in chunk -1
+			// becomes -6 + 10 = 4.
+			if (tx < 0)
+			{
+				tx--;
+			}
+			if (ty < 0)
+			{
+				ty--;
+			}
+
+			tx -= 10 * chunk.X;
+			ty -= 10 * chunk.Y;
+
+			return chunk.GetTileWeight(tx, ty);
+		}
+
+		public void ChangeFloor(int floorLevel)
+		{
+			if (_currentFloor == floorLevel)
+			{
+				return;
+			}
+			_currentFloor = floorLevel;
+		}
+		protected TileChunk CreateChunk( ChunkKey key )
+		{
+			TileChunk chunk = new TileChunk( key);
+			return chunk;
+		}
+
+		public Vector2 ConvertScreenToWorld( Vector2 screenPos)
+		{
+			Vector2 worldPos = Vector2.zero;
+			Debug.LogError("FIXME");
+			return Vector2.zero;
+		}
+		public Vector2 ConvertChunkToWorld(TileChunk chunk, int x, int y)
+		{
+			Vector2 tilePos = new Vector2(x + (chunk.X - currentX) * 10, y + (chunk.Y - currentY) * 10);
+			return tilePos;
+		}
+
+		/// <summary>
+		/// Get tile at absolute position
+		/// </summary>
+		public TileGroup GetTile(int tx, int ty)
+		{
+			int x = tx / 10;
+			int y = ty / 10;
+			ChunkKey key = new ChunkKey(x, y, _currentFloor);
+			TileChunk chunk = GetChunk(key);
+			if (chunk == null)
+			{
+				return null;
+			}
+			tx -= x * 10;
+			ty -= y * 10;
+			return chunk.GetTileAt(tx, ty);
+		}
+
+		/// <summary>
+		/// Convert a world space point into a global tile position
+		/// </summary>
+		public void GetGlobalTileCoords(float worldX, float worldY, out int tx, out int ty)
+		{
+			ChunkKey key;
+			GetLocalTileCoords(worldX, worldY, out tx, out ty, out key);
+			tx += key.X * 10;
+			ty += key.Y * 10;
+		}
+
+		public ChunkKey GetChunkKeyFromGlobalCoords(float worldX, float worldY)
+		{
+			int tx, ty;
+			ChunkKey key;
+			GetLocalTileCoords(worldX, worldY, out tx, out ty, out key);
+			return key;
+		}
+	}
+}

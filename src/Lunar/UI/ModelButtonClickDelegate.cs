@@ -1,0 +1,7 @@
+namespace Lunar.UI
+{
+	/// <summary>
+	/// Button click handler taking no arguments.
+	/// </summary>
+	public delegate void ModelButtonClickDelegate();
+}

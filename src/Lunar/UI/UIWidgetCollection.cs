@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Lunar.UI
+{
+  public class UIWidgetCollection
+  {
+    private List<UIWidget> _widgets = new List<UIWidget>();
+
+    public UIWidgetCollection()
+    {
+    }
+
+    public int WidgetCount { get { return _widgets.Count; } }
+    public IEnumerable<UIWidget> Widgets { get { return _widgets; } }
+    private void JoinList(Transform root)
+    {
+      for (int i = 0; i < root.childCount; i++)
+      {
+        Transform c = root.GetChild(i);
+        UIWidget w = c.GetComponent<UIWidget>();
+        // A child without a UIWidget is descended into; a widget's own children are never added,
+        // so nested widgets stay reachable only through deep search.
+        if (w == null)
+          JoinList(c);
+        else if (w.gameObject.activeInHierarchy)
+          _widgets.Add(w);
+      }
+    }
+
+    public void UpdateList(Transform root)
+    {
+      _widgets.Clear();
+      JoinList(root);
+    }
+
+    public UIWidget FindWidget(int touchX, int touchY)
+    {
+      // Walks from the end because later entries come later in depth-first scene order and are
+      // treated as topmost, so the last hit wins.
+      for (int i = _widgets.Count - 1; i >= 0; i--)
+      {
+        UIWidget o = _widgets[i].GetWidgetAt(touchX, touchY);
+        if (o != null)
+          return o;
+      }
+      return null;
+    }
+
+    public T FindWidget<T>(string name, bool deepSearch) where T : UIWidget
+    {
+      foreach (UIWidget widget in Widgets)
+      {
+        if (widget.name.Equals(name))
+        {
+          // Only a top-level match is prepared before it is returned.
+          widget.Prepare();
+          return (T)((object)widget);
+        }
+      }
+      // Deep search runs only after no top-level name matched.
+      if (deepSearch)
+      {
+        foreach (UIWidget widget in Widgets)
+        {
+          UIWidget found = (UIWidget)widget.FindWidget<T>(name, deepSearch);
+          if (found != null) return (T)((object)found);
+        }
+      }
+      return (T)((object)null);
+    }
+
+    public void Cache()
+    {
+      foreach (UIWidget w in Widgets)
+        w.Cache();
+    }
+  }
+}
