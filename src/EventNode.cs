@@ -31,6 +31,8 @@ public class EventNode : Node
 		{
 			InitEventTypes();
 		}
+		InitBox("Event", pos);		
+		AllowOutputExpansion(999, "Flow", ConnectionKind.Flow);
 		if (eventTypes.Count > 0)
 		{
 			// Picks the first entry of the dictionary as the default type; the loop only exists to
@@ -41,9 +43,6 @@ public class EventNode : Node
 				break;
 			}
 		}
-		
-		InitBox("Event", pos);		
-		AllowOutputExpansion(999, "Flow", ConnectionKind.Flow);
 	}
     
     static void InitEventTypes()

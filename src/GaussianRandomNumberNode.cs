@@ -31,8 +31,6 @@ public class GaussianRandomNumberNode : Node
     	// Mean and Sigma are read as ints, so fractional values cannot be given.
     	int mean = EvaluateNumber(_mean);
     	int sigma = EvaluateNumber(_sigma);
-    	// The cast binds to the Gaussian result alone, so it is truncated to int before
-    	// multiplying by the range.
-    	return (min + (int)MathUtils.RandomGaussian(mean, sigma) * (max - min)).ToString();
+    	return ((int)(min + MathUtils.RandomGaussian(mean, sigma) * (max - min))).ToString();
     }
 }

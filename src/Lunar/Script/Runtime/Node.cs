@@ -594,7 +594,7 @@ namespace Lunar.Script.Runtime {
 			// Drops the last four characters of the type name, so "UniformRandomNumberNode" is
 			// saved as "UniformRandomNumber". A name shorter than four characters throws.
 			type = type.Substring(0, type.Length-4);
-			SaveLine(tabs, sb, "<node name='"+type+"' ID='"+rgid+"'  x='"+rx+"' y='"+ry+"'>");
+			SaveLine(tabs, sb, "<node name='"+type+"' id='"+rgid+"'  x='"+rx+"' y='"+ry+"'>");
 				foreach (var input in Inputs) {
 					string exValue;
 					if (input.connection != null) {

@@ -17,7 +17,7 @@ namespace Lunar.Script.Runtime
     /// <summary>
     /// Event node
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class)]
+    [AttributeUsage(AttributeTargets.Enum)]
     public class EventAttribute : Attribute
     {
         public string contextText { get; private set; }

@@ -20,7 +20,7 @@ namespace Lunar.Script.Runtime
 
         /// <summary>
         /// One execution path through the graph. It tracks the current node, the node it came from,
-        /// the time spent on the node, and a queue of loop counters.
+        /// the time spent on the node, and a stack of loop counters.
         /// </summary>
         public class Context
         {
@@ -50,7 +50,7 @@ namespace Lunar.Script.Runtime
             }
 
             List<Variable> variables = new List<Variable>();
-            protected Queue<Counter> counters = new Queue<Counter>();
+            protected Stack<Counter> counters = new Stack<Counter>();
             Node previousNode = null;
             Node currentNode = null;
 
@@ -93,7 +93,7 @@ namespace Lunar.Script.Runtime
             /// <summary>
             /// Returns false when the current counter was created by the current node, so a loop
             /// node running again does not add a second counter. Otherwise the new counter becomes
-            /// current and is queued.
+            /// current and is pushed.
             /// </summary>
             public bool CreateCounter(Node endNode)
             {
@@ -101,19 +101,19 @@ namespace Lunar.Script.Runtime
                     return false;
 
                 _currentCounter = new Counter(currentNode, endNode);
-                counters.Enqueue(_currentCounter);
+                counters.Push(_currentCounter);
 
                 return true;
             }
 
             /// <summary>
-            /// Removes the oldest queued counter and reports an error if it was not started by
-            /// expectNode. The next queued counter becomes current, or null when none remain.
-            /// Dequeue throws if the queue is empty.
+            /// Removes the newest counter (the innermost loop's) and reports an error if it was not
+            /// started by expectNode. The counter below it becomes current, or null when none remain.
+            /// Pop throws if the stack is empty.
             /// </summary>
             public void DeleteCounter(Node expectNode)
             {
-                var counter = counters.Dequeue();
+                var counter = counters.Pop();
 
                 if (counter.startNode != expectNode)
                 {
@@ -425,7 +425,7 @@ namespace Lunar.Script.Runtime
         }
 
         /// <summary>
-        /// Evaluates the first ExitNode's inputs in order, skipping those of type NodeAD.Both.
+        /// Evaluates the first ExitNode's inputs in order, skipping the Flow input.
         /// Returns null when there is no exit node.
         /// </summary>
         public List<string> End()
@@ -438,7 +438,7 @@ namespace Lunar.Script.Runtime
 
             foreach (var input in exitNode.Inputs)
             {
-                if (input.type == NodeAD.Both) continue;
+                if (input.type == ConnectionKind.Flow) continue;
 
                 outputs.Add(exitNode.EvaluateInput(input));
             }

@@ -5,7 +5,7 @@ namespace Lunar.Script.Runtime {
 	/// Registered under this menu path.
 	/// </summary>
 	[Node("Lunar/Input/Collection/Object")]
-	public class ObjectCollectionNode : Node {
+	public class ObjectCollectionNode : CollectionNode {
 		
 		public ObjectCollectionNode () {
 		}

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Lunar.Script.Runtime {
 	[Node("Lunar/Input/Collection/String")]
-	public class StringCollectionNode : Node {
+	public class StringCollectionNode : CollectionNode {
 		
 		public StringCollectionNode () {
 		}
