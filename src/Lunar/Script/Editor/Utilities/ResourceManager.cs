@@ -13,8 +13,10 @@ namespace Lunar.Script.Editor.Utilities {
 			var source = Resources.Load<Texture2D>(System.IO.Path.ChangeExtension(path, null));
 			if (source == null) return null;
 			Color32[] pixels = source.GetPixels32();
-			for (int i = 0; i < pixels.Length; i++)
-				pixels[i] = (Color)pixels[i] * tint;
+			for (int i = 0; i < pixels.Length; i++) {
+				Color32 p = pixels[i];
+				pixels[i] = new Color32((byte)(p.r * tint.r), (byte)(p.g * tint.g), (byte)(p.b * tint.b), (byte)(p.a * tint.a));
+			}
 			var result = new Texture2D(source.width, source.height);
 			result.SetPixels32(pixels);
 			result.Apply();
