@@ -27,6 +27,10 @@ namespace Lunar.Graphics
 			{
 				return _sunIntensity;
 			}
+			set
+			{
+				_sunIntensity = value;
+			}
 		}
 
 		public Palette GetPalette(Palette.Layer layer)

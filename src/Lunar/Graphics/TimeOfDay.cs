@@ -9,6 +9,23 @@ namespace Lunar.Graphics
 	public class DayNightCycle
 	{
 		private float _timeOfDay;
+		private LightManager _lightManager;
+		private string _lutFolder;
+		private Color32[] _baseColors;
+
+		/// <summary>
+		/// Reads the LUT of each part of the day from lutFolder (a Resources path) and applies them
+		/// to the light manager's palettes.
+		/// </summary>
+		public DayNightCycle(LightManager lightManager, string lutFolder)
+		{
+			_lightManager = lightManager;
+			_lutFolder = lutFolder;
+			// Reading the background colour loads the palettes.
+			var background = lightManager.BackgroundColor;
+			_baseColors = (Color32[])lightManager.GetPalette(Palette.Layer.A).Colors.Clone();
+			LoadLUTs();
+		}
 
 		/// <summary>
 		/// Time in hours.
@@ -57,6 +74,13 @@ namespace Lunar.Graphics
 			var lutSrcB = partOfDayInfo[slot.partA];
 			// The dictionary indexer throws KeyNotFoundException for a part without info.
 			var lutDstB = partOfDayInfo[slot.partB];
+
+			_lightManager.sunIntensity = Mathf.Lerp(lutSrcB.sunIntensity, lutDstB.sunIntensity, distance);
+			_lightManager.ForEachPalette(palette =>
+			{
+				for (int n = 0; n < lutSrcB.colors.Length; n++)
+					palette.SetShade((Lunar.Sprites.Hue)(n / Palette.ShadeCount), n % Palette.ShadeCount, Color.Lerp(lutSrcB.colors[n], lutDstB.colors[n], distance));
+			});
 		}
 		
 		private List<TimeSlot> timeSlots = new List<TimeSlot>();
@@ -97,6 +121,8 @@ namespace Lunar.Graphics
 			float greyShift = 0.5f + shadowOfs * 1.0f / 6.0f;
 
 			string name = part.ToString().ToLower();
+			var lut = Resources.Load<Texture2D>(_lutFolder + "/" + name);
+			partOfDayInfo[part] = new PartOfDayInfo(_baseColors, lut, 1.0f + shift, greyShift);
 		}
 	}
 

@@ -133,7 +133,8 @@ namespace Lunar.Sprites
 
 			var spriteData = frame.Data;
 
-			if (!_areas.ContainsKey(spriteData)) return CreateAreaForFrame(frame);
+			// A discarded area is not reused: the frame gets a new one that the next rebuild packs.
+			if (!_areas.ContainsKey(spriteData) || _areas[spriteData].mode == SpriteAreaMode.Discard) return CreateAreaForFrame(frame);
 
 			var area = _areas[spriteData];
 			area.lastTime = Time.time;
@@ -167,6 +168,7 @@ namespace Lunar.Sprites
 					if (sprite.area == null) continue;
 					if (sprite.area.mode == SpriteAreaMode.Discard)
 					{
+						_areas.Remove(sprite);
 						sprite.area = null;
 						continue;
 					}
@@ -255,9 +257,8 @@ namespace Lunar.Sprites
 
 		public override void Load(XML.XMLNode root)
 		{
-			base.Load(root);
-			// Only data nodes are read here; the highest loaded ID moves the counter so later
-			// CreateSpriteData calls do not reuse it.
+			// Data nodes are read first, so the frames loaded below find their data by id; the
+			// highest loaded ID moves the counter so later CreateSpriteData calls do not reuse it.
 			foreach (var node in root.Children)
 			{
 				if (node.Name.Equals("data"))
@@ -269,7 +270,7 @@ namespace Lunar.Sprites
 					continue;
 				}
 			}
-
+			base.Load(root);
 		}
 
 		/// <summary>

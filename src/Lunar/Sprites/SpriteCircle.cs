@@ -1,6 +1,5 @@
 using Lunar.Core;
 using Lunar.Graphics;
-using Lunar.Graphics.Palette;
 using Lunar.Utils;
 using UnityEngine;
 
@@ -34,23 +33,19 @@ namespace Lunar.Sprites
             float curX = 1f;
             float curY = 0f;
 
-            // Points are placed at half of radius, so radius acts as the diameter. For example,
-            // radius 10 draws a ring 10 units wide.
-            float halfRadius = radius * 0.5f;
-            
             for (int i = 1; i <= split; ++i)
             {
                 float t = ((float)i / (float)split) * Mathf.PI * 2.0f;
 
                 // Each segment starts at the previous point, beginning at angle 0.
-                float p1x = x + curX * halfRadius;
-                float p1y = y + curY * halfRadius;
+                float p1x = x + curX * radius;
+                float p1y = y + curY * radius;
 
                 curX = Mathf.Cos(t);
                 curY = Mathf.Sin(t);
 
-                float p2x = x + curX * halfRadius;
-                float p2y = y + curY * halfRadius;
+                float p2x = x + curX * radius;
+                float p2y = y + curY * radius;
 
                 DrawLine(buffer, camera, p1x, p1y, p2x, p2y);
             }

@@ -1,5 +1,4 @@
 using Lunar.Graphics;
-using Lunar.Graphics.Palette;
 using Lunar.Utils;
 using Lunar.XML;
 using UnityEngine;
@@ -41,6 +40,7 @@ namespace Lunar.Sprites
         /// </summary>
         public void Load(XMLNode root)
         {
+            this.ID = (uint)root.ReadInt("id", (int)this.ID, false);
             this._width = root.ReadInt("width", 0, false);
             this._height = root.ReadInt("height", 0, false);
 
@@ -72,7 +72,8 @@ namespace Lunar.Sprites
 
                         int.TryParse(numStr, out outInt);
 
-                        this._pixelData[y].hue = (Hue)outInt;
+                        // The file holds hue - 1, as ToXML writes it: digit 0 is Gray.
+                        this._pixelData[y].hue = (Hue)(outInt + 1);
                     }
                 }
 
@@ -142,8 +143,8 @@ namespace Lunar.Sprites
         }
 
         /// <summary>
-        /// Builds three digit strings, one character per pixel. Hue is written minus one, so it is
-        /// not the same value Load reads back. Mask is never written.
+        /// Builds three digit strings, one character per pixel. Hue is written minus one, which
+        /// Load adds back. Mask is never written.
         /// </summary>
         private void GetDataAsString(out string hues, out string shades, out string alphas)
         {

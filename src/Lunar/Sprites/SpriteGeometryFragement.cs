@@ -1,6 +1,5 @@
 using Lunar.Core;
 using Lunar.Graphics;
-using Lunar.Graphics.Palette;
 using Lunar.Utils;
 
 
@@ -25,6 +24,15 @@ namespace Lunar.Sprites
 
         protected void DrawLine(SpriteBuffer buffer, GameCamera camera, float x1, float y1, float x2, float y2)
         {
+            // World coordinates become canvas pixels, 16 per unit relative to the camera.
+            if (coordMode == CoordKind.World)
+            {
+                x1 = (x1 - camera.X) * 16f;
+                y1 = (y1 - camera.Y) * 16f;
+                x2 = (x2 - camera.X) * 16f;
+                y2 = (y2 - camera.Y) * 16f;
+            }
+
             float dx = x2 - x1;
             float dy = y2 - y1;
 
@@ -35,8 +43,7 @@ namespace Lunar.Sprites
             float dirx = -dy * rdist;
             float diry = dx * rdist;
 
-            // The division is done on integers, so thickness 3 gives a half-width of 1.
-            float halfThick = (thickness / 2);
+            float halfThick = (thickness / 2f);
 
             // The four corners sit half the thickness on either side of each endpoint, along the
             // perpendicular.
@@ -51,6 +58,24 @@ namespace Lunar.Sprites
 
             float p4x = x2 - (dirx * halfThick);
             float p4y = y2 - (diry * halfThick);
+
+            buffer.SetPalette(paletteLayer);
+            buffer.SetChannel(0, palette.firstChannel.hue, palette.firstChannel.shade, palette.firstChannel.alpha);
+            buffer.SetChannel(1, palette.secondChannel.hue, palette.secondChannel.shade, palette.secondChannel.alpha);
+            buffer.SetChannel(2, palette.thirdChannel.hue, palette.thirdChannel.shade, palette.thirdChannel.alpha);
+            buffer.SetChannel(3, palette.fourthChannel.hue, palette.fourthChannel.shade, palette.fourthChannel.alpha);
+            buffer.BakeChannels();
+            buffer.RemoveClip();
+
+            // Solid quad: the full alpha mask (47 of 64) and no atlas texel.
+            const float mask = 47f / 64f;
+            float z = -zlayer;
+            int v0 = buffer.AddVertex(p1x, p1y, z, 0, 0, mask, 1, 1);
+            int v1 = buffer.AddVertex(p3x, p3y, z, 0, 0, mask, 1, 1);
+            int v2 = buffer.AddVertex(p4x, p4y, z, 0, 0, mask, 1, 1);
+            int v3 = buffer.AddVertex(p2x, p2y, z, 0, 0, mask, 1, 1);
+            buffer.AddTriangle(v2, v1, v0);
+            buffer.AddTriangle(v0, v3, v2);
         }
     }
 }

@@ -1,6 +1,5 @@
 using Lunar.Core;
 using Lunar.Graphics;
-using Lunar.Graphics.Palette;
 using Lunar.Utils;
 
 namespace Lunar.Sprites

@@ -23,7 +23,8 @@ namespace Lunar.Sprites
 		public SpriteNode(SpriteNode parent, SpriteBank bank)
 		{
 			_parent = parent;
-			_bank = bank;
+			// The bank is its own bank, so nodes and objects loaded under it reach it too.
+			_bank = bank ?? this as SpriteBank;
 		}
 
 		public SpriteBank Bank

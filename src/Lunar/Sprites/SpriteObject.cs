@@ -243,8 +243,7 @@ namespace Lunar.Sprites
 
 		public SpriteFrame InitAsRenderTarget(int width, int height,SpriteData data)
 		{
-			// Named "0" so FindTile(0) and the default arguments of FindFrame reach this tile.
-			_name = "0";
+			_name = "target";
 			var newTile = new SpriteTile(this);
 			var result = newTile.InitAsRenderTarget(width, height,data);
 			_tiles[newTile.Name] = newTile;

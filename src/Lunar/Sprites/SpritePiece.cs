@@ -1,6 +1,5 @@
 using Lunar.Core;
 using Lunar.Graphics;
-using Lunar.Graphics.Palette;
 using Lunar.Utils;
 using System.Collections.Generic;
 using UnityEngine;
@@ -394,6 +393,7 @@ namespace Lunar.Sprites
             if (coordMode == CoordKind.World) {
                 offsetX /= 16f;
                 offsetY /= 16f;
+                offsetZ /= 16f;
                 offsetX += camera.X;
                 offsetY += camera.Y;
 

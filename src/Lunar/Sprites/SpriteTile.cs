@@ -6,8 +6,6 @@ using Lunar.Graphics;
 
 namespace Lunar.Sprites
 {
-	public enum SpriteAreaMode { Cache, Discard };
-
 	/// <summary>
 	/// A glyph or cell of a layer: its frames, named animations and channel flags read from XML.
 	/// </summary>
@@ -89,7 +87,8 @@ namespace Lunar.Sprites
 
 		public SpriteFrame InitAsRenderTarget(int width, int height, SpriteData data)
 		{
-            _name = "target";
+            // Named "0" so FindTile(0) and the default arguments of FindFrame reach this tile.
+            _name = "0";
             this._width = width;
             this._height = height;
 			_transparent = false;
@@ -149,12 +148,18 @@ namespace Lunar.Sprites
 
 		public XML.XMLNode ToXML()
 		{
-			var result = new XML.XMLNode("layer", string.Empty);
-            result.AddValue("name", _name);
-            result.AddValue("advanceX", AdvanceX.ToString());
+			var result = new XML.XMLNode("tile", string.Empty);
+            result.AddValue("id", _name);
+            result.AddValue("width", _width);
+            result.AddValue("height", _height);
+            result.AddValue("xadvance", AdvanceX.ToString());
+            result.AddValue("alpha", _transparent.ToString());
+            result.AddValue("secondChannel", _hasPrimary.ToString());
+            result.AddValue("thirdChannel", _hasthirdChannel.ToString());
+            result.AddValue("forthChannel", _hasforthChannel.ToString());
 
 			foreach (var anim in _animations.Values) result.AddNode(anim.ToXML());
-            foreach (var frame in _frames) result.AddNode(frame.ToXML());
+            foreach (var frame in _frames) result.AddNode(frame.ToXML()).AddValue("default", (frame == _defaultFrame).ToString());
 			return result;
 		}
 
@@ -280,15 +285,16 @@ namespace Lunar.Sprites
 		{
 			_x = root.ReadInt("ofsX",0,false);
 			_y = root.ReadInt("ofsY",0,false);
-			// Every loaded frame gets fresh data with a new ID, even if the XML names an existing
-			// one.
+			// A saved bank's frame names its data by id; an atlas frame holds its own pixels.
+			_data = Bank.FindSpriteData((uint)root.ReadInt("id", 0, false));
+			if (_data != null) return;
 			_data = Bank.CreateSpriteData();
 			_data.Load(root);
 		}
 
 		public XML.XMLNode ToXML()
 		{
-			var result = new XML.XMLNode("layer", string.Empty);
+			var result = new XML.XMLNode("frame", string.Empty);
 			result.AddValue("ofsX", _x.ToString());
 			result.AddValue("ofsY", _y.ToString());
 			result.AddValue("id", _data.ID.ToString());
@@ -443,7 +449,7 @@ namespace Lunar.Sprites
 
 		public XML.XMLNode ToXML()
 		{
-			var result = new XML.XMLNode("object", string.Empty);
+			var result = new XML.XMLNode("animation", string.Empty);
 			result.AddValue("name", _name);
 			foreach (var frame in _frames) result.AddNode(frame.ToXML());
 			return result;
