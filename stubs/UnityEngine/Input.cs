@@ -1,0 +1,53 @@
+// A stand-in for the Unity engine: screen, keys and mouse as the host sets them (none pressed by default).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum KeyCode { None = 0, U = 'u' }
+
+	/// <summary>Keys and mouse buttons the host sets; a press counts as "down" until HostLoop.Frame ends the frame.</summary>
+	public static class Input
+	{
+		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
+		static readonly HashSet<int> buttons = new HashSet<int>(), buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
+
+		public static Vector3 mousePosition { get; set; }
+
+		/// <summary>Host side: presses or releases a key.</summary>
+		public static void SetKey(KeyCode key, bool pressed)
+		{
+			if (pressed && keys.Add(key)) keysDown.Add(key);
+			else if (!pressed) keys.Remove(key);
+		}
+
+		/// <summary>Host side: presses or releases a mouse button.</summary>
+		public static void SetMouseButton(int button, bool pressed)
+		{
+			if (pressed && buttons.Add(button)) buttonsDown.Add(button);
+			else if (!pressed && buttons.Remove(button)) buttonsUp.Add(button);
+		}
+
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+		public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
+		public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
+
+		internal static void EndFrame() { keysDown.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); }
+		internal static void Clear() { EndFrame(); keys.Clear(); buttons.Clear(); mousePosition = Vector3.zero; }
+	}
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1920;
+		public static int height { get; set; } = 1080;
+	}
+
+	public static class Cursor
+	{
+		public static bool visible { get; set; } = true;
+	}
+
+	public static class GUIUtility
+	{
+		public static string systemCopyBuffer { get; set; } = "";
+	}
+}
