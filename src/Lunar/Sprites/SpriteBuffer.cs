@@ -68,7 +68,7 @@ namespace Lunar.Sprites
 		public void SetChannel(int index, Hue hue, int shade, float alpha)
 		{
 			_channels[index].hue = hue;
-			_channels[index].shade = (sbyte)Mathf.Clamp(shade, -8, 7);
+			_channels[index].shade = (sbyte)System.Math.Clamp(shade, -8, 7);
 			_channels[index].alpha = alpha;
 		}
 
