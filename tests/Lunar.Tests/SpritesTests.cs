@@ -79,7 +79,7 @@ namespace Lunar.Tests
 			Assert.All(palette.Colors, c => Assert.Equal(new Color32(10, 200, 30, 255), c));
 			palette.Reset();
 
-			var lut = new Texture2D(4, 2);
+			var lut = new Texture2D(4, 2, TextureFormat.ARGB32, false);
 			lut.SetPixels32(Enumerable.Repeat(new Color32(9, 8, 7, 255), 8).ToArray());
 			palette.LoadLUT(lut);
 			Assert.All(palette.Colors.Skip(8).Take(80), c => Assert.Equal(new Color32(9, 8, 7, 255), c));
