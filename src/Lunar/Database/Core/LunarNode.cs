@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Lunar.Utils;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 
 namespace Lunar.Database.Core
 {
@@ -487,6 +488,12 @@ namespace Lunar.Database.Core
 							        _objValue = val;
 							        _kind = LunarValueKind.File;
 							    }
+                                else if (val is float || val is byte || val is uint || val is ulong)
+                                {
+                                    // No kind of their own: kept as invariant text, which GetValue parses back.
+                                    this.SetValue<string>(Convert.ToString(val, CultureInfo.InvariantCulture));
+                                    return;
+                                }
                                 else
 							    {
 							        throw new System.FormatException("Unsupported node type: " + typeof(T));
@@ -549,6 +556,12 @@ namespace Lunar.Database.Core
 			if (typeof(T) == typeof(LunarBlob))
 			{
 				return (T)(object)_objValue;
+			}
+
+			if (typeof(T) == typeof(float) || typeof(T) == typeof(byte) || typeof(T) == typeof(uint) || typeof(T) == typeof(ulong))
+			{
+				string text = GetValue<string>();
+				return (T)Convert.ChangeType(string.IsNullOrEmpty(text) ? "0" : text, typeof(T), CultureInfo.InvariantCulture);
 			}
 
 			// Any other T is treated as a link and looked up by ID on every call.

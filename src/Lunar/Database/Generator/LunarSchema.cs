@@ -15,7 +15,7 @@ namespace Lunar.Database.Generator
         /// Maps a reflected type to the C# spelling written into generated code. Generic types
         /// recurse on their arguments, so List&lt;Int32&gt; becomes "List&lt;int&gt;". Other
         /// non-primitive types use their full name with nested-type '+' turned into '.' and the
-        /// "OniORM." prefix dropped.
+        /// "OniORM." prefix dropped; schema classes use the name of their generated model class.
         /// </summary>
         private static string ConvertTypeName(Type type)
         {
@@ -47,6 +47,11 @@ namespace Lunar.Database.Generator
                     typeName = type.FullName;
                     typeName = typeName.Replace('+', '.');
                     typeName = typeName.Replace("OniORM.", string.Empty);
+                    // A schema class is generated as <project>.Model.<Name>, so it is written by that name.
+                    if (type.IsClass && type.Namespace != null && type.Namespace.EndsWith(".Schema"))
+                    {
+                        typeName = type.Namespace.Substring(0, type.Namespace.Length - 6) + "Model." + type.Name;
+                    }
                 }
                 // Splitting on '.' and rejoining gives back the same text, and the index counter
                 // is never read, so this loop leaves typeName unchanged.
@@ -485,20 +490,19 @@ namespace Lunar.Database.Generator
                         file.AddLine(3, "}");
                         file.AddLine();
                     }
-                    // Create uses the current entry count as the new child key. For example, with
-                    // keys 0,1,2 present the next is 3. If an earlier entry was removed, this key
-                    // can match one still in use.
+                    // Create takes one above the largest child key (LunarNode.CreateChild), so a
+                    // removed entry's key is never handed out while a higher one is in use.
                     if (isPluralOnOriginal && isEnum == false)
                     {
                         file.AddLine(3, "public " + (primitiveExpressed ? "LunarNode" : typeName) + " Create" + UppercaseFirst(singular) + "()");
                         file.AddLine(3, "{");
                         if (primitiveExpressed)
                         {
-                            file.AddLine(4, "return this.TargetNode.CreateChild((ulong)_collection.Count);");
+                            file.AddLine(4, "return this.TargetNode.CreateChild();");
                         }
                         else
                         {
-                            file.AddLine(4, "return new " + typeName + " (this.TargetNode.CreateChild((ulong)_collection.Count));");
+                            file.AddLine(4, "return new " + typeName + " (this.TargetNode.CreateChild());");
                         }
                         file.AddLine(3, "}");
                         file.AddLine();
@@ -602,9 +606,9 @@ namespace Lunar.Database.Generator
                         file.AddLine(2, "{");
                         if (primitiveExpressed)
                         {
-                            // Nullable primitive fields write "????" into the Add and Remove
-                            // bodies, so the generated class will not compile for that case.
-                            file.AddLine(3, "????");
+                            file.AddLine(3, "this._" + singular + " = this.TargetNode.CreateChild(" + count + ");");
+                            file.AddLine(3, "this._" + singular + ".Show();");
+                            file.AddLine(3, "return this." + UppercaseFirst(singular) + ";");
                         }
                         else
                         {
@@ -617,7 +621,8 @@ namespace Lunar.Database.Generator
                         file.AddLine(2, "{");
                         if (primitiveExpressed)
                         {
-                            file.AddLine(3, "????");
+                            file.AddLine(3, "this._" + singular + ".Hide();");
+                            file.AddLine(3, "this._" + singular + " = null;");
                         }
                         else
                         {
@@ -662,15 +667,14 @@ namespace Lunar.Database.Generator
                 if (isPluralOnOriginal || isDictionary)
                 {
                     // Labels are lower-cased field names, plural for collections. GetKeyForLabel
-                    // below maps the lower-cased singular back to the key, so collection labels
-                    // only round-trip when both names match.
+                    // below maps the same label back to the key.
                     onKeyFetches.Add("case " + count + ": return \"" + plural.ToLower() + "\";");
                 }
                 else
                 {
                     onKeyFetches.Add("case " + count + ": return \"" + singular.ToLower() + "\";");
                 }
-                onLabels.Add("case \"" + singular.ToLower() + "\": return " + count + ";");
+                onLabels.Add("case \"" + (isPluralOnOriginal || isDictionary ? plural : singular).ToLower() + "\": return " + count + ";");
             }
 
             if (onKeyFetches.Count > 0)

@@ -2,10 +2,10 @@ using System;
 
 namespace Lunar.Database.Generator {
 	/// <summary>
-	/// Base for property-level markers used when generating model classes; multiple markers per
-	/// property are allowed.
+	/// Base for field-level markers used when generating model classes; multiple markers per
+	/// field are allowed.
 	/// </summary>
-	[AttributeUsage(AttributeTargets.Property, 
+	[AttributeUsage(AttributeTargets.Field, 
 		Inherited = true, 
 		AllowMultiple = true)]
 	public abstract class LunarValueAttribute : Attribute {

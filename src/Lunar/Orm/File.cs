@@ -1,7 +1,10 @@
-namespace Lunar.Database.Generator {
+using Lunar.Database.Generator;
+
+namespace Lunar.Orm {
 	/// <summary>
 	/// Holds no members.
 	/// </summary>
+	[LunarPrimitive]
 	public class File {
 		public File() {
 		}
