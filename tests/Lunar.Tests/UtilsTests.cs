@@ -39,6 +39,27 @@ namespace Lunar.Tests
 		}
 
 		[Fact]
+		public void XmlFromResourcesHoldsTheRootElementOrIsNull()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "lunar-xml-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "level.xml"), "<?xml version=\"1.0\"?>\n<map width=\"3\"><layer name=\"ground\"/></map>");
+			try
+			{
+				Resources.Folder = folder;
+				var map = XMLReader.ReadFromResources("level").GetNode("map");
+				Assert.Equal(3, map.ReadInt("width", 0));
+				Assert.Equal("ground", map.GetNode("layer").ReadString("name", null));
+				Assert.Null(XMLReader.ReadFromResources("missing"));
+			}
+			finally
+			{
+				Resources.Folder = null;
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
 		public void EaseReachesTargetAtEndAndFinishesOnce()
 		{
 			var ease = new EaseValue(new Clock(), 2f);
