@@ -17,7 +17,7 @@ namespace Lunar.Script.Editor.Utilities {
 				Color32 p = pixels[i];
 				pixels[i] = new Color32((byte)(p.r * tint.r), (byte)(p.g * tint.g), (byte)(p.b * tint.b), (byte)(p.a * tint.a));
 			}
-			var result = new Texture2D(source.width, source.height);
+			var result = new Texture2D(source.width, source.height, TextureFormat.ARGB32, false);
 			result.SetPixels32(pixels);
 			result.Apply();
 			return result;
