@@ -67,7 +67,7 @@ namespace Lunar.Tilemap
 		{
 			switch (shape) {
 
-			// Shapes with no case here, such as Empty and UpDown, add nothing.
+			// Empty has no case here and adds nothing.
 			case ColliderShape.Center:
 				AddValue (1, 1);
 				return;
@@ -106,6 +106,21 @@ namespace Lunar.Tilemap
 				AddValue (0, 1);
 				AddValue (1, 1);
 				AddValue (2, 1);
+				return;
+
+			case ColliderShape.UpDown:
+				ApplyShape (ColliderShape.Up);
+				ApplyShape (ColliderShape.Down);
+				return;
+
+			case ColliderShape.UpVertical:
+				ApplyShape (ColliderShape.Up);
+				ApplyShape (ColliderShape.Vertical);
+				return;
+
+			case ColliderShape.DownVertical:
+				ApplyShape (ColliderShape.Down);
+				ApplyShape (ColliderShape.Vertical);
 				return;
 
 			case ColliderShape.LeftRight:

@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Lunar.Tilemap;
+using Lunar.Utils;
+using UnityEngine;
+using Xunit;
+using Shape = Lunar.Tilemap.ColliderBox.ColliderShape;
+
+namespace Lunar.Tests
+{
+	public class TilemapTests
+	{
+		// Job 3: each shape's cells are the union of the rows/columns its name lists (y = 0 is the top row).
+		[Fact]
+		public void ColliderShapesMergeAndColliders()
+		{
+			var parts = new Dictionary<string, (int x, int y)[]>
+			{
+				["Up"] = new[] { (0, 0), (1, 0), (2, 0) }, ["Down"] = new[] { (0, 2), (1, 2), (2, 2) },
+				["Left"] = new[] { (0, 0), (0, 1), (0, 2) }, ["Right"] = new[] { (2, 0), (2, 1), (2, 2) },
+				["Vertical"] = new[] { (1, 0), (1, 1), (1, 2) }, ["Horizontal"] = new[] { (0, 1), (1, 1), (2, 1) },
+				["Middle"] = new[] { (0, 1), (1, 1), (2, 1) }, ["Center"] = new[] { (1, 1) },
+				["Cross"] = new[] { (1, 0), (1, 1), (1, 2), (0, 1), (2, 1) }, ["Empty"] = new (int, int)[0],
+				["Full"] = Enumerable.Range(0, 9).Select(i => (i % 3, i / 3)).ToArray(),
+			};
+			foreach (Shape shape in Enum.GetValues(typeof(Shape)))
+			{
+				var words = System.Text.RegularExpressions.Regex.Matches(shape.ToString(), "[A-Z][a-z]+").Select(m => m.Value);
+				var expected = words.SelectMany(w => parts[w]).Distinct().ToList();
+				var box = new ColliderBox(shape);
+				for (int i = 0; i < 9; i++)
+					Assert.True(expected.Contains((i % 3, i / 3)) == box.IsSolidAt(i % 3, i / 3), shape + " cell " + i);
+				Assert.Equal(expected.Count == 0, box.isEmpty());
+				Assert.Equal(expected.Count == 9, box.isFull());
+			}
+
+			var merged = new ColliderBox(Shape.UpDown);
+			merged.Merge(new ColliderBox(Shape.Center));
+			Assert.False(merged.isFull());
+			merged.Merge(new ColliderBox(Shape.LeftRight));
+			Assert.True(merged.isFull());
+
+			var tile = new GameObject("tile");
+			new ColliderBox(Shape.MiddleLeft).CreateColliders(tile, 7);
+			var third = 1f / 3f;
+			var positions = tile.transform.Cast<Transform>().Select(t => (t.localPosition.x, t.localPosition.y)).ToList();
+			Assert.Equal(new[] { (0f, 2 * third), (0f, third), (third, third), (2 * third, third), (0f, 0f) }, positions);
+			Assert.All(tile.transform.Cast<Transform>(), t => Assert.Equal(7, t.gameObject.layer));
+			var full = new GameObject("full");
+			new ColliderBox(Shape.Full).CreateColliders(full, 0);
+			Assert.Equal(1, full.transform.childCount);
+			Assert.Equal(new Vector3(1, 1, 0), full.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertices[2]);
+		}
+
+		// Job 4: a cell whose north (j + 1) and west neighbours connect.
+		[Fact]
+		public void AutoTilesFollowTheNeighbours()
+		{
+			var filled = new HashSet<(int, int)> { (5, 6), (4, 5) };
+			TileComparator sampler = (x1, y1, x2, y2) => x1 == 5 && y1 == 5 && filled.Contains((x2, y2));
+			byte a, b, c, d;
+			bool flip;
+
+			// North-west outer corner: row 0, column 0 of the 16-wide sheet; the west side (A, D) is low.
+			Assert.Equal(16 * 0 + 0, TilesetUtils.CalculateElevationTile(5, 5, sampler, false, out a, out b, out c, out d, out flip));
+			Assert.Equal(new byte[] { 0, 1, 1, 0 }, new[] { a, b, c, d });
+			Assert.True(flip);
+			// Road: cardinals N|W; the piece changes only with the diagonal between the open sides.
+			Assert.Equal(0, TilesetUtils.CalculateRoadTile(5, 5, sampler));
+			filled.Add((6, 4));
+			Assert.Equal(2, TilesetUtils.CalculateRoadTile(5, 5, sampler));
+			filled.Remove((6, 4));
+
+			// Wang corners: N lifts NW and NE, W lifts NW and SW.
+			int mask = (1 << (int)WangCornerDirection.Northeast) | (1 << (int)WangCornerDirection.Southwest) | (1 << (int)WangCornerDirection.Northwest);
+			Assert.Equal(mask, TilesetUtils.CalculateWangCornerTile(5, 5, sampler, true, out a, out b, out c, out d, out flip));
+			Assert.Equal(new byte[] { 1, 1, 0, 1 }, new[] { a, b, c, d });
+			Assert.Equal(15 - mask, TilesetUtils.CalculateWangCornerTile(5, 5, sampler, false, out a, out b, out c, out d, out flip));
+			Assert.Equal(new byte[] { 0, 0, 1, 0 }, new[] { a, b, c, d });
+
+			filled.Clear();
+			Assert.Equal(17, TilesetUtils.CalculateElevationTile(5, 5, sampler, false, out a, out b, out c, out d, out flip));
+			Assert.Equal(0, TilesetUtils.CalculateWangCornerTile(5, 5, sampler, true, out a, out b, out c, out d, out flip));
+		}
+
+		static bool Corner(int id, WangCornerDirection d) => (id & (1 << (int)d)) != 0;
+
+		// Job 5: corners agree across every shared edge (top = y - 1).
+		[Fact]
+		public void WangCornerMapTilesFitTheirNeighbours()
+		{
+			var map = new WangCornerMap(7, 5, 3);
+			map.Generate();
+			var ids = new HashSet<int>();
+			for (int y = 0; y < 5; y++)
+				for (int x = 0; x < 7; x++)
+				{
+					int id = map.GetTileAt(x, y).tileID;
+					Assert.InRange(id, 0, 15);
+					ids.Add(id);
+					if (x < 6)
+					{
+						int r = map.GetTileAt(x + 1, y).tileID;
+						Assert.Equal(Corner(id, WangCornerDirection.Northeast), Corner(r, WangCornerDirection.Northwest));
+						Assert.Equal(Corner(id, WangCornerDirection.Southeast), Corner(r, WangCornerDirection.Southwest));
+					}
+					if (y < 4)
+					{
+						int s = map.GetTileAt(x, y + 1).tileID;
+						Assert.Equal(Corner(id, WangCornerDirection.Southwest), Corner(s, WangCornerDirection.Northwest));
+						Assert.Equal(Corner(id, WangCornerDirection.Southeast), Corner(s, WangCornerDirection.Northeast));
+					}
+				}
+			Assert.True(ids.Count > 2);
+			Assert.Equal(-1, map.GetTileAt(7, 0).tileID);
+		}
+
+		// Cells reached from (0, 0) through edges open on both sides; fails on any one-sided or border edge.
+		static int CheckEdgeMap(WangEdgeMap map, bool wrap, HashSet<(int, int, int)> exits)
+		{
+			int[] dx = { 0, 1, 0, -1 }, dy = { -1, 0, 1, 0 };
+			int w = map.Width, h = map.Height;
+			for (int y = 0; y < h; y++)
+				for (int x = 0; x < w; x++)
+					for (int dir = 0; dir < 4; dir++)
+					{
+						bool open = (map.GetTileAt(x, y).tileID & (1 << dir)) != 0;
+						int nx = x + dx[dir], ny = y + dy[dir];
+						if (wrap) { nx = (nx + w) % w; ny = (ny + h) % h; }
+						if (nx < 0 || ny < 0 || nx >= w || ny >= h)
+							Assert.Equal(exits.Contains((x, y, dir)), open);
+						else
+							Assert.Equal(open, (map.GetTileAt(nx, ny).tileID & (1 << ((dir + 2) % 4))) != 0);
+					}
+			var seen = new HashSet<(int, int)> { (0, 0) };
+			var todo = new Stack<(int, int)>(seen);
+			while (todo.Count > 0)
+			{
+				var (x, y) = todo.Pop();
+				for (int dir = 0; dir < 4; dir++)
+				{
+					int nx = (x + dx[dir] + w) % w, ny = (y + dy[dir] + h) % h;
+					if ((map.GetTileAt(x, y).tileID & (1 << dir)) != 0 && (wrap || (x + dx[dir] == nx && y + dy[dir] == ny)) && seen.Add((nx, ny)))
+						todo.Push((nx, ny));
+				}
+			}
+			return seen.Count;
+		}
+
+		// Job 5: N = 1, E = 2, S = 4, W = 8; exits sit one cell outside the grid.
+		[Fact]
+		public void WangEdgeMapWithExitsReachesEveryCell()
+		{
+			var map = new WangEdgeMap(6, 5, 11, false, false);
+			map.AddExit(-1, 2);
+			map.AddExit(3, 5);
+			map.Generate();
+			map.FixConnectivity();
+			Assert.Equal(30, CheckEdgeMap(map, false, new HashSet<(int, int, int)> { (0, 2, 3), (3, 4, 2) }));
+			Assert.Equal(-1, map.GetTileAt(-1, 2).tileID);
+		}
+
+		[Fact]
+		public void WangEdgeMapWrapsAndJoinsSeparateAreas()
+		{
+			foreach (int seed in new[] { 1, 2, 3 })
+			{
+				var wrapped = new WangEdgeMap(4, 3, seed, true, true);
+				wrapped.Generate();
+				wrapped.FixConnectivity();
+				Assert.Equal(12, CheckEdgeMap(wrapped, true, new HashSet<(int, int, int)>()));
+			}
+			// Generate alone leaves some cells unreachable for some seed; FixConnectivity joins them.
+			bool split = false;
+			for (int seed = 0; seed < 20 && !split; seed++)
+			{
+				var map = new WangEdgeMap(5, 5, seed, false, false);
+				map.Generate();
+				split = CheckEdgeMap(map, false, new HashSet<(int, int, int)>()) < 25;
+				map.FixConnectivity();
+				Assert.Equal(25, CheckEdgeMap(map, false, new HashSet<(int, int, int)>()));
+			}
+			Assert.True(split);
+		}
+	}
+}
