@@ -90,11 +90,11 @@ namespace Lunar.Geometry {
 		}
 
 		/// <summary>
-		/// Writes only the name and indices, under the tag "layer", which MeshObject.Load does not
-		/// read as a group.
+		/// Writes the name, indices and positions under the tag "group", as Load and MeshObject.Load
+		/// read them.
 		/// </summary>
 		public XMLNode ToXML() {
-			XMLNode root = new XMLNode("layer", String.Empty);
+			XMLNode root = new XMLNode("group", String.Empty);
 			root.AddValue("name", _name);
 			StringBuilder builder = new StringBuilder();
 			for (int i = 0; i < indices.Length; i++) {
@@ -104,6 +104,14 @@ namespace Lunar.Geometry {
 				builder.Append(indices[i].ToString());
 			}
 			root.AddValue("indices", builder.ToString());
+			builder.Length = 0;
+			for (int i = 0; i < positions.Length; i++) {
+				if (i > 0) {
+					builder.Append(",");
+				}
+				builder.Append(positions[i].x).Append("|").Append(positions[i].y).Append("|").Append(positions[i].z);
+			}
+			root.AddValue("positions", builder.ToString());
 			return root;
 		}
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using Lunar.Utils;
-using Lunar.Grid;
-using Lunar.Cliff;
 
 namespace Lunar.Geometry {
    public class TileEdgeSampler {
@@ -65,7 +63,8 @@ namespace Lunar.Geometry {
          Vector2 pp = Vector2.Lerp(eval0, eval1, bevelMix);
          
          if(applyNoise == true) {
-            Vector2 v2 = normal;
+            // The tables store the normal with y flipped; flip it back so the noise moves across the edge.
+            Vector2 v2 = new Vector2(normal.x, -normal.y);
             v2 *= 100;
             v2.Normalize();
             // The seed picks a whole wave count of 0 to 3; with 0 the sine is zero and this edge

@@ -3,9 +3,6 @@ using UnityEngine;
 
 
 using Lunar.Sprites;
-using Lunar.Tiles;
-using Lunar.Grid;
-using Lunar.Cliff; 
 using Lunar.Utils; 
 
 namespace Lunar.Geometry {
