@@ -33,12 +33,12 @@ namespace Lunar.Geometry
 		public void UpdateMesh(Mesh mesh)
 		{
 			mesh.Clear();
-			mesh.SetVertices(vertices);
-			mesh.SetNormals(normals);
-			mesh.SetTangents(tangents);
-			mesh.SetColors(colors);
+			mesh.vertices = vertices.ToArray();
+			mesh.normals = normals.ToArray();
+			mesh.tangents = tangents.ToArray();
+			mesh.colors = colors.ToArray();
 			mesh.SetUVs(0, uvs0);
-			mesh.SetTriangles(_triangles, 0);
+			mesh.triangles = _triangles.ToArray();
 		}
 	}
 }
