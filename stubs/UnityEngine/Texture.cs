@@ -127,7 +127,6 @@ namespace UnityEngine
 
 		public Color[] colors { get; set; } = new Color[0];
 		public int[] GetIndices(int submesh) { return triangles; }
-		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; tangents = new Vector4[0]; uv = new Vector2[0]; colors = new Color[0]; _triangles = new int[0]; }
 		/// <summary>Channel 0 only; uv keeps x and y.</summary>
 		public void SetUVs(int channel, System.Collections.Generic.List<Vector3> uvs) { uv = uvs.ConvertAll(v => (Vector2)v).ToArray(); }
 		public void MarkDynamic() { }
@@ -139,6 +138,7 @@ namespace UnityEngine
 			tangents = new Vector4[0];
 			uv = uv2 = uv3 = new Vector2[0];
 			colors32 = new Color32[0];
+			colors = new Color[0];
 			_triangles = new int[0];
 		}
 	}
