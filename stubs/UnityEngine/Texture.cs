@@ -125,7 +125,10 @@ namespace UnityEngine
 		public Color32[] colors32 { get; set; } = new Color32[0];
 		public int[] triangles { get { return (int[])_triangles.Clone(); } set { _triangles = (int[])value.Clone(); } }
 
+		public Color[] colors { get; set; } = new Color[0];
 		public int[] GetIndices(int submesh) { return triangles; }
+		/// <summary>Channel 0 only; uv keeps x and y.</summary>
+		public void SetUVs(int channel, System.Collections.Generic.List<Vector3> uvs) { uv = uvs.ConvertAll(v => (Vector2)v).ToArray(); }
 		public void MarkDynamic() { }
 
 		/// <summary>Empties every array.</summary>
@@ -135,6 +138,7 @@ namespace UnityEngine
 			tangents = new Vector4[0];
 			uv = uv2 = uv3 = new Vector2[0];
 			colors32 = new Color32[0];
+			colors = new Color[0];
 			_triangles = new int[0];
 		}
 	}
