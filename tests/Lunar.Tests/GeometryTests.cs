@@ -9,6 +9,67 @@ namespace Lunar.Tests
 {
 	public class GeometryTests
 	{
+		static TileMeshBuffer Build(TileGeometry geo, int i, int j, int height, bool makeTop)
+		{
+			TileMeshBuffer buffer = new TileMeshBuffer();
+			new TileMeshBuilder().MakeShape(i, j, geo, height, 0, buffer, false, makeTop, null, null, 0.5f);
+			return buffer;
+		}
+
+		[Fact]
+		public void FullCornerTileIsOneFlatQuadAndFillsAMesh()
+		{
+			TileMeshBuffer buffer = Build(TileGeometry.GetCornerTile(15), 2, 3, 2, true);
+			Mesh mesh = new Mesh();
+			buffer.UpdateMesh(mesh);
+			// Tile (2,3) of size 10 at height 2: x in 20..30, z in 30..40, all at y 20; every edge is hidden, so no walls.
+			Assert.Equal(4, mesh.vertices.Length);
+			Assert.Equal(6, mesh.triangles.Length);
+			foreach (Vector3 v in mesh.vertices)
+			{
+				Assert.Equal(20f, v.y, 4);
+				Assert.True(v.x == 20f || v.x == 30f);
+				Assert.True(v.z == 30f || v.z == 40f);
+			}
+			foreach (Vector3 n in mesh.normals) Assert.Equal(1f, n.y, 4);
+			// The two triangles cover the square: their areas add up to 100.
+			int[] t = mesh.triangles;
+			float area = 0;
+			for (int k = 0; k < 6; k += 3)
+			{
+				Vector3 a = mesh.vertices[t[k]], b = mesh.vertices[t[k + 1]], c = mesh.vertices[t[k + 2]];
+				area += Math.Abs((b.x - a.x) * (c.z - a.z) - (c.x - a.x) * (b.z - a.z)) / 2;
+			}
+			Assert.Equal(100f, area, 3);
+		}
+
+		[Fact]
+		public void OpenEdgesGetSegmentedTopsAndAWallPerLevel()
+		{
+			// Corner 0 is a pillar with 4 visible straight edges, each cut into 5 segments: the top has the centre,
+			// 4 corners and 4 inner points per edge (21 vertices, 20 triangles). Each segment gets a wall quad
+			// (4 vertices, 2 triangles) per level, plus a lip quad on the top level when the top is drawn.
+			TileGeometry pillar = TileGeometry.GetCornerTile(0);
+			TileMeshBuffer b = Build(pillar, 0, 0, 1, true);
+			Assert.Equal(21 + 20 * 2 * 4, b.vertices.Count);
+			Assert.Equal(b.vertices.Count, b.vofs);
+			Mesh mesh = new Mesh();
+			b.UpdateMesh(mesh);
+			Assert.Equal((20 + 20 * 2 * 2) * 3, mesh.triangles.Length);
+			Assert.Equal(21 + 20 * 3 * 4, Build(pillar, 0, 0, 2, true).vertices.Count);
+			Assert.Equal(21 + 20 * 1 * 4, Build(pillar, 0, 0, 1, false).vertices.Count);
+			// Corner 1 (only NE filled): one fanned edge, visible and curved, of 5 segments: 3 corners + 4 inner points.
+			TileMeshBuffer c1 = Build(TileGeometry.GetCornerTile(1), 0, 0, 1, true);
+			Assert.Equal(3 + 4 + 5 * 2 * 4, c1.vertices.Count);
+			// Edge 1 (open to the north): 3 visible edges (15 segments) fanned to the open side's midpoint.
+			Assert.Equal(5 + 3 * 4 + 15 * 2 * 4, Build(TileGeometry.GetEdgeTile(1), 0, 0, 1, true).vertices.Count);
+			// Walls hang from the top (y 10) down to the ground (y 0).
+			float min = float.MaxValue;
+			foreach (Vector3 v in c1.vertices) min = Math.Min(min, v.y);
+			Assert.Equal(0f, min, 4);
+			Assert.Empty(Build(TileGeometry.GetEdgeTile(16), 0, 0, 1, true).vertices);
+		}
+
 		[Fact]
 		public void EdgeNoiseMovesPointsAcrossADiagonalEdge()
 		{
