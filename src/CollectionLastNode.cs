@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 using Lunar.Script.Runtime;
 
 /// <summary>
-/// Declares sockets only. The last item is offered as Object, String and Number outputs.
+/// The last item is offered as Object, String and Number outputs; an empty collection gives "".
 /// </summary>
 [Node("Lunar/Collections/Last")]
 public class CollectionLastNode : Node
@@ -16,5 +18,12 @@ public class CollectionLastNode : Node
 		CreateOutput ("Value", ConnectionKind.String);
 		CreateOutput ("Number", ConnectionKind.Number);
 		InitBox ("Last Item", pos, 0);
+	}
+
+	public override string EvaluateOutput (NodeOutput output)
+	{
+		var values = new List<string> ();
+		Inputs [0].connection.body.EvaluateCollection (values);
+		return values.LastOrDefault () ?? "";
 	}
 }

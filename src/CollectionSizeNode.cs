@@ -1,9 +1,10 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 using Lunar.Script.Runtime;
 
 /// <summary>
-/// Declares sockets only: one Collection input and one Number count.
+/// The number of items of its Collection input.
 /// </summary>
 [Node("Lunar/Collections/Size")]
 public class CollectionSizeNode : Node
@@ -13,5 +14,12 @@ public class CollectionSizeNode : Node
 		CreateInput ("Collection", ConnectionKind.Collection);
 		CreateOutput ("Count", ConnectionKind.Number);
 		InitBox ("Collection Size", pos, 0);
+	}
+
+	public override string EvaluateOutput (NodeOutput output)
+	{
+		var values = new List<string> ();
+		Inputs [0].connection.body.EvaluateCollection (values);
+		return values.Count.ToString ();
 	}
 }

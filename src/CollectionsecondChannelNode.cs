@@ -1,12 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 using Lunar.Script.Runtime;
 
 /// <summary>
-/// Declares sockets only. The item is offered as Object, String and Number outputs.
+/// The first item is offered as Object, String and Number outputs; an empty collection gives "".
 /// </summary>
-[Node("Lunar/Collections/secondChannel")]
+[Node("Lunar/Collections/First")]
 public class CollectionsecondChannelNode : Node
 {
 	public override void Init (Vector2 pos)
@@ -15,6 +17,13 @@ public class CollectionsecondChannelNode : Node
 		CreateOutput ("Object", ConnectionKind.Object);
 		CreateOutput ("Value", ConnectionKind.String);
 		CreateOutput ("Number", ConnectionKind.Number);
-		InitBox ("secondChannel Item", pos, 0);
+		InitBox ("First Item", pos, 0);
+	}
+
+	public override string EvaluateOutput (NodeOutput output)
+	{
+		var values = new List<string> ();
+		Inputs [0].connection.body.EvaluateCollection (values);
+		return values.FirstOrDefault () ?? "";
 	}
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Lunar.Script.Runtime;
 
 /// <summary>
-/// Declares sockets only: position, center and radius in, Bool out.
+/// True when Position lies within Radius of Center (edge included).
 /// </summary>
 [Node("Lunar/Coords/Near")]
 public class CoordNearNode : Node
@@ -15,5 +15,12 @@ public class CoordNearNode : Node
 		CreateInput ("Radius", ConnectionKind.Number);
 		CreateOutput ("Result", ConnectionKind.Bool);
 		InitBox ("Coords Near", pos, 0);
+	}
+
+	public override string EvaluateOutput (NodeOutput output)
+	{
+		Vector3 d = ConstCoordsNode.Parse (EvaluateInput (Inputs [0])) - ConstCoordsNode.Parse (EvaluateInput (Inputs [1]));
+		int radius = EvaluateNumber (Inputs [2]);
+		return d.sqrMagnitude <= radius * radius ? "1" : "0";
 	}
 }

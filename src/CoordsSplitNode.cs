@@ -3,7 +3,7 @@ using UnityEngine;
 using Lunar.Script.Runtime;
 
 /// <summary>
-/// Declares sockets only: one Coords input and X, Y, Z Number outputs.
+/// Splits one Coords input into X, Y, Z Number outputs.
 /// </summary>
 [Node("Lunar/Coords/Split")]
 public class CoordsSplitNode : Node
@@ -15,5 +15,11 @@ public class CoordsSplitNode : Node
 		CreateOutput ("Y", ConnectionKind.Number);
 		CreateOutput ("Z", ConnectionKind.Number);
 		InitBox ("Split Coords", pos, 0);
+	}
+
+	public override string EvaluateOutput (NodeOutput output)
+	{
+		Vector3 v = ConstCoordsNode.Parse (EvaluateInput (Inputs [0]));
+		return ((int)(output.name == "X" ? v.x : output.name == "Y" ? v.y : v.z)).ToString ();
 	}
 }

@@ -48,9 +48,9 @@ public class EventNode : Node
     static void InitEventTypes()
     {
     	eventTypes = new Dictionary<string, Type>();			
-		// Only assemblies whose full name contains "Assembly" are scanned, plus the executing one,
-		// which is added if the filter missed it.
-		List<Assembly> assemblies = AppDomain.CurrentDomain.GetAssemblies().Where((a) => a.FullName.Contains("Assembly")).ToList();
+		// Only assemblies whose full name contains "Assembly" or that use this one (a game's) are
+		// scanned, plus the executing one, which is added if the filter missed it.
+		List<Assembly> assemblies = AppDomain.CurrentDomain.GetAssemblies().Where((a) => a.FullName.Contains("Assembly") || a.GetReferencedAssemblies().Any((r) => r.FullName == Assembly.GetExecutingAssembly().FullName)).ToList();
 		if (!assemblies.Contains(Assembly.GetExecutingAssembly())) assemblies.Add(Assembly.GetExecutingAssembly());
 		foreach (Assembly assembly in assemblies)
 		{			
@@ -81,6 +81,17 @@ public class EventNode : Node
     {
     	return output.text;
     }
+
+	/// <summary>
+	/// The node linked to the flow output of evt, or null when evt is not of the chosen type or
+	/// that output is not linked.
+	/// </summary>
+	public Node FindFlow(Enum evt)
+	{
+		if (evt.GetType() != eventType) return null;
+		NodeOutput output = Outputs[Convert.ToInt32(evt)];
+		return output.connections.Count > 0 ? output.connections[0].body : null;
+	}
     
 	protected void SelectReceiverType(string typeName)
 	{

@@ -1,12 +1,16 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Lunar.Script.Runtime;
 
 /// <summary>
-/// Declares Previous, Channel and Next connections; no run logic is defined here.
+/// Holds each flow that arrives until NodeScript.RaiseEvent raises an event on its Channel (the
+/// event member's number), then follows Next.
 /// </summary>
 [Node("Lunar/Flow/Wait/Event")]
-public class WaitEventNode : Node
+public class WaitEventNode : ExecutableNode
 {
+	private List<NodeScript.Context> waiting = new List<NodeScript.Context>();
+
 	public WaitEventNode()
 	{
 	}
@@ -15,7 +19,25 @@ public class WaitEventNode : Node
 	{
 		CreateInput("Previous", ConnectionKind.Flow);
 		CreateInput("Channel", ConnectionKind.Number);
-		CreateOutput("Next", ConnectionKind.Flow);
+		base.Init(pos);
 		InitBox("Wait Event", pos);
+	}
+
+	public override void BeforeRun(NodeScript.Context context)
+	{
+		waiting.Add(context);
+	}
+
+	public override Node Run(NodeScript.Context context)
+	{
+		return waiting.Contains(context) ? this : base.Run(context);
+	}
+
+	/// <summary>
+	/// Lets every waiting flow go on when channel is this node's Channel.
+	/// </summary>
+	public void Release(int channel)
+	{
+		if (channel == EvaluateNumber(Inputs[1])) waiting.Clear();
 	}
 }

@@ -1,3 +1,4 @@
+using Lunar.Database.Core;
 using Lunar.Script.Editor;
 using Lunar.Script.Runtime;
 using Lunar.XML;
@@ -193,6 +194,10 @@ namespace Lunar.Script.Runtime
 
         public string name;
         public bool isRunning;
+        /// <summary>
+        /// The game's database, where DatabaseInputNode resolves its Path.
+        /// </summary>
+        public LunarLibrary Database { get; set; }
 
         public NodeScript()
         {}
@@ -471,6 +476,24 @@ namespace Lunar.Script.Runtime
             }
 
             return isRunning;
+        }
+
+        /// <summary>
+        /// Raises a game event (a member of an enum marked [Event]): every EventNode of that enum
+        /// starts a new context at the flow of the member, and every WaitEventNode whose Channel is
+        /// the member's number releases the contexts waiting on it.
+        /// </summary>
+        public void RaiseEvent(Enum evt)
+        {
+            if (contexts == null) contexts = new List<Context>();
+            foreach (var node in _nodes)
+            {
+                if (node is WaitEventNode) ((WaitEventNode)node).Release(Convert.ToInt32(evt));
+                Node flow = node is EventNode ? ((EventNode)node).FindFlow(evt) : null;
+                if (flow == null) continue;
+                contexts.Add(new Context(this, flow));
+                isRunning = true;
+            }
         }
         #endregion
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Lunar.Script.Runtime {
@@ -13,6 +14,14 @@ namespace Lunar.Script.Runtime {
 			CreateOutput("Value", ConnectionKind.String);
 			
 			InitBox("Random Item", pos);
+		}
+		/// <summary>
+		/// Each evaluation draws again; an empty collection gives "".
+		/// </summary>
+		public override string EvaluateOutput(NodeOutput output) {
+			var values = new List<string>();
+			Inputs[0].connection.body.EvaluateCollection(values);
+			return values.Count > 0 ? values[Random.Range(0, values.Count)] : "";
 		}
 	}
 }
