@@ -47,7 +47,7 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Object other ? this == other : (o == null && IsNull(this)); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+		public override string ToString() { return (this is Component c ? c.name : name) + " (" + GetType().FullName + ")"; }
 
 		/// <summary>Destroys at the end of the running frame (at once outside a frame).</summary>
 		public static void Destroy(Object obj)
