@@ -120,9 +120,26 @@ namespace UnityEngine
 		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Vector4[] tangents { get; set; } = new Vector4[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
+		public Vector2[] uv2 { get; set; } = new Vector2[0];
+		public Vector2[] uv3 { get; set; } = new Vector2[0];
+		public Color32[] colors32 { get; set; } = new Color32[0];
 		public int[] triangles { get { return (int[])_triangles.Clone(); } set { _triangles = (int[])value.Clone(); } }
 
+		public Color[] colors { get; set; } = new Color[0];
 		public int[] GetIndices(int submesh) { return triangles; }
+		/// <summary>Channel 0 only; uv keeps x and y.</summary>
+		public void SetUVs(int channel, System.Collections.Generic.List<Vector3> uvs) { uv = uvs.ConvertAll(v => (Vector2)v).ToArray(); }
 		public void MarkDynamic() { }
+
+		/// <summary>Empties every array.</summary>
+		public void Clear()
+		{
+			vertices = normals = new Vector3[0];
+			tangents = new Vector4[0];
+			uv = uv2 = uv3 = new Vector2[0];
+			colors32 = new Color32[0];
+			colors = new Color[0];
+			_triangles = new int[0];
+		}
 	}
 }
