@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using Lunar.Sprites;
 using Lunar.Tilemap;
 using Lunar.Utils;
 using UnityEngine;
@@ -11,6 +14,86 @@ namespace Lunar.Tests
 {
 	public class TilemapTests
 	{
+		class MapLoader : TiledLoader
+		{
+			public List<string> calls = new List<string>();
+			public override void OnStartLoad() { calls.Add("start"); }
+			public override void OnFinishLoad() { calls.Add("finish"); }
+			public override void OnLoadProperty(string name, string value) { calls.Add(name + "=" + value); }
+			public override void OnLoadTile(TiledLayer layer, int x, int y, int ofs, int tileID, byte flags, ref TiledTile tile)
+			{
+				calls.Add(layer.Name + " " + x + "," + y + " " + tileID + " " + flags);
+			}
+		}
+
+		static string Layer(string name, uint[] gids)
+		{
+			var raw = gids.SelectMany(BitConverter.GetBytes).ToArray();
+			var packed = new MemoryStream();
+			using (var z = new ZLibStream(packed, CompressionLevel.Optimal))
+				z.Write(raw, 0, raw.Length);
+			return "<layer name=\"" + name + "\" width=\"12\" height=\"3\"><data encoding=\"base64\" compression=\"zlib\">\n   "
+				+ Convert.ToBase64String(packed.ToArray()) + "\n  </data></layer>";
+		}
+
+		// Job 1: a 12 x 3 map with two layers; GIDs carry flip flags in their top byte.
+		[Fact]
+		public void TiledMapLoadsAndConvertsToChunks()
+		{
+			var ground = Enumerable.Range(0, 36).Select(i => (uint)(i + 1)).ToArray();
+			ground[1] |= 0x60000000;
+			ground[35] |= 0x80000000;
+			var top = new uint[36];
+			top[22] = 300;
+			var bank = SpriteBank.Instance;
+			string folder = Path.Combine(Path.GetTempPath(), "lunar-tmx-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "level.xml"), "<?xml version=\"1.0\"?>\n<map><properties><property name=\"Music\" value=\"Theme1\"/></properties>"
+				+ "<tileset firstgid=\"1\" source=\"terrain.tsx\"/>" + Layer("Ground", ground) + "<objectgroup name=\"things\"/>" + Layer("Top", top) + "</map>");
+			var loader = new MapLoader();
+			try
+			{
+				Resources.Folder = folder;
+				Assert.False(new MapLoader().Load("missing"));
+				Assert.True(loader.Load("level"));
+			}
+			finally
+			{
+				Resources.Folder = null;
+				Directory.Delete(folder, true);
+			}
+
+			var expected = new List<string> { "start", "music=Theme1" };
+			foreach (var (name, gids) in new[] { ("ground", ground), ("top", top) })
+				for (int i = 0; i < 36; i++)
+					expected.Add(name + " " + (i % 12) + "," + (i / 12) + " " + (gids[i] & 0xFFFFFF) + " " + (gids[i] >> 24));
+			expected.Add("finish");
+			Assert.Equal(expected, loader.calls);
+			Assert.Equal(12, loader.Width);
+			Assert.Equal(3, loader.Height);
+			TiledTile t;
+			loader.GetLayer("ground").GetTileAt(1, 0, out t);
+			Assert.True(t.tileID == 2 && !t.flipHorizontal && t.flipVertical && t.flipDiagonal);
+			loader.GetLayer("ground").GetTileAt(11, 2, out t);
+			Assert.True(t.tileID == 36 && t.flipHorizontal && !t.flipVertical);
+			loader.GetLayer("top").GetTileAt(10, 1, out t);
+			Assert.Equal(300 % 256, t.tileID);
+
+			// Chunk (1, 0) holds map columns 10 and 11; the rest lies outside the map.
+			var chunk = loader.ConvertToChunk(new ChunkKey(1, 0));
+			Assert.Equal(new ChunkKey(1, 0, 0), chunk.Key);
+			for (int j = 0; j < 10; j++)
+				for (int i = 0; i < 10; i++)
+				{
+					var pieces = chunk.GetTileAt(i, j).Layers;
+					if (i >= 2 || j >= 3) { Assert.Empty(pieces); continue; }
+					int m = 10 + i + 12 * j;
+					Assert.Equal(new[] { (byte)ground[m], (byte)top[m] }, pieces.Select(p => p.tileID));
+					Assert.Equal((ground[m] & 0x80000000) != 0, pieces[0].FlipHorizontal);
+					Assert.Same(bank.FindSprite("terrain").FindLayer("base"), pieces[0].layer);
+				}
+			Assert.True(loader.ConvertToChunk(new ChunkKey(0, 0)).GetTileAt(1, 0).Layers[0].FlipVertical);
+		}
 		// Job 3: each shape's cells are the union of the rows/columns its name lists (y = 0 is the top row).
 		[Fact]
 		public void ColliderShapesMergeAndColliders()

@@ -1,5 +1,4 @@
 using Lunar.Geometry;
-using Lunar.Serialization;
 using Lunar.Sprites;
 using Lunar.Utils;
 using System.Collections.Generic;

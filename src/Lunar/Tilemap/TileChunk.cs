@@ -69,26 +69,21 @@ namespace Lunar.Tilemap
 
 		public static void WorldToChunk(int tx, int ty, out int chunkX, out int chunkY)
 		{
-			// Division truncates toward zero, so negatives step down one chunk; -5 gives -1, but
-			// exact multiples like -10 give -2 rather than -1.
-			chunkX = tx / 10;
-			chunkY = ty / 10;
-
-			if (tx < 0) --chunkX;
-			if (ty < 0) --chunkY;
+			// Floor division, so -5 gives chunk -1 and -10 gives -1 as well.
+			chunkX = Mathf.FloorToInt(tx / 10f);
+			chunkY = Mathf.FloorToInt(ty / 10f);
 		}
 
 		/// <summary>
-		/// Each coordinate is shifted by 999 and packed in base 999; values outside about -999..-1
-		/// give overlapping ids.
+		/// Each coordinate is shifted by 999 and packed in base 1999, so -999..999 give distinct ids.
 		/// </summary>
 		public static ulong GetChunkID(int tx, int ty, int floor)
 		{
-			var offset = 999;
+			var offset = 999L;
 
 			return (ulong)((tx + offset)
-				+ ((ty + offset) * 999)
-				+ ((floor + offset) * (999 * 999)));
+				+ ((ty + offset) * 1999)
+				+ ((floor + offset) * (1999 * 1999)));
 		}
 	}
 }

@@ -308,16 +308,21 @@ namespace Lunar.Tilemap
 		}
 
 		/// <summary>
-		/// Stacks one piece per map layer on every tile, all using the terrain sprite's base layer.
+		/// Stacks one piece per map layer on every tile of the chunk that lies inside the map, all
+		/// using the terrain sprite's base layer; chunk tile (i, j) is map tile key * 10 + (i, j).
 		/// </summary>
 		public TileChunk ConvertToChunk(ChunkKey key)
 		{
 
 			TileChunk chunk = new TileChunk(key);
-			for ( int j = 0; j< Height; j++)
+			for ( int j = 0; j< chunk.GetHeight(); j++)
 			{
-			for (int i = 0; i < Width; i++)
+			for (int i = 0; i < chunk.GetWidth(); i++)
 			{
+					int mapX = key.X * 10 + i;
+					int mapY = key.Y * 10 + j;
+					if (mapX < 0 || mapY < 0 || mapX >= Width || mapY >= Height)
+						continue;
 					TileGroup group = chunk.GetTileAt(i, j);
 
 					foreach (TiledLayer layer in _layers.Values )
@@ -326,7 +331,7 @@ namespace Lunar.Tilemap
 
 						TilePiece tile = new TilePiece(terrain.FindLayer("base"));
 						TiledTile source;
-						layer.GetTileAt(i, j, out source);
+						layer.GetTileAt(mapX, mapY, out source);
 						tile.tileID = source.tileID;
 						tile.FlipHorizontal = source.flipHorizontal;
 						tile.FlipVertical = source.flipVertical;
