@@ -124,8 +124,13 @@ namespace Lunar.Tests
 			merged.Merge(new ColliderBox(Shape.LeftRight));
 			Assert.True(merged.isFull());
 
+			// A tile keeps the box as bits; the colliders come from the box it gives back.
+			var group = new TileGroup();
+			group.SetColliderBox(new ColliderBox(Shape.Full));
+			group.SetColliderBox(new ColliderBox(Shape.MiddleLeft));
+			Assert.True(group.IsSolidAt(0, 0) && group.IsSolidAt(2, 1) && !group.IsSolidAt(2, 0) && !group.IsSolidAt(1, 2));
 			var tile = new GameObject("tile");
-			new ColliderBox(Shape.MiddleLeft).CreateColliders(tile, 7);
+			group.CreateColliderBox().CreateColliders(tile, 7);
 			var third = 1f / 3f;
 			var positions = tile.transform.Cast<Transform>().Select(t => (t.localPosition.x, t.localPosition.y)).ToList();
 			Assert.Equal(new[] { (0f, 2 * third), (0f, third), (third, third), (2 * third, third), (0f, 0f) }, positions);
@@ -134,6 +139,8 @@ namespace Lunar.Tests
 			new ColliderBox(Shape.Full).CreateColliders(full, 0);
 			Assert.Equal(1, full.transform.childCount);
 			Assert.Equal(new Vector3(1, 1, 0), full.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertices[2]);
+			group.SetColliderBox(new ColliderBox(Shape.Empty));
+			Assert.False(group.IsSolid());
 		}
 
 		// Job 4: a cell whose north (j + 1) and west neighbours connect.

@@ -1,5 +1,4 @@
 using Lunar.Core;
-using Lunar.Files;
 using Lunar.XML;
 using System.Collections.Generic;
 using UnityEngine;
@@ -124,9 +123,8 @@ namespace Lunar.Tilemap
 			WarpToChunk(key.X, key.Y);
 		}
 			/// <summary>
-			/// Clears _centerChunk and moves the position without loading or notifying; Update
-			/// reloads the chunk only when its arguments differ from this new position or the floor
-			/// changed.
+			/// Clears _centerChunk and moves the position without loading or notifying; the next
+			/// Update reloads the centre chunk and notifies the listener.
 			/// </summary>
 			public void WarpToChunk(int cx, int cy)
 		{
@@ -135,6 +133,7 @@ namespace Lunar.Tilemap
 				return;
 			}
 			_centerChunk = null;
+			_ready = false;
 			_currentX = cx;
 			_currentY = cy;
 
@@ -213,26 +212,12 @@ namespace Lunar.Tilemap
 
 
 		/// <summary>
-		/// Floors negative coordinates, so -5 maps to chunk -1; an exact negative multiple such as
-		/// -10 maps to -2.
+		/// Floors negative coordinates, so -5 and -10 both map to chunk -1.
 		/// </summary>
 		public ChunkKey WorldPosToChunkPos(int posX, int posY)
 		{
-			float w = 10f;
-			float h = 10f;
-			float fx = posX / (float)w;
-			float fy = posY / (float)h;
-
-			int ix = (int)fx;
-			int iy = (int)fy;
-			if (fx < 0)
-			{
-				ix--;
-			}
-			if (fy < 0)
-			{
-				iy--;
-			}
+			int ix, iy;
+			TileChunk.WorldToChunk(posX, posY, out ix, out iy);
 			return new ChunkKey(ix, iy, currentFloor);
 		}
 
@@ -241,16 +226,7 @@ namespace Lunar.Tilemap
 		//
 		public void GetChunkCoords( int tx, int ty, out int cx, out int cy)
 		{
-			cx = tx / 10;
-			cy = ty / 10;
-			if (tx < 0)
-			{
-				cx--;
-			}
-			if (ty < 0)
-			{
-				cy--;
-			}
+			TileChunk.WorldToChunk(tx, ty, out cx, out cy);
 		}
 		public float GetTileWeight(int tx, int ty, int floor)
 		{
@@ -261,17 +237,6 @@ namespace Lunar.Tilemap
 			{
 				return -1.0f;
 			}
-			// The extra decrement on negative input shifts the local tile; tx -5 in chunk -1
-			// becomes -6 + 10 = 4.
-			if (tx < 0)
-			{
-				tx--;
-			}
-			if (ty < 0)
-			{
-				ty--;
-			}
-
 			tx -= 10 * chunk.X;
 			ty -= 10 * chunk.Y;
 
@@ -309,8 +274,8 @@ namespace Lunar.Tilemap
 		/// </summary>
 		public TileGroup GetTile(int tx, int ty)
 		{
-			int x = tx / 10;
-			int y = ty / 10;
+			int x, y;
+			GetChunkCoords(tx, ty, out x, out y);
 			ChunkKey key = new ChunkKey(x, y, _currentFloor);
 			TileChunk chunk = GetChunk(key);
 			if (chunk == null)
