@@ -55,7 +55,7 @@ namespace Lunar.Core {
 		private PlayerInstance	_playerInstance;
 		private SpatialGrid		_grid;
 		private SpatialRange	_range;
-		protected float			_rectX1, _rectY1, _rectX2, _rectY2;
+		protected internal float	_rectX1, _rectY1, _rectX2, _rectY2;
 
 		public GameEntityController	Controller;
 		public GameEntityRenderer	Renderer;

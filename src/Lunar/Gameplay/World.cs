@@ -77,8 +77,8 @@ namespace Lunar.Gameplay {
 		public void Rebuild() {
 			
 			_grid = new SpatialGrid();
-			// Floors are not cleared here, so buffers for floors from an earlier build stay in the
-			// dictionary and are regenerated.
+			_chunks.Clear();
+			_floors.Clear();
 			_zones.Clear();
 			
 			// rebuild all the zone areas first

@@ -103,7 +103,7 @@ namespace Lunar.Gameplay
                     {
                         border = true;
                     }
-                    else if (_key.X > _zone.maxX || (_key.X == _zone.maxX && i > 10 - borderThickness))
+                    else if (_key.X > _zone.maxX || (_key.X == _zone.maxX && i >= 10 - borderThickness))
                     {
                         border = true;
                     }
@@ -111,7 +111,7 @@ namespace Lunar.Gameplay
                     {
                         border = true;
                     }
-                    else if (_key.Y > _zone.maxY || (_key.Y == _zone.maxY && j > 10 - borderThickness))
+                    else if (_key.Y > _zone.maxY || (_key.Y == _zone.maxY && j >= 10 - borderThickness))
                     {
                         border = true;
                     }

@@ -136,12 +136,9 @@ namespace Lunar.Gameplay
             _waitOptions = options;
         }
 
-        /// <summary>
-        /// Sets only the deadline; waiting happens only while the mode is Time, and this method
-        /// does not set that mode.
-        /// </summary>
         public void Wait(float seconds)
         {
+            _waitMode = InteractionWaitMode.Time;
             _waitValue = Time.time + seconds;
         }
 

@@ -438,6 +438,8 @@ namespace Lunar.Gameplay {
 				}
 				int px, py;
 				conn.GetExitCoords(this, out px, out py);
+				px += minX;
+				py += minY;
 
 				switch (conn.direction) {
 					case WangEdgeDirection.East: {
