@@ -95,14 +95,22 @@ namespace Lunar.Multiplayer
         }
 
         /// <summary>
-        /// Runs on the receive thread; Receive blocks, so clearing _active only stops the loop
-        /// after the next datagram arrives.
+        /// Runs on the receive thread; Close disposes the socket under the blocked Receive, which
+        /// throws and ends the loop.
         /// </summary>
         private void WaitForMessage()
         {
             do
             {
-                var msg = ReceiveMessage();
+                NetworkMessage msg;
+                try
+                {
+                    msg = ReceiveMessage();
+                }
+                catch (Exception) when (!_active)
+                {
+                    break;
+                }
                 // Undecodable datagrams come back as null and are dropped.
                 if (msg != null)
                 {
@@ -115,11 +123,12 @@ namespace Lunar.Multiplayer
         }
 
         /// <summary>
-        /// Only clears the flag; the socket is not closed here.
+        /// Clears the flag, then closes the socket, so the receive thread ends.
         /// </summary>
         public void Close()
         {
             _active = false;
+            _client.Close();
         }
 
         /// <summary>
