@@ -174,7 +174,7 @@ public class NetworkTests
 		var socks = new[] { RawClient(), RawClient(), RawClient() };
 		try
 		{
-			var room = server.CreateRoom();
+			var room = (TestRoom)server.CreateRoom();
 			Assert.Equal(new uint[] { 1, 2 }, new[] { room.ID, server.CreateRoom().ID });
 			var players = socks.Select(s => new TestPlayer((IPEndPoint)s.Client.LocalEndPoint)).ToArray();
 			foreach (var player in players)
@@ -193,7 +193,8 @@ public class NetworkTests
 			Assert.Equal(new[] { (Op.Info, 1u), (Op.Info, 3u), (Op.Left, 1u) }, Read(socks[1], 3));
 			Assert.Equal(new[] { (Op.Info, 1u), (Op.Info, 2u), (Op.Chat, 99u), (Op.Left, 1u) }, Read(socks[2], 4));
 
-			// The server's Update ticks its rooms.
+			// The server's Update ticks its rooms, once 0.03 s have passed.
+			server.Update();
 			Thread.Sleep(40);
 			server.Update();
 			Assert.True(room.ticked >= 0.03f);
