@@ -213,9 +213,9 @@ namespace Lunar.Core {
 			_target.GetPosition(out _X, out _Y);
 			if(_canvas.renderMode == CanvasRenderMode.Render2D) {
 				// Writes the fields directly, bypassing the setters. A 320-wide target gives 320 /
-				// 16 * 0.25 = 5 units.
-				_X -= _canvas.targetWidth		/ 16 * 0.25f;
-				_Y -= _canvas.targetHeight	/ 16 * 0.25f;
+				// 16 * 0.5 = 10 units, centring the target as static mode does.
+				_X -= _canvas.targetWidth		/ 16 * 0.5f;
+				_Y -= _canvas.targetHeight	/ 16 * 0.5f;
 			}
 		}
 	}

@@ -140,17 +140,27 @@ namespace Lunar.Core {
 			}
 			Debug.Log("Selected reference scale: " + ReferenceScale);
 		}
+
+		/// <summary>
+		/// The grid of views the composer splits the screen into: two players side by side
+		/// (Vertical) or stacked (Horizontal), three or four in two rows of two.
+		/// </summary>
+		void UpdateSplitScreen() {
+			_hPlayerCount = _activePlayers > 2 || (_activePlayers == 2 && screenSplitMode == ScreenSplitMode.Vertical) ? 2 : 1;
+			_vPlayerCount = _activePlayers > 2 || (_activePlayers == 2 && screenSplitMode == ScreenSplitMode.Horizontal) ? 2 : 1;
+		}
 		
 		void ChangePlayerCount(int count) {
 			// Shrinking only deactivates surplus players, keeping their objects for reuse. Growing
 			// creates players whose ID equals their list index, then reactivates any inactive
 			// ones.
-			if(count < _players.Count) {	
+			if(count < _activePlayers) {	
 				for(int i = count; i < _players.Count; ++i) {
 					_players[i].gameObject.SetActive(false);
 					Debug.Log("player " + i + " was removed");
 				}
 				_activePlayers = count;
+				UpdateSplitScreen();
 				UpdateReferenceResolution();
 				return;
 			}
@@ -170,6 +180,7 @@ namespace Lunar.Core {
 				}
 			}
 			_activePlayers = count;
+			UpdateSplitScreen();
 			UpdateReferenceResolution();
 		}
 

@@ -1049,9 +1049,8 @@ namespace Lunar.Graphics {
           _frameRateLabel.Outline = true;
         }
 
-        // This is the mean frame time in seconds over the interval, averaged over the frames
-        // counted.
-        float fps = _frameAccum / (float) _frames;
+        // Frames counted over the seconds of the interval.
+        float fps = _frames / _frameAccum;
         _frameRateLabel.Content = string.Format("{0} fps", Mathf.RoundToInt(fps).ToString());
          
         _timeleft = frameUpdateInterval;
@@ -1090,8 +1089,16 @@ namespace Lunar.Graphics {
 		}
 
 
+		/// <summary>
+		/// Reads back what Save writes: creates each widget with its properties and children, then
+		/// sets the navigation targets.
+		/// </summary>
 		public bool Load(string canvasData) {
-			return false;
+			var links = new List<Action>();
+			WidgetLoader.CreateChildren(XMLReader.ReadFromString(canvasData), transform, links);
+			_widgets.UpdateList(transform);
+			links.ForEach(link => link());
+			return true;
     }
 
 		/// <summary>
@@ -1108,7 +1115,7 @@ namespace Lunar.Graphics {
       return XMLWriter.WriteToString(root);
 		}
 
-    public void Add(SpritePiece piece) {
+    public void Add(SpriteFragment piece) {
       CanvasRenderLayerKind layerKind = piece.outputLayer;
       SpriteBuffer buffer;
 

@@ -18,7 +18,7 @@ namespace Lunar.UI {
 		}
 
 		/// <summary>
-		/// Built lazily on first use; "wav" has no tag entry, so Wave cannot be produced from text.
+		/// Built lazily on first use.
 		/// </summary>
 		private static Dictionary<string, Kind> _attributeMappings;
 
@@ -48,6 +48,7 @@ namespace Lunar.UI {
 			_attributeMappings["hue"] = Kind.Hue;
 			_attributeMappings["shd"] = Kind.Shade;
 			_attributeMappings["lnk"] = Kind.Link;
+			_attributeMappings["wav"] = Kind.Wave;
 			_attributeMappings["key"] = Kind.KeyBind;
 			_attributeMappings["class"] = Kind.Class;
 		}

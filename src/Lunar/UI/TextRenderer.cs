@@ -244,7 +244,8 @@ namespace Lunar.UI {
 
 			int startY;
 			if (verticalAlign == WidgetVerticalAlign.Center) {
-				startY = (_y2 + _y1 - TextHeight) / 2;
+				// The first line sits 16 pixels below the top of the centred block.
+				startY = (_y2 + _y1 + TextHeight) / 2 - 16;
 			} else {
 				// Non-centred text starts one 16-pixel line below the top edge, and lines then
 				// move down in y.
@@ -369,7 +370,7 @@ namespace Lunar.UI {
 			while (i < text.Length) {
 				// DisplayIndex limits a typewriter reveal to characters up to that index; -1 shows
 				// everything.
-				if (_displayIndex >= 0 && attributes.index > _displayIndex) {
+				if (_displayIndex >= 0 && i > _displayIndex) {
 					break;
 				}
 
@@ -508,7 +509,8 @@ namespace Lunar.UI {
 				xwidth = Math.Max(xwidth, localX + textAttr.tile.AdvanceX);
 				if (!textAttr.isSprite) {
 					// Icons count toward width but not height.
-					xheight = Math.Max(xheight, localY + textAttr.frame.Height);
+					// Lines go down in y, so a later line adds its depth below the first.
+					xheight = Math.Max(xheight, textAttr.frame.Height - localY);
 				}
 				xcharCount++;
 				xlineCount = textAttr.lineCount;
@@ -575,11 +577,19 @@ namespace Lunar.UI {
 					textAttr.AddLineBreak(16);
 					break;
 				case TextAttribute.Kind.Hue:
+					if (!start) {
+						textAttr.PopColor();
+						break;
+					}
 					SpriteColorScheme a = textAttr.color;
 					a.secondChannel.hue = GraphicCanvas.StringToHue(currentArguments);
 					textAttr.PushColor(a);
 					break;
 				case TextAttribute.Kind.Shade:
+					if (!start) {
+						textAttr.PopColor();
+						break;
+					}
 					SpriteColorScheme b = textAttr.color;
 					sbyte shade;
 					// An unparsable shade leaves 0.
@@ -616,8 +626,6 @@ namespace Lunar.UI {
 					}
 					break;
 				case TextAttribute.Kind.Wave:
-					// Closing tags also reach the hue and shade cases and push rather than pop
-					// colour.
 					textAttr.waving = start;
 					break;
 				case TextAttribute.Kind.Link:

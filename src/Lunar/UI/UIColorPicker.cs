@@ -227,7 +227,7 @@ namespace Lunar.UI
                             Entry entry = _colors[entryIndex];
                             windowColor.secondChannel.hue = entry.hue;
                             // The swatch is shaded relative to shade 4, the reference shade.
-                            windowColor.secondChannel.shade = Palette.CalculateShadeDifference(entry.shade, 4);
+                            windowColor.secondChannel.shade = Lunar.Graphics.Palette.CalculateShadeDifference(entry.shade, 4);
 
                             int ax1 = x1 + j * 16;
                             int ay1 = y1 + i * 16;
@@ -320,6 +320,10 @@ namespace Lunar.UI
             SelectedColorIndex = index;
 
             Close();
+
+            if (callback != null) {
+                callback(SelectedColor.hue, SelectedColor.shade);
+            }
         }
 
         public override bool isSerializable() {

@@ -78,8 +78,6 @@ namespace Lunar.UI
 
         _currentValue = value;
 
-        // Change is notified here, and DoDecrease and DoIncrease notify it again after setting
-        // Value, so listeners receive it twice per step.
         EventNotify(WidgetEvent.Change);
         RequestChange();
       }
@@ -265,7 +263,6 @@ namespace Lunar.UI
       if (lastValue != newValue)
       {
         this.Value = newValue;
-        EventNotify(WidgetEvent.Change);
       }
     }
 
@@ -311,7 +308,6 @@ namespace Lunar.UI
       if (lastValue != newValue)
       {
         this.Value = newValue;
-        EventNotify(WidgetEvent.Change);
       }
     }
 

@@ -1,5 +1,5 @@
 using System;
-using Lunar.Graphics.Palette;
+using static Lunar.Graphics.Palette;
 using Lunar.Sprites;
 using Lunar.Utils;
 using Lunar.XML;
@@ -411,8 +411,8 @@ namespace Lunar.UI
       result.AddValue("animationMode", _animationMode);
       result.AddValue("animationDuration", _animationDuration);
       result.AddValue("animationSequence", _animationSequence);
-      result.AddValue("horizontalAnimation", _horizontalAnimation);
-      result.AddValue("verticalAnimation", _verticalAnimation);
+      result.AddNode(_horizontalAnimation.Save("horizontalAnimation"));
+      result.AddNode(_verticalAnimation.Save("verticalAnimation"));
       result.AddValue("overridePalette", _overridePalette);
 
       // The palette is saved only when it is in use, so loading must treat a missing palette node

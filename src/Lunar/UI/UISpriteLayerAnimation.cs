@@ -242,7 +242,7 @@ namespace Lunar.UI
     {
       float computedOfs = this.BaseOffset + currentOffset;
 
-      // With a speed of 10, Scroll moves 1 pixel per second of Time.time.
+      // A Tween period is Speed * 0.1 seconds.
       float speed = this.Speed * 0.1f;
 
       switch (this.Mode)
@@ -250,7 +250,8 @@ namespace Lunar.UI
         case LayerAnimationMode.Scroll:
           // Scroll grows without bound; Wrap reports that the consumer is meant to wrap this
           // offset.
-          return computedOfs + Time.time * speed;
+          // Speed 1 is 1 pixel per 0.1 seconds.
+          return computedOfs + Time.time * this.Speed * 10f;
 
         case LayerAnimationMode.Tween:
 

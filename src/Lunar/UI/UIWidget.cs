@@ -6,7 +6,7 @@ using UnityEngine;
 
 using Lunar.Core;
 using Lunar.Graphics;
-using Lunar.Graphics.Palette;
+using static Lunar.Graphics.Palette;
 using Lunar.Input;
 using Lunar.Sprites;
 using Lunar.Utils;
@@ -1038,10 +1038,9 @@ namespace Lunar.UI
         public bool                 HasEvent(WidgetEvent evt) => _eventCallbacks.ContainsKey(evt) && _eventCallbacks[evt] != null;
         public void                 EventNotify(WidgetEvent eventKind)
         {
-            if (_eventCallbacks.ContainsKey(eventKind))
+            // A callback set to null counts as no event, as in HasEvent.
+            if (HasEvent(eventKind))
             {
-                // Invokes the stored delegate even when it was set to null, which HasEvent treats
-                // as no event.
                 _eventCallbacks[eventKind] (this);
             }
         }
@@ -1449,9 +1448,8 @@ namespace Lunar.UI
 
         public float Rotation 
         { 
-            // _rotation is read directly and is only created through Rotation_Ease, so Rotation,
-            // Angle, Scale and Render's rotation check rely on that getter having run.
-            get => _rotation.Value; 
+            // Angle and Scale read _rotation directly; Render uses them only once it exists.
+            get => Rotation_Ease.Value; 
             set 
             { 
                 if (Rotation == value) 
@@ -1573,20 +1571,20 @@ namespace Lunar.UI
         }
 
         /// <summary>
-        /// The first fade-in runs with zero delay. _blinkDurationOn is set only afterwards, so it
-        /// becomes the hold delay from the first fade-out onward.
+        /// The first fade-in runs with zero delay. _blinkDurationOff is set only afterwards, so it
+        /// becomes the wait before each later fade-in.
         /// </summary>
         public void StartBlink(float durationOn = 1f, float durationOff = 2f)
         {
             // Init blink with alpha = 0
             Alpha = 0f;
-            _blinkDurationOff = durationOff;
+            _blinkDurationOn = durationOn;
 
 
             _blinking = true;
-            _blinkDurationOn = 0;
+            _blinkDurationOff = 0;
             _blinkON();
-            _blinkDurationOn = durationOn;
+            _blinkDurationOff = durationOff;
         }
 
         public void StopBlink()
@@ -1856,9 +1854,16 @@ namespace Lunar.UI
             return path;
         }
 
+        /// <summary>
+        /// Reads back what Save writes into this widget: its properties and its children, then
+        /// the navigation targets.
+        /// </summary>
         public bool Load(string canvasData)
         {
-            return false;
+            List<Action> links = new List<Action>();
+            WidgetLoader.Read(this, XMLReader.ReadFromString(canvasData), links);
+            links.ForEach(link => link());
+            return true;
         }
 
         public virtual bool isSerializable() => true;

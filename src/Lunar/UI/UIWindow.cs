@@ -3,7 +3,7 @@ using UnityEngine;
 using Lunar.Sprites;
 using Lunar.XML;
 using Lunar.Graphics;
-using Lunar.Graphics.Palette;
+using static Lunar.Graphics.Palette;
 using Lunar.Input;
 using Lunar.Utils;
 
