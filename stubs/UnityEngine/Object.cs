@@ -159,9 +159,10 @@ namespace UnityEngine
 				foreach (var item in (IList)v) list.Add(CopyValue(item, map));
 				return list;
 			}
-			if (type.IsDefined(typeof(SerializableAttribute), false) && (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null))
+			if (type.IsDefined(typeof(SerializableAttribute), false))
 			{
-				object copy = type.IsValueType ? v : Activator.CreateInstance(type, true);
+				// Like Unity's serializer, a class without a parameterless constructor is made without running one.
+				object copy = type.IsValueType ? v : type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				CopyFields(v, copy, map);
 				return copy;
 			}
@@ -200,7 +201,7 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		/// <summary>Adds a component; on an active object it runs Awake, then OnEnable.</summary>
-		Component AddComponent(Type type)
+		public Component AddComponent(Type type)
 		{
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;

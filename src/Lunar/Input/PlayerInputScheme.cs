@@ -16,14 +16,6 @@ namespace Lunar.Input
 		}
 
 		/// <summary>
-		/// The first bound key, or None when the control has no key.
-		/// </summary>
-		public KeyCode Key
-		{
-			get { return _keys.Length > 0 ? _keys[0] : KeyCode.None; }
-		}
-
-		/// <summary>
 		/// True only in the frame in which one of the keys went down.
 		/// </summary>
 		public bool WasPressed
@@ -100,15 +92,12 @@ namespace Lunar.Input
 		}
 
 		/// <summary>
-		/// The layer of the "input" sprite that shows a button: the lower-cased name of its first
-		/// key, e.g. "z" for the primary action.
+		/// The layer of the "input" sprite that shows a button: the lower-cased button name, e.g.
+		/// "primaryaction".
 		/// </summary>
 		public string GetIconForKey(InputButtonKind kind)
 		{
-			PlayerInputControl control;
-			if (!Buttons.TryGetValue(kind, out control))
-				return "none";
-			return control.Key.ToString().ToLower();
+			return kind.ToString().ToLower();
 		}
 	}
 }

@@ -32,8 +32,13 @@ namespace Lunar.UI
       return layer;
     }
 
+    /// <summary>
+    /// Prepares the widget first, so the layers of a fresh clone are linked to it.
+    /// </summary>
     public UISpriteLayer GetLayer(int index)
     {
+      Prepare();
+
       if (index < 0 || index >= _layers.Count)
       {
         return null;

@@ -153,9 +153,13 @@ namespace Lunar.UI
           property.SetValue(target, ReadValue(property.PropertyType, node, property.GetValue(target)));
           return;
         }
+      }
 
+      // Without a property, the serialized field of that name.
+      for (Type type = target.GetType(); type != null; type = type.BaseType)
+      {
         FieldInfo field = type.GetField(key, Members) ?? type.GetField("_" + key, Members);
-        if (field != null)
+        if (field != null && (field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
         {
           field.SetValue(target, ReadValue(field.FieldType, node, field.GetValue(target)));
           return;
