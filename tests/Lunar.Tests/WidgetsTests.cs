@@ -367,6 +367,7 @@ namespace Lunar.Tests
 			b.tilesX = 4;
 			var c = Add<UIFrame>(canvas, "c");
 			var sprite = Add<UISprite>(canvas, "sprite");
+			sprite.SpriteName = "sparks";
 			var layer = sprite.AddLayer();
 			Frames(1);
 
@@ -394,8 +395,13 @@ namespace Lunar.Tests
 			// A tween of Speed 10 swings from Min to Max and back once a second; a scroll of Speed
 			// 1 moves a pixel every 0.1 seconds.
 			float t = Time.time;
-			Assert.Equal(Mathf.Lerp(-4, 4, 2 * (t % 1 < 0.5f ? t % 1 : 1 - t % 1)), layer.HorizontalAnimation.ApplyLayerAnimation(0), 4);
+			float tween = Mathf.Lerp(-4, 4, 2 * (t % 1 < 0.5f ? t % 1 : 1 - t % 1));
+			Assert.Equal(tween, layer.HorizontalAnimation.ApplyLayerAnimation(0), 4);
 			Assert.Equal(t * 10, layer.VerticalAnimation.ApplyLayerAnimation(0), 4);
+			// The sprite widget draws its layer moved by both, the scroll wrapped at the tile height.
+			var quad = DrawnVertices(canvas);
+			Assert.Equal(Rect(sprite)[0] + tween, quad.Min(v => v.x), 3);
+			Assert.Equal(Rect(sprite)[1] + t * 10 % 16, quad.Min(v => v.y), 3);
 		}
 
 		[Fact]
