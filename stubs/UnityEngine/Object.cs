@@ -47,7 +47,7 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Object other ? this == other : (o == null && IsNull(this)); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+		public override string ToString() { return (this is Component c ? c.name : name) + " (" + GetType().FullName + ")"; }
 
 		/// <summary>Destroys at the end of the running frame (at once outside a frame).</summary>
 		public static void Destroy(Object obj)
@@ -159,9 +159,10 @@ namespace UnityEngine
 				foreach (var item in (IList)v) list.Add(CopyValue(item, map));
 				return list;
 			}
-			if (type.IsDefined(typeof(SerializableAttribute), false) && (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null))
+			if (type.IsDefined(typeof(SerializableAttribute), false))
 			{
-				object copy = type.IsValueType ? v : Activator.CreateInstance(type, true);
+				// Like Unity's serializer, a class without a parameterless constructor is made without running one.
+				object copy = type.IsValueType ? v : type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 				CopyFields(v, copy, map);
 				return copy;
 			}
@@ -200,7 +201,7 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		/// <summary>Adds a component; on an active object it runs Awake, then OnEnable.</summary>
-		Component AddComponent(Type type)
+		public Component AddComponent(Type type)
 		{
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;

@@ -1,3 +1,4 @@
+using Lunar.Database.Core;
 using Lunar.Script.Editor;
 using Lunar.Script.Runtime;
 using Lunar.XML;
@@ -20,7 +21,7 @@ namespace Lunar.Script.Runtime
 
         /// <summary>
         /// One execution path through the graph. It tracks the current node, the node it came from,
-        /// the time spent on the node, and a queue of loop counters.
+        /// the time spent on the node, and a stack of loop counters.
         /// </summary>
         public class Context
         {
@@ -50,7 +51,7 @@ namespace Lunar.Script.Runtime
             }
 
             List<Variable> variables = new List<Variable>();
-            protected Queue<Counter> counters = new Queue<Counter>();
+            protected Stack<Counter> counters = new Stack<Counter>();
             Node previousNode = null;
             Node currentNode = null;
 
@@ -93,7 +94,7 @@ namespace Lunar.Script.Runtime
             /// <summary>
             /// Returns false when the current counter was created by the current node, so a loop
             /// node running again does not add a second counter. Otherwise the new counter becomes
-            /// current and is queued.
+            /// current and is pushed.
             /// </summary>
             public bool CreateCounter(Node endNode)
             {
@@ -101,19 +102,19 @@ namespace Lunar.Script.Runtime
                     return false;
 
                 _currentCounter = new Counter(currentNode, endNode);
-                counters.Enqueue(_currentCounter);
+                counters.Push(_currentCounter);
 
                 return true;
             }
 
             /// <summary>
-            /// Removes the oldest queued counter and reports an error if it was not started by
-            /// expectNode. The next queued counter becomes current, or null when none remain.
-            /// Dequeue throws if the queue is empty.
+            /// Removes the newest counter (the innermost loop's) and reports an error if it was not
+            /// started by expectNode. The counter below it becomes current, or null when none remain.
+            /// Pop throws if the stack is empty.
             /// </summary>
             public void DeleteCounter(Node expectNode)
             {
-                var counter = counters.Dequeue();
+                var counter = counters.Pop();
 
                 if (counter.startNode != expectNode)
                 {
@@ -193,6 +194,10 @@ namespace Lunar.Script.Runtime
 
         public string name;
         public bool isRunning;
+        /// <summary>
+        /// The game's database, where DatabaseInputNode resolves its Path.
+        /// </summary>
+        public LunarLibrary Database { get; set; }
 
         public NodeScript()
         {}
@@ -425,7 +430,7 @@ namespace Lunar.Script.Runtime
         }
 
         /// <summary>
-        /// Evaluates the first ExitNode's inputs in order, skipping those of type NodeAD.Both.
+        /// Evaluates the first ExitNode's inputs in order, skipping the Flow input.
         /// Returns null when there is no exit node.
         /// </summary>
         public List<string> End()
@@ -438,7 +443,7 @@ namespace Lunar.Script.Runtime
 
             foreach (var input in exitNode.Inputs)
             {
-                if (input.type == NodeAD.Both) continue;
+                if (input.type == ConnectionKind.Flow) continue;
 
                 outputs.Add(exitNode.EvaluateInput(input));
             }
@@ -471,6 +476,24 @@ namespace Lunar.Script.Runtime
             }
 
             return isRunning;
+        }
+
+        /// <summary>
+        /// Raises a game event (a member of an enum marked [Event]): every EventNode of that enum
+        /// starts a new context at the flow of the member, and every WaitEventNode whose Channel is
+        /// the member's number releases the contexts waiting on it.
+        /// </summary>
+        public void RaiseEvent(Enum evt)
+        {
+            if (contexts == null) contexts = new List<Context>();
+            foreach (var node in _nodes)
+            {
+                if (node is WaitEventNode) ((WaitEventNode)node).Release(Convert.ToInt32(evt));
+                Node flow = node is EventNode ? ((EventNode)node).FindFlow(evt) : null;
+                if (flow == null) continue;
+                contexts.Add(new Context(this, flow));
+                isRunning = true;
+            }
         }
         #endregion
     }
