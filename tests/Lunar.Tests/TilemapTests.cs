@@ -94,6 +94,71 @@ namespace Lunar.Tests
 				}
 			Assert.True(loader.ConvertToChunk(new ChunkKey(0, 0)).GetTileAt(1, 0).Layers[0].FlipVertical);
 		}
+		class ChunkListener : ITileStreamerListener
+		{
+			public int changes;
+			public void OnChunkChange() { changes++; }
+		}
+
+		// Job 2: the loader makes every global tile with (x + 2y) % 3 == 0 solid; tiles by floor, chunks of 10.
+		[Fact]
+		public void StreamerUpdatesReusesChunksAndWeighsTiles()
+		{
+			Func<int, int, bool> solid = (gx, gy) => ((gx + 2 * gy) % 3 + 3) % 3 == 0;
+			var streamer = new TileStreamer(c => c.Load((g, x, y) =>
+			{
+				if (solid(c.X * 10 + x, c.Y * 10 + y)) g.SetColliderBox(new ColliderBox(Shape.Center));
+				return true;
+			}));
+			var listener = new ChunkListener();
+			streamer.listener = listener;
+
+			streamer.Update(0, 0);
+			streamer.Update(0, 0);
+			Assert.Equal(1, listener.changes);
+			Assert.Equal(new ChunkKey(0, 0, 0), streamer.currentKey);
+			Assert.False(streamer.currentChunk.Ready);
+			var east = streamer.GetRelativeChunk(1, 0);
+			Assert.Equal(new ChunkKey(1, 0), east.Key);
+			Assert.Same(east, streamer.GetRelativeChunk(1, 0));
+			for (int cy = -2; cy <= 1; cy++)
+				for (int cx = -2; cx <= 1; cx++)
+					Assert.True(streamer.LoadChunk(streamer.GetRelativeChunk(cx, cy)));
+			Assert.True(east.Ready);
+			for (int ty = -20; ty < 20; ty++)
+				for (int tx = -20; tx < 20; tx++)
+				{
+					Assert.Equal(solid(tx, ty) ? -1f : 1f, streamer.GetTileWeight(tx, ty, 0));
+					int cx = tx < 0 ? (tx + 1) / 10 - 1 : tx / 10, cy = ty < 0 ? (ty + 1) / 10 - 1 : ty / 10;
+					Assert.Same(streamer.GetChunk(new ChunkKey(cx, cy)).GetTileAt(tx - 10 * cx, ty - 10 * cy), streamer.GetTile(tx, ty));
+					Assert.Equal(new ChunkKey(cx, cy), streamer.WorldPosToChunkPos(tx, ty));
+				}
+
+			int lx, ly;
+			ChunkKey key;
+			streamer.currentFloor = 2;
+			streamer.GetLocalTileCoords(-0.5f, 12.3f, out lx, out ly, out key);
+			Assert.Equal((9, 2, new ChunkKey(-1, 1, 2)), (lx, ly, key));
+			streamer.GetGlobalTileCoords(-10.5f, 9.9f, out lx, out ly);
+			Assert.Equal((-11, 9), (lx, ly));
+			streamer.Update(0, 0);
+			Assert.Equal(2, listener.changes);
+			Assert.Equal(new ChunkKey(0, 0, 2), streamer.currentChunk.Key);
+
+			// A warp moves the centre at once; the next Update there reloads and notifies.
+			streamer.WarpToPosition(25, -3);
+			Assert.Equal((2, -1), (streamer.currentX, streamer.currentY));
+			Assert.Null(streamer.currentChunk);
+			streamer.Update(2, -1);
+			Assert.Equal(3, listener.changes);
+			Assert.Equal(new ChunkKey(2, -1, 2), streamer.currentChunk.Key);
+
+			var failing = new TileChunk(new ChunkKey(0, 0));
+			Assert.False(failing.Load((g, x, y) => x < 5));
+			Assert.False(failing.Ready);
+			Assert.NotEqual(TileChunk.GetChunkID(999, 0, 0), TileChunk.GetChunkID(0, 1, 0));
+		}
+
 		// Job 3: each shape's cells are the union of the rows/columns its name lists (y = 0 is the top row).
 		[Fact]
 		public void ColliderShapesMergeAndColliders()
