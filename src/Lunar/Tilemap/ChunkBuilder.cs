@@ -101,9 +101,8 @@ namespace Lunar.Tilemap
 			var width = source.GetWidth();
 			var height = source.GetHeight();
 
-			// ty runs to width and tx to height; these agree only for square chunks.
-			for (var ty = 0; ty < width; ty += 1)
-				for (var tx = 0; tx < height; tx += 1)
+			for (var ty = 0; ty < height; ty += 1)
+				for (var tx = 0; tx < width; tx += 1)
 					RenderTile(tx, ty, canvas, source, offsetX, offsetY, paletteLayer, attributes);
 		}
 	}
