@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using Lunar.Core;
 using Lunar.Graphics;
 using Lunar.Sprites;
 using Lunar.Utils;
@@ -89,6 +91,245 @@ namespace Lunar.Tests
 			// A copy's base colours are the other palette's adjusted colours.
 			palette.Brightness.SetValue(0.5f);
 			Assert.Equal(palette.Colors, new Palette(palette).Colors);
+		}
+
+		/// <summary>
+		/// Writes an RGBA PNG whose pixel (x, y), y from the top, is colour(x, y).
+		/// </summary>
+		static void WritePng(string path, int w, int h, Func<int, int, Color32> colour)
+		{
+			var raw = new MemoryStream();
+			using (var z = new ZLibStream(raw, CompressionLevel.Fastest, true))
+				for (int y = 0; y < h; y++)
+				{
+					z.WriteByte(0);
+					for (int x = 0; x < w; x++)
+					{
+						var c = colour(x, y);
+						z.Write(new[] { c.r, c.g, c.b, c.a });
+					}
+				}
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			using var file = File.Create(path);
+			file.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+			void Chunk(string type, byte[] data)
+			{
+				var body = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+				uint crc = 0xFFFFFFFF;
+				foreach (var b in body)
+				{
+					crc ^= b;
+					for (int k = 0; k < 8; k++)
+						crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
+				}
+				file.Write(BigEndian((uint)data.Length).Concat(body).Concat(BigEndian(~crc)).ToArray());
+			}
+			Chunk("IHDR", BigEndian((uint)w).Concat(BigEndian((uint)h)).Concat(new byte[] { 8, 6, 0, 0, 0 }).ToArray());
+			Chunk("IDAT", raw.ToArray());
+			Chunk("IEND", new byte[0]);
+		}
+
+		static byte[] BigEndian(uint v)
+		{
+			return new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
+		}
+
+		/// <summary>
+		/// Points the stand-in at a temp resources folder holding a palette image whose pixel at
+		/// column s, row h from the top is (30s, 15h, 100).
+		/// </summary>
+		static string PaletteResources()
+		{
+			var dir = Path.Combine(Path.GetTempPath(), "lunar-sprites-" + Guid.NewGuid().ToString("N"));
+			WritePng(Path.Combine(dir, "Textures", "game_palette.png"), 8, 16, (x, y) => new Color32((byte)(30 * x), (byte)(15 * y), 100, 255));
+			Resources.Folder = dir;
+			return dir;
+		}
+
+		[Fact]
+		public void LightManagerTextureHoldsEachLayersPalette()
+		{
+			var dir = PaletteResources();
+			try
+			{
+				var lights = new LightManager(new Clock());
+				var tex = lights.PaletteTexture;
+				Assert.Equal((8, 64), (tex.width, tex.height));
+				// Hue h, shade s of the image is entry h * 8 + s.
+				Assert.Equal(new Color32(30 * 5, 15 * 3, 100, 255), lights.GetPalette(Palette.Layer.A).Colors[3 * 8 + 5]);
+				Assert.Equal(lights.GetPalette(Palette.Layer.A).Colors[0], lights.BackgroundColor);
+				for (int layer = 0; layer < 4; layer++)
+					for (int n = 0; n < 128; n++)
+						Assert.Equal(lights.GetPalette((Palette.Layer)layer).Colors[n], (Color32)tex.GetPixel(n % 8, 16 * layer + n / 8));
+
+				var before = (Color32)tex.GetPixel(5, 16 + 3);
+				lights.GetPalette(Palette.Layer.B).Brightness.SetValue(0.5f);
+				tex = lights.PaletteTexture;
+				var after = (Color32)tex.GetPixel(5, 16 + 3);
+				Assert.Equal((before.r / 2, before.b / 2), (after.r, after.b));
+				Assert.InRange((int)after.g, 22, 23);
+				Assert.Equal(new Color32(150, 45, 100, 255), (Color32)tex.GetPixel(5, 3));
+			}
+			finally
+			{
+				Resources.Folder = null;
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
+		public void DayNightCycleBlendsThePalettesOfTwoPartsOfDay()
+		{
+			var dir = PaletteResources();
+			try
+			{
+				// Each part's LUT maps every colour to one grey: 40 * (part + 1).
+				foreach (PartOfDay part in Enum.GetValues(typeof(PartOfDay)))
+				{
+					var grey = (byte)(40 * ((int)part + 1));
+					WritePng(Path.Combine(dir, "LUT", part.ToString().ToLower() + ".png"), 4, 2, (x, y) => new Color32(grey, grey, grey, 255));
+				}
+				var lights = new LightManager(new Clock());
+				var cycle = new DayNightCycle(lights, "LUT");
+
+				// 6.25 h is a quarter of the way from Night (240) to Sunrise (40).
+				cycle.TimeOfDay = 6.25f;
+				var tex = lights.PaletteTexture;
+				foreach (var c in lights.GetPalette(Palette.Layer.C).Colors)
+					Assert.InRange((int)c.g, 189, 191);
+				Assert.InRange((int)((Color32)tex.GetPixel(2, 7)).r, 189, 191);
+
+				// 12 h lies in Default all along.
+				cycle.TimeOfDay = 12f;
+				Assert.InRange((int)lights.GetPalette(Palette.Layer.A).Colors[40].b, 79, 81);
+				Assert.InRange((int)((Color32)lights.PaletteTexture.GetPixel(2, 7)).r, 79, 81);
+			}
+			finally
+			{
+				Resources.Folder = null;
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
+		public void PiecesLinesAndCirclesBecomeVertices()
+		{
+			var canvas = StartTests.StartScene(1).FindPlayer(0).Canvas;
+			canvas.Camera.X = 10;
+			canvas.Camera.Y = 5;
+			var bank = SpriteBank.Instance;
+			var frame = bank.FindSprite("cursor").FindFrame("base", 0, 0);
+			int w = frame.Width, h = frame.Height;
+
+			var screen = SpritePiece.Allocate();
+			screen.SetFrame(frame);
+			screen.offsetX = 100;
+			screen.offsetY = 50;
+			var world = SpritePiece.Allocate();
+			world.SetFrame(frame);
+			world.coordMode = CoordKind.World;
+			world.offsetX = 12;
+			world.offsetY = 6;
+			world.offsetZ = 0.5f;
+			world.alphaMask = 3;
+			var shadow = SpriteUtils.BuildShadow(world, 2f);
+			Assert.Equal(CanvasRenderLayerKind.Shadow, shadow.outputLayer);
+			bank.TryRebuildAtlas();
+
+			var buffer = new SpriteBuffer(canvas);
+			buffer.Merge(screen);
+			buffer.Merge(world);
+			buffer.Merge(shadow);
+			buffer.Merge(new SpriteLine(0, 0, 10, 0, Hue.Red, 0, CoordKind.Screen));
+			buffer.Merge(new SpriteCircle(20, 10, 10, Hue.Blue, 0, CoordKind.Screen));
+			buffer.Flush();
+			var mesh = new Mesh();
+			buffer.Update(mesh);
+			var v = mesh.vertices;
+			Assert.Equal(3 * 4 + 4 + 32 * 4, v.Length);
+
+			// Screen piece: left/bottom aligned at its offset, z 0, atlas UVs, mask 47 of 64.
+			var area = frame.Data.area;
+			Assert.Equal(new[] { new Vector3(100, 50 + h, 0), new Vector3(100 + w, 50 + h, 0), new Vector3(100 + w, 50, 0), new Vector3(100, 50, 0) }, v.Take(4));
+			Assert.Equal(new[] { new Vector2(area.U1, area.V1), new Vector2(area.U2, area.V1), new Vector2(area.U2, area.V2), new Vector2(area.U1, area.V2) }, mesh.uv.Take(4));
+			Assert.Equal(new[] { 47 / 64f, 48 / 64f, 48 / 64f, 47 / 64f }, mesh.uv2.Take(4).Select(u => u.x));
+			Assert.Equal(new[] { 2, 1, 0, 0, 3, 2 }, mesh.triangles.Take(6));
+
+			// World piece: 16 pixels per unit from the camera; a ground piece's depth runs from its
+			// top to its bottom edge; offsetZ lifts it on screen only, and stays as it was.
+			float x = (12 - 10) * 16, y = (6 - 5) * 16, lift = 0.5f * 16;
+			Assert.Equal(new[] { new Vector3(x, y + h + lift, y + h), new Vector3(x + w, y + h + lift, y + h), new Vector3(x + w, y + lift, y), new Vector3(x, y + lift, y) }, v.Skip(4).Take(4));
+			Assert.Equal((12f, 6f, 0.5f), (world.offsetX, world.offsetY, world.offsetZ));
+
+			// Its shadow lies flat 2 units lower, flipped upside down.
+			float sy = (6 - 2 - 5) * 16;
+			Assert.Equal(new[] { new Vector2(x, sy), new Vector2(x + w, sy), new Vector2(x + w, sy + h), new Vector2(x, sy + h) }, v.Skip(8).Take(4).Select(p => new Vector2(p.x, p.y)));
+
+			// The line is a quad of its thickness around the segment, in the line's hue.
+			Assert.Equal(new[] { new Vector3(0, 1, 0), new Vector3(10, 1, 0), new Vector3(10, -1, 0), new Vector3(0, -1, 0) }, v.Skip(12).Take(4));
+			Assert.Equal((int)Hue.Red, mesh.colors32[12].r >> 4);
+
+			// The circle's segments lie on its radius.
+			for (int s = 16; s < v.Length; s += 4)
+			{
+				var c = (v[s] + v[s + 1] + v[s + 2] + v[s + 3]) / 4;
+				Assert.InRange(Mathf.Sqrt((c.x - 20) * (c.x - 20) + (c.y - 10) * (c.y - 10)), 9.9f, 10f);
+			}
+
+			buffer.Clear();
+			buffer.Update(mesh);
+			Assert.Empty(mesh.vertices);
+		}
+
+		class EffectsView : GameView
+		{
+			public SpriteWeather weather;
+			public TunnelRenderer tunnel;
+
+			public override void Render(ref RenderAttributes attr)
+			{
+				if (weather != null)
+					weather.Render(ref attr);
+				if (tunnel != null)
+					tunnel.Render(canvas);
+			}
+		}
+
+		[Fact]
+		public void WeatherAndTunnelDrawOnTheCanvas()
+		{
+			var player = StartTests.StartScene(1).FindPlayer(0);
+			var bank = SpriteBank.Instance;
+			bank.LoadAtlas("effects", "<node name=\"effects\"><sprite name=\"flake\"><layer name=\"base\">" +
+				string.Concat(Enumerable.Range(0, 5).Select(i => "<tile id=\"" + i + "\" width=\"4\" height=\"4\"><frame width=\"4\" height=\"4\"/></tile>")) +
+				"</layer></sprite><sprite name=\"tunnel\"><layer name=\"base\"><tile id=\"0\" width=\"4\" height=\"4\"><frame width=\"4\" height=\"4\">" +
+				"<shade>0123456701234567</shade><hue>0123456789012345</hue></frame></tile></layer></sprite></node>");
+			var obj = new GameObject("effects");
+			obj.transform.SetParent(player.transform);
+			var view = obj.AddComponent<EffectsView>();
+			StartTests.Frames(1);
+
+			// Each of 4 flakes shows while the intensity reaches its share: half shows 2 of them.
+			view.weather = new SpriteWeather(player.Canvas, bank.FindSprite("flake").FindLayer("base"), 4);
+			view.weather.Intensity.SetValue(0.5f);
+			StartTests.Frames(1);
+			Assert.Equal(2 * 4, StartTests.DrawnVertices(player.Canvas).Length);
+			view.weather.Intensity.SetValue(1f);
+			StartTests.Frames(1);
+			Assert.Equal(4 * 4, StartTests.DrawnVertices(player.Canvas).Length);
+
+			// The tunnel draws its source texels into its render target, shown as one piece.
+			view.weather = null;
+			var source = bank.FindSprite("tunnel").FindFrame("base", 0, 0).Data.pixels.Select(c => (c.g, c.b, c.a)).ToList();
+			view.tunnel = new TunnelRenderer(64, 176, bank.FindSprite("tunnel"));
+			StartTests.Frames(1);
+			view.tunnel.currentDepth = 1;
+			StartTests.Frames(1);
+			Assert.Equal(4, StartTests.DrawnVertices(player.Canvas).Length);
+			var area = bank.objects["target"].FindFrame("target", 0, 0).Data.area;
+			var texels = Enumerable.Range(0, 64 * 176).Select(i => (Color32)bank.Texture.GetPixel(area.x + i % 64, area.y + i / 64)).ToList();
+			Assert.All(texels, c => Assert.Contains((c.g, c.b, c.a), source));
+			Assert.True(texels.Select(c => c.g).Distinct().Count() > 1);
 		}
 
 		[Fact]
