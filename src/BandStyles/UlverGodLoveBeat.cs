@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Lunar;
-using Lunar.MaterialDesign;
 using UnityEngine;
-using Lunar.Toolbox;
 using Lunar.Music;
 using Lunar.MIDI;
 

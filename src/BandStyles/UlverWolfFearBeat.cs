@@ -1,7 +1,5 @@
 using Lunar;
-using Lunar.MaterialDesign;
 using UnityEngine;
-using Lunar.Toolbox;
 using Lunar.Music;
 using Lunar.MIDI;
 

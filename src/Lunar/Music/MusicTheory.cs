@@ -137,10 +137,11 @@ namespace Lunar.Music {
 			for(int i = 0; i < intervals.Length; ++i ) {
 				char step = intervals[ i ];
 				int interval;
-				// Both letter notation (H/W) and digit notation are accepted. Any other character
-				// adds a step of 0.
+				// Both letter notation (H/W) and digit notation are accepted; a digit is its number
+				// of semitones. Any other character adds a step of 0.
 				if(step == 'H' || step == '1') interval = 1;
 				else if(step == 'W' || step == '2') interval = 2;
+				else if(char.IsDigit(step)) interval = step - '0';
 				else interval = 0; // Who Knows?
 				
 				lastTone = MusicTheory.AddIntervalToTone( lastTone, interval );
@@ -693,9 +694,9 @@ namespace Lunar.Music {
 			{
 				var type = (ushort)(1);
 				var trackCount = (ushort)( TrackCount + 1 );
-				// With a 120 BPM tempo event, 1000 ticks per quarter makes one tick 0.5 ms. Ticks
-				// equal milliseconds only at 60 BPM.
-				var division = (ushort)(1000); //<< Ticks be milliseconds
+				// A quarter lasts as many ticks as the tempo event's milliseconds per beat, so one
+				// tick is one millisecond, the unit of the event timestamps.
+				var division = (ushort)MusicUtils.BeatDurationInMilisecond( new List<MusicBar>( songOrder[ 0 ].section.Bars )[ 0 ].tempo.start ); //<< Ticks be milliseconds
 				byte[] headerType = {(byte)(0x4d),(byte)(0x54),(byte)(0x68),(byte)(0x64)}; // "MThd"
 				
 				file.Write( headerType ); // Header Always MThd
@@ -704,7 +705,7 @@ namespace Lunar.Music {
 				file.Write( swapEndianness( (uint)0x6 ) ); // Size always an u32
 				file.Write( swapEndianness( type ) ); // Type Always 1, no-BAS available as of 2014
 				file.Write( swapEndianness( trackCount ) ); // Song tracks plus one for timing information
-				file.Write( swapEndianness( division ) ); // Beat size always 1000ms
+				file.Write( swapEndianness( division ) ); // Beat size in milliseconds
 				
 				// Now we write the tracks
 				byte[] trackType = {(byte)0x4d,(byte)0x54,(byte)0x72,(byte)0x6b}; // MTrk

@@ -21,6 +21,7 @@ namespace Lunar.Music
                 content.octave++;
                 currentValue = MusicUtils.GetNoteMidiValue(tone, content.octave);
             }
+            prevValue = currentValue;
         }
 
         public override MusicalPattern Generate(MusicalScale key, MusicalDegree chord, BarChange change)
@@ -30,8 +31,6 @@ namespace Lunar.Music
             int currentValue = 0;
             int previousValue = 0;
 
-            // previousValue stays 0 and is never updated, so the while loop does nothing. Each
-            // note keeps the base octave.
             CreateBassNote(pattern, 0, chordTones.Root, dynamicsForte(), key, ref previousValue, ref currentValue);
             CreateBassNote(pattern, 1, chordTones.Third, dynamicsForte(), key, ref previousValue, ref currentValue);
             CreateBassNote(pattern, 2, chordTones.Fifth, dynamicsForte(), key, ref previousValue, ref currentValue);                       

@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Lunar.MIDI;
+using Lunar.Music;
+using UnityEngine;
+using Xunit;
+using static Lunar.Music.MusicalTone;
+
+namespace Lunar.Tests
+{
+	public class MusicTests
+	{
+		static MusicalPatternGenerator.BarChange Change(int index)
+		{
+			return new MusicalPatternGenerator.BarChange { index = index, started = index == 0, finished = index % 4 == 3 };
+		}
+
+		static MusicalPattern Bar(MusicalPatternGenerator generator, MusicalScale key, MusicalDegree chord, int octave, int index = 0)
+		{
+			generator.octave = octave;
+			return generator.Generate(key, chord, Change(index));
+		}
+
+		// The MIDI notes of every sounding slot, one list per slot, in slot order.
+		static List<int[]> Notes(MusicalPattern pattern)
+		{
+			return pattern.Events.Where(e => e.kind != MusicalPatternEvent.Kind.Pause).Select(e => e.Contents.Select(c =>
+				e.kind == MusicalPatternEvent.Kind.Percussion ? (int)c.percussion : MusicUtils.GetNoteMidiValue(c.tone, c.octave)).ToArray()).ToList();
+		}
+
+		static MusicalTone[] Degrees(MusicalScale scale)
+		{
+			return Enumerable.Range(0, 7).Select(d => scale.GetToneFromDegree((MusicalDegree)d)).ToArray();
+		}
+
+		[Fact]
+		public void ScalesChordsAndNoteNumbers()
+		{
+			var aMinor = new MusicalScale(A, MusicalScaleType.Minor);
+			Assert.Equal("Am", aMinor.ToString());
+			Assert.Equal(new[] { A, B, C, D, E, F, G }, Degrees(aMinor));
+			Assert.Equal(new[] { D, F, A }, aMinor.GetChordFromDegree(MusicalDegree.IV).Tones);
+			Assert.Equal(new[] { G, B, D }, aMinor.GetChordFromDegree(MusicalDegree.VII).Tones);
+			Assert.Equal(new[] { A, B, C, D, E, F, GSharp }, Degrees(new MusicalScale(A, MusicalScaleType.HarmonicMinor)));
+			Assert.Equal(new[] { A, B, CSharp, D, E, FSharp, GSharp }, Degrees(new MusicalScale(A, MusicalScaleType.Major)));
+			Assert.Equal(48, MusicUtils.GetNoteMidiValue(C, 4));
+			Assert.Equal(69, MusicUtils.GetNoteMidiValue(A, 5));
+		}
+
+		[Fact]
+		public void EveryGeneratorMakesABarInItsKey()
+		{
+			var generators = typeof(MusicalPatternGenerator).Assembly.GetTypes()
+				.Where(t => t.IsDefined(typeof(PatternAttribute), false)).ToList();
+			Assert.Equal(19, generators.Count);
+			foreach(var key in new[] { new MusicalScale(C, MusicalScaleType.Major), new MusicalScale(E, MusicalScaleType.HarmonicMinor) }) {
+				var inKey = Degrees(key);
+				foreach(var type in generators) {
+					for(int chord = 0; chord < 7; chord++) {
+						for(int index = 0; index < 4; index++) {
+							var pattern = Bar((MusicalPatternGenerator)Activator.CreateInstance(type), key, (MusicalDegree)chord, 3, index);
+							float beats = pattern.Events.Sum(e => MusicUtils.GetBeatsInDuration(e) - (e.next != null && e.next.tied ? MusicUtils.GetBeatsInDuration(e.next) : 0));
+							Assert.InRange(beats, 3.8f, 4.51f);
+							var contents = pattern.Events.Where(e => e.kind != MusicalPatternEvent.Kind.Pause).SelectMany(e => e.Contents.Select(c => (e.kind, c))).ToList();
+							Assert.NotEmpty(contents);
+							foreach(var (kind, c) in contents) {
+								if(kind == MusicalPatternEvent.Kind.Note) Assert.Contains(c.tone, inKey);
+								else Assert.InRange((int)c.percussion, 35, 81);
+								Assert.InRange(c.volume, 0.75f, 0.8f);
+							}
+						}
+					}
+				}
+			}
+
+			var cMajor = new MusicalScale(C, MusicalScaleType.Major);
+			Assert.Equal(new[] { 48, 52, 55, 60, 48, 52, 55, 60 }, Notes(Bar(new SimpleArpeggio(), cMajor, MusicalDegree.I, 4)).Select(n => n.Single()));
+			Assert.Equal(new[] { 48, 40, 31, 24, 48, 40, 31, 24 }, Notes(Bar(new SimpleArpeggio { ascending = false }, cMajor, MusicalDegree.I, 4)).Select(n => n.Single()));
+			Assert.Equal(new[] { 50, 55, 55, 50, 55, 55, 52, 55 }, Notes(Bar(new RoarRiff(), cMajor, MusicalDegree.V, 4)).Select(n => n.Single()));
+			// G B D rising: the D goes up an octave above the B.
+			Assert.Equal(new[] { 43, 47, 50 }, Notes(Bar(new SimpleBass(), cMajor, MusicalDegree.V, 3)).Select(n => n.Single()));
+			Assert.Equal(new[] { 48, 60 }, Notes(Bar(new SimpleOctave(), cMajor, MusicalDegree.I, 4)).Single());
+		}
+
+		static bool Crash(MusicalPattern pattern)
+		{
+			return pattern.GetEvent(0).Contents.Any(c => c.percussion == Percussion.CrashCymbal2);
+		}
+
+		[Fact]
+		public void RunsOfAGeneratorAreCountedAcrossBars()
+		{
+			var song = new Song("runs");
+			var piano = song.AddTrack(Instrument.AcousticGrandPiano, 4);
+			var drums = song.AddPercussionTrack();
+			var section = song.AddSection("A");
+			var key = new MusicalScale(C, MusicalScaleType.Major);
+			var bars = new List<MusicBar>();
+			for(int i = 0; i < 7; i++) {
+				var bar = section.AddBar(key, (MusicalDegree)i);
+				bar.SetPattern(piano, new SimpleOctave());
+				bar.SetPattern(drums, i == 5 ? new BandStyles.RammsteinParisBeat() : new RoarBeat());
+				bars.Add(bar);
+			}
+			var beats = bars.Select(b => b.Generate()[drums]).ToList();
+			// RoarBeat opens a run with a crash and plays its fill (10 slots) on the run's fourth bar.
+			Assert.Equal(new[] { true, false, false, false, false, true, true }, beats.Select(Crash));
+			Assert.Equal(new[] { 8, 8, 8, 10, 8 }, beats.Take(5).Select(p => p.EventCount));
+			Assert.Equal(Enumerable.Repeat((int)Percussion.AcousticSnare, 4), Notes(beats[3]).Skip(6).Select(n => n.Single()));
+			// Each bar keeps its own chord: bar 4 (chord V) plays G.
+			Assert.Equal(new[] { 55, 67 }, Notes(bars[4].Generate()[piano]).Single());
+
+			piano.active = false;
+			Assert.False(bars[0].Generate().ContainsKey(piano));
+		}
+
+		// Reads a Standard MIDI File: the header words and, per track, its events as (absolute tick, bytes).
+		static (int[] header, List<List<(int tick, byte[] data)>> tracks) ReadMidi(byte[] file)
+		{
+			int pos = 0;
+			int Int(int n) { int v = 0; for(int i = 0; i < n; i++) v = v << 8 | file[pos++]; return v; }
+			int Var() { int v = 0; byte b; do { b = file[pos++]; v = v << 7 | b & 0x7F; } while((b & 0x80) != 0); return v; }
+			Assert.Equal("MThd", Encoding.ASCII.GetString(file, 0, 4));
+			pos = 4;
+			var header = new[] { Int(4), Int(2), Int(2), Int(2) };
+			var tracks = new List<List<(int, byte[])>>();
+			while(pos < file.Length) {
+				Assert.Equal("MTrk", Encoding.ASCII.GetString(file, pos, 4));
+				pos += 4;
+				int end = Int(4) + pos, tick = 0;
+				var events = new List<(int, byte[])>();
+				while(pos < end) {
+					tick += Var();
+					int start = pos;
+					byte status = file[pos++];
+					if(status == 0xFF) { pos++; int n = Var(); pos += n; }
+					else pos += (status & 0xF0) == 0xC0 ? 1 : 2;
+					events.Add((tick, file.Skip(start).Take(pos - start).ToArray()));
+				}
+				tracks.Add(events);
+			}
+			return (header, tracks);
+		}
+
+		[Fact]
+		public void ExportWritesAStandardMidiFile()
+		{
+			var song = new Song("demo");
+			var piano = song.AddTrack(Instrument.Violin, 4);
+			var drums = song.AddPercussionTrack();
+			var section = song.AddSection("A");
+			var key = new MusicalScale(C, MusicalScaleType.Major);
+			foreach(var chord in new[] { MusicalDegree.I, MusicalDegree.IV }) {
+				var bar = section.AddBar(key, chord, 90);
+				bar.SetPattern(piano, new SimpleOctave());
+				bar.SetPattern(drums, new RoarBeat());
+			}
+			song.SetOrder(section, 0);
+
+			string dir = Path.Combine(Path.GetTempPath(), "lunar-music-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			string cwd = Directory.GetCurrentDirectory();
+			byte[] file;
+			try {
+				Directory.SetCurrentDirectory(dir);
+				song.Export();
+				file = File.ReadAllBytes("export.mid");
+			} finally {
+				Directory.SetCurrentDirectory(cwd);
+				Directory.Delete(dir, true);
+			}
+
+			var (header, tracks) = ReadMidi(file);
+			Assert.Equal(6, header[0]);
+			Assert.Equal(1, header[1]);
+			Assert.Equal(3, header[2]);
+			Assert.Equal(3, tracks.Count);
+			int division = header[3];
+
+			var meta = tracks[0];
+			Assert.Equal("demo", Encoding.ASCII.GetString(meta[0].data, 3, 4));
+			Assert.Equal(new byte[] { 0xFF, 0x03 }, meta[0].data.Take(2));
+			var tempo = meta.Single(e => e.data[1] == 0x51).data;
+			int microsPerQuarter = tempo[3] << 16 | tempo[4] << 8 | tempo[5];
+			// 90 BPM: two thirds of a second per quarter (to the millisecond).
+			Assert.InRange(microsPerQuarter, 666000, 667000);
+			Assert.Equal(new byte[] { 0xFF, 0x58, 0x04, 4, 2 }, meta.Single(e => e.data[1] == 0x58).data.Take(5));
+			Assert.Equal(new byte[] { 0xFF, 0x2F, 0x00 }, meta.Last().data);
+
+			var notes = tracks[1];
+			Assert.Equal("Violin", Encoding.ASCII.GetString(notes[0].data, 3, notes[0].data.Length - 3));
+			Assert.Equal(0, notes[1].tick);
+			Assert.Equal(new byte[] { 0xC0, (byte)Instrument.Violin }, notes[1].data);
+			// Bar 1 is C3+C4 held for the whole bar (4 quarters), bar 2 is F3+F4.
+			var on = notes.Where(e => e.data[0] == 0x90).ToList();
+			var off = notes.Where(e => e.data[0] == 0x80).ToList();
+			Assert.Equal(new[] { (0, 48), (0, 60), (4 * division, 53), (4 * division, 65) }, on.Select(e => (e.tick, (int)e.data[1])));
+			Assert.Equal(new[] { (4 * division, 48), (4 * division, 60), (8 * division, 53), (8 * division, 65) }, off.Select(e => (e.tick, (int)e.data[1])));
+			Assert.All(on, e => Assert.InRange(e.data[2], 95, 101));
+			Assert.Equal(new byte[] { 0xFF, 0x2F, 0x00 }, notes.Last().data);
+
+			var beat = tracks[2];
+			Assert.Equal("Percussion", Encoding.ASCII.GetString(beat[0].data, 3, beat[0].data.Length - 3));
+			Assert.DoesNotContain(beat, e => (e.data[0] & 0xF0) == 0xC0);
+			var hits = beat.Where(e => e.data[0] != 0xFF).ToList();
+			Assert.All(hits, e => Assert.Equal(9, e.data[0] & 0x0F));
+			// RoarBeat: kick with a crash on the first eighth, the snare on the third eighth.
+			Assert.Equal(new[] { 36, 57 }, hits.Where(e => e.tick == 0 && e.data[0] == 0x99).Select(e => (int)e.data[1]));
+			Assert.Contains(hits, e => e.tick == division && e.data[0] == 0x99 && e.data[1] == (byte)Percussion.AcousticSnare);
+		}
+
+		[Fact]
+		public void PlayingASongSendsEventsInTimeOrder()
+		{
+			var song = new Song();
+			var bass = song.AddTrack(Instrument.ElectricBassFinger, 2);
+			var drums = song.AddPercussionTrack();
+			var key = new MusicalScale(E, MusicalScaleType.Minor);
+			var a = song.AddSection("A");
+			var b = song.AddSection("B");
+			foreach(var bar in new[] { a.AddBar(key, MusicalDegree.I, 120), a.AddBar(key, MusicalDegree.VI), b.AddBar(key, MusicalDegree.V, 90) }) {
+				bar.SetPattern(bass, new BandStyles.RammsteinIchWillBass());
+				bar.SetPattern(drums, new RoarBeat());
+			}
+			song.SetOrder(a, 0);
+			song.SetOrder(b, 1);
+
+			var streamer = new MIDIStreamer(null);
+			song.Play(streamer);
+			// Two bars of 4 × 500 ms, then one bar of 4 × 666 ms.
+			Assert.Equal(new[] { (0u, 4000u), (4000u, 6664u) }, song.Order.Select(o => (o.offset.start, o.offset.end)));
+			var queued = streamer.Events.ToList();
+			int count = queued.Count;
+			// The bass is the bar's first track: channel 1, status nibble 0.
+			Assert.Equal((0u, 0xC0u | (uint)Instrument.ElectricBassFinger << 8), (queued[0].timestamp, queued[0].data));
+			Assert.Equal(3, queued.Count(e => (e.data & 0xFF) == 0xC0));
+			Assert.All(queued, e => Assert.True(e.timestamp <= 6664));
+			for(int i = 1; i < count; i++) {
+				Assert.True(queued[i - 1].timestamp <= queued[i].timestamp);
+				// A note-off goes before a note-on at the same time (the bass repeats its root).
+				if(queued[i - 1].timestamp == queued[i].timestamp) Assert.False((queued[i - 1].data & 0xF0) == 0x90 && (queued[i].data & 0xF0) == 0x80);
+			}
+
+			float start = Time.time;
+			int left = count;
+			bool looped = false;
+			for(int frame = 0; frame < 70 && !looped; frame++) {
+				HostLoop.Frame(0.1f);
+				streamer.Update();
+				var rest = streamer.Events.ToList();
+				looped = rest.Count > left;
+				if(looped) break;
+				uint now = (uint)((Time.time - start) * 1000);
+				// What was sent is the earliest part of the queue, up to the current time.
+				Assert.Equal(queued.Skip(count - rest.Count), rest);
+				Assert.All(rest, e => Assert.True(e.timestamp > now));
+				Assert.All(queued.Take(count - rest.Count), e => Assert.True(e.timestamp <= now));
+				left = rest.Count;
+			}
+			// At the end offset the loop queues the song again.
+			Assert.True(looped);
+			Assert.InRange(Time.time - start, 6.66f, 6.8f);
+			Assert.Equal(count, streamer.Events.Count());
+
+			streamer.Stop();
+			Assert.Empty(streamer.Events);
+		}
+	}
+}
