@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Lunar.Audio.Core;
 using Lunar.MIDI;
 using Lunar.Music;
 using UnityEngine;
@@ -228,7 +229,9 @@ namespace Lunar.Tests
 			song.SetOrder(a, 0);
 			song.SetOrder(b, 1);
 
-			var streamer = new MIDIStreamer(null);
+			var output = new AudioStreamer();
+			output.LoadBank(Resources.LoadAll<TextAsset>("Banks")[0]);
+			var streamer = new MIDIStreamer(output);
 			song.Play(streamer);
 			// Two bars of 4 × 500 ms, then one bar of 4 × 666 ms.
 			Assert.Equal(new[] { (0u, 4000u), (4000u, 6664u) }, song.Order.Select(o => (o.offset.start, o.offset.end)));
@@ -244,8 +247,11 @@ namespace Lunar.Tests
 				if(queued[i - 1].timestamp == queued[i].timestamp) Assert.False((queued[i - 1].data & 0xF0) == 0x90 && (queued[i].data & 0xF0) == 0x80);
 			}
 
+			var buffer = new float[9600];
+			output.Read(buffer, 2);
+			Assert.Empty(output.Synth.midiEventQueue);
 			float start = Time.time;
-			int left = count;
+			int left = count, loud = 0;
 			bool looped = false;
 			for(int frame = 0; frame < 70 && !looped; frame++) {
 				HostLoop.Frame(0.1f);
@@ -254,16 +260,21 @@ namespace Lunar.Tests
 				looped = rest.Count > left;
 				if(looped) break;
 				uint now = (uint)((Time.time - start) * 1000);
-				// What was sent is the earliest part of the queue, up to the current time.
+				// What reached the synthesizer is the next part of the queue, up to the current time.
+				var sent = queued.Skip(count - left).Take(left - rest.Count).ToList();
 				Assert.Equal(queued.Skip(count - rest.Count), rest);
+				Assert.All(sent, e => Assert.True(e.timestamp <= now));
 				Assert.All(rest, e => Assert.True(e.timestamp > now));
-				Assert.All(queued.Take(count - rest.Count), e => Assert.True(e.timestamp <= now));
+				Assert.Equal(sent.Select(e => e.data), output.Synth.midiEventQueue.Select(m => (uint)(m.Command | m.Channel | m.Data1 << 8 | m.Data2 << 16)));
+				output.Read(buffer, 2);
+				if(buffer.Any(x => Math.Abs(x) > 0.01f)) loud++;
 				left = rest.Count;
 			}
 			// At the end offset the loop queues the song again.
 			Assert.True(looped);
 			Assert.InRange(Time.time - start, 6.66f, 6.8f);
 			Assert.Equal(count, streamer.Events.Count());
+			Assert.True(loud > 60);
 
 			streamer.Stop();
 			Assert.Empty(streamer.Events);

@@ -3,13 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Lunar.Music;
+using Lunar.Audio.Core;
+using Lunar.Audio.Midi;
 
 namespace Lunar.MIDI {
 	/// <summary>
 	/// Collects timed MIDI events from patterns and plays them in real time: after Start, each call
 	/// to Update (once per frame, by the host) sends the events that are due to the output.
 	/// </summary>
-	public partial class MIDIStreamer {
+	public class MIDIStreamer {
 		/// <summary>
 		/// One MIDI message at an absolute time in milliseconds. data holds status | data1 &lt;&lt; 8 |
 		/// data2 &lt;&lt; 16, and bytes says how many of its bytes the message uses.
@@ -20,6 +22,7 @@ namespace Lunar.MIDI {
 			public int bytes;
 		}
 
+		private AudioStreamer output;
 		private List<Event> events = new List<Event>();
 		private Dictionary<byte,Instrument> programs = new Dictionary<byte,Instrument>();
 		private bool playing;
@@ -28,10 +31,10 @@ namespace Lunar.MIDI {
 		private Action callback;
 
 		/// <summary>
-		/// Stands for the AudioStreamer constructor of MIDIStreamer.Output.cs until that file is built:
-		/// the streamer then only collects and times events.
+		/// Plays through output's synthesizer; with null the streamer only collects events (Song.Export).
 		/// </summary>
-		public MIDIStreamer(object output) {
+		public MIDIStreamer(AudioStreamer output) {
+			this.output = output;
 		}
 
 		public IEnumerable<Event> Events { get { return events; } }
@@ -128,8 +131,8 @@ namespace Lunar.MIDI {
 
 			uint now = (uint)((Time.time - startTime) * 1000);
 			int due = 0;
-			for(; due < events.Count && events[due].timestamp <= now; due++) {
-				Send(events[due]);
+			while(due < events.Count && events[due].timestamp <= now) {
+				Send(events[due++]);
 			}
 			events.RemoveRange(0, due);
 
@@ -144,10 +147,13 @@ namespace Lunar.MIDI {
 			events.Add(new Event() { timestamp = timestamp, data = data, bytes = bytes });
 		}
 
-		/// <summary>
-		/// Hands one event to the output (MIDIStreamer.Output.cs); without it, the event goes nowhere.
-		/// </summary>
-		partial void Send(Event evt);
+		private void Send(Event evt) {
+			if(output == null) return;
+			lock(output.lockObj) {
+				output.Synth.midiEventQueue.Enqueue(new MidiMessage(0, (byte)(evt.data & 0x0F), (byte)(evt.data & 0xF0), (byte)(evt.data >> 8), (byte)(evt.data >> 16)));
+				output.Synth.midiEventCounts[0]++;
+			}
+		}
 
 		// Encoders of the events Song.Export writes, in the data layout of Event.
 		public static uint MIDIEvent_Text(byte type) { return 0xFFu | (uint)type << 8; }
