@@ -2,16 +2,64 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Lunar.Audio.Core;
 using Lunar.Audio.Midi;
 using Lunar.Audio.Midi.Event;
+using Lunar.Music;
+using Lunar.Tests;
+using Lunar.Utils;
+using UnityEngine;
 using Xunit;
 
-public class AudioTests
+public class AudioTests : IDisposable
 {
-	static readonly string Root = Path.Combine(Path.GetTempPath(), "lunar-audio-" + Guid.NewGuid().ToString("N"));
+	readonly string Root = Path.Combine(Path.GetTempPath(), "lunar-audio-" + Guid.NewGuid().ToString("N"));
+
+	public AudioTests()
+	{
+		HostLoop.Reset();
+		Resources.Folder = Root;
+	}
+
+	public void Dispose()
+	{
+		HostLoop.Reset();
+		Resources.Folder = null;
+		AudioManager.SFX_Volume = AudioManager.BGM_Volume = 1.0f;
+		if (Directory.Exists(Root)) Directory.Delete(Root, true);
+	}
+
+	/// <summary>A silent mono 16-bit WAV of the given length at 8 kHz, under the test's resources folder.</summary>
+	void WriteWav(string name, float seconds)
+	{
+		int size = (int)(seconds * 8000) * 2;
+		var w = new BinaryWriter(new MemoryStream());
+		w.Write("RIFF".ToCharArray()); w.Write(36 + size); w.Write("WAVEfmt ".ToCharArray());
+		w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+		w.Write("data".ToCharArray()); w.Write(size); w.Write(new byte[size]);
+		var path = Path.Combine(Root, name + ".wav");
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		File.WriteAllBytes(path, ((MemoryStream)w.BaseStream).ToArray());
+	}
+
+	static AudioSource Source(string child, string clip = null)
+	{
+		var t = AudioManager.Instance.transform;
+		var sources = (child == null ? t.Find("Emitters").Cast<Transform>() : new[] { t.Find(child) }).Select(c => c.GetComponent<AudioSource>());
+		return sources.Single(s => clip == null || (s.clip != null && s.clip.name == clip));
+	}
+
+	static void Frames(int count, Action update = null)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			HostLoop.Frame(0.25f);
+			if (update != null) update();
+		}
+	}
 
 	/// <summary>A Standard MIDI File of the given tracks (their bytes after the MTrk length).</summary>
-	static string WriteMidi(string name, int format, int division, params byte[][] tracks)
+	string WriteMidi(string name, int format, int division, params byte[][] tracks)
 	{
 		var b = new List<byte>();
 		b.AddRange(new byte[] { (byte)'M', (byte)'T', (byte)'h', (byte)'d', 0, 0, 0, 6, 0, (byte)format, 0, (byte)tracks.Length, (byte)(division >> 8), (byte)division });
@@ -56,5 +104,120 @@ public class AudioTests
 		Assert.Equal((1, 72, 80), (t[1].Channel, t[1].Data1, t[1].Data2));
 		Assert.Equal(48, t[2].Data1);
 		Assert.Equal(new byte[] { 0x43, 0xF7 }, Assert.IsType<SystemExclusiveEvent>(t[3]).Data);
+	}
+
+	// Job 1: pooled effects with their pitch and volume; a busy or reserved emitter is not reused.
+	[Fact]
+	public void SoundEffectsPlayOnPooledEmittersFreedWhenTheClipEnds()
+	{
+		WriteWav("Sounds/beep", 0.5f);
+		AudioManager.SFX_Volume = 0.5f;
+		var first = AudioManager.Instance.PlaySFX("beep", 1.5f, 0.8f);
+		var source = first.GetComponent<AudioSource>();
+		Assert.Equal(("beep", 1.5f, 0.4f, true), (source.clip.name, source.pitch, source.volume, source.isPlaying));
+		Assert.Equal(0.5f, first.duration);
+
+		var second = AudioManager.Instance.PlaySFX("beep");
+		Assert.NotSame(first, second);
+		Frames(1);
+		Assert.NotSame(first, AudioManager.Instance.PlaySFX("beep"));
+		Frames(2);
+		first.SetReserve(true);
+		Assert.Same(second, AudioManager.Instance.PlaySFX("beep"));
+		first.SetReserve(false);
+		Assert.Same(first, AudioManager.Instance.PlaySFX("beep"));
+	}
+
+	// Job 1: an entity's effect pans and fades by its normalised screen position, follows it while
+	// it plays, and is not played when the entity is off the canvas.
+	[Fact]
+	public void PositionalEffectPansAndFadesByScreenPosition()
+	{
+		var player = StartTests.StartScene(1).FindPlayer(0);
+		StartTests.Frames(1);
+		Resources.Folder = Root;
+		WriteWav("Sounds/step", 0.5f);
+		var canvas = player.Canvas;
+		var entity = new StartTests.TestEntity();
+		entity.Reinit(null, player);
+		// Normalised screen (0.25, 0.5): pan -0.5, distance 0.25 from the centre of a 0.7 range.
+		entity.x = player.Camera.X + 0.25f * canvas.targetWidth / 16;
+		entity.y = player.Camera.Y + 0.5f * canvas.targetHeight / 16;
+		AudioManager.SFX_Volume = 0.5f;
+		var source = AudioManager.Instance.PlaySFX(entity, "step", 1, 0.8f).GetComponent<AudioSource>();
+		Assert.Equal(-0.5f, source.panStereo, 4);
+		Assert.Equal((1 - 0.25f / 0.7f) * 0.8f * 0.5f, source.volume, 4);
+
+		entity.x += 0.25f * canvas.targetWidth / 16;
+		StartTests.Frames(1);
+		Assert.Equal((0f, 0.4f), (source.panStereo, source.volume));
+
+		entity.x = player.Camera.X - 1;
+		Assert.Null(AudioManager.Instance.PlaySFX(entity, "step"));
+	}
+
+	// Job 2: the second track fades in through silence over 3 s while the first fades out.
+	[Fact]
+	public void ChangeBgmCrossfadesThroughSilence()
+	{
+		WriteWav("Music/day", 1);
+		WriteWav("Music/night", 1);
+		AudioManager.BGM_Volume = 0.8f;
+		AudioManager.Instance.ChangeBGM("day");
+		AudioManager.Instance.ChangeBGM("night");
+		var a = Source("BGMA");
+		var b = Source("BGMB");
+		Assert.Equal(("day", "night", true), (a.clip.name, b.clip.name, b.isPlaying && b.loop));
+		var expected = new[] { (0.75f, 0.4f, 0f), (1.5f, 0f, 0f), (2.25f, 0f, 0.4f), (3.25f, 0f, 0.8f) };
+		foreach (var (time, va, vb) in expected)
+		{
+			Frames((int)((time - Time.time) / 0.25f));
+			Assert.Equal(va, a.volume, 4);
+			Assert.Equal(vb, b.volume, 4);
+		}
+	}
+
+	/// <summary>The next quarter second of the manager's output, as Unity's audio thread asks for it.</summary>
+	static float[] Output()
+	{
+		var buffer = new float[2 * AudioSettings.outputSampleRate / 4];
+		HostLoop.Broadcast("OnAudioFilterRead", buffer, 2);
+		return buffer;
+	}
+
+	/// <summary>Frequency of the left channel of consecutive quarter seconds, by its sign changes.</summary>
+	static float Frequency(params float[][] blocks)
+	{
+		var left = blocks.SelectMany(b => b.Where((v, i) => i % 2 == 0)).ToArray();
+		return Enumerable.Range(1, left.Length - 1).Count(i => (left[i - 1] < 0) != (left[i] < 0)) / (blocks.Length * 0.25f) / 2;
+	}
+
+	// Job 3: a MIDI file through the sequencer and the shipped bank's synthesizer: the notes sound
+	// at their pitch and at the times the file's tempo gives, and stop with Stop.
+	[Fact]
+	public void MidiSongPlaysThroughTheSynthesizerAtThePitchAndTempoOfTheFile()
+	{
+		// Tempo 1 s per quarter, 480 ticks per quarter, Flute (73): A4 for 1 s, then E5 for 1 s.
+		var song = WriteMidi("song.mid", 0, 480, new byte[] { 0, 0xFF, 0x51, 3, 0x0F, 0x42, 0x40, 0, 0xC0, 73,
+			0, 0x90, 69, 100, 0x83, 0x60, 0x80, 69, 0, 0, 0x90, 76, 100, 0x83, 0x60, 0x80, 76, 0, 0, 0xFF, 0x2F, 0 });
+		Assert.False(new AudioStreamer().PlaySong(song, false));
+
+		Resources.Folder = null;
+		var streamer = AudioManager.Instance.Streamer;
+		Assert.Equal("Flute", streamer.getProgramNames(0)[73]);
+		Assert.True(streamer.PlaySong(song, false));
+
+		var blocks = Enumerable.Range(0, 8).Select(i => Output()).ToArray();
+		Assert.True(blocks[0].Max(Math.Abs) > 0.1f);
+		Assert.InRange(Frequency(blocks[0], blocks[1]), 438, 442);
+		Assert.InRange(Frequency(blocks[5], blocks[6]), 656, 662);
+
+		streamer.Stop();
+		Assert.All(Output(), v => Assert.Equal(0, v));
+
+		// Looping starts the song again after its 2 s.
+		Assert.True(streamer.PlaySong(song, true));
+		blocks = Enumerable.Range(0, 10).Select(i => Output()).ToArray();
+		Assert.InRange(Frequency(blocks[9]), 438, 442);
 	}
 }

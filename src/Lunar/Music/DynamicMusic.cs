@@ -119,12 +119,10 @@ namespace Lunar.Music {
 				for(int i = 0; i < _tracks.Count; ++i) {
 					DynamicMusicTrack track = _tracks[i];
 					
-					if(_blending) {
-						// The controller is asked again every frame, which overwrites
-						// curParams.volume. The scaling below must therefore be reapplied each
-						// frame rather than accumulated.
-						track.controller( i, barID, _currentIntensity, ref track.curParams );
-					}			
+					// The controller is asked again every frame, which overwrites
+					// curParams.volume. The scaling below must therefore be reapplied each
+					// frame rather than accumulated.
+					track.controller( i, barID, _currentIntensity, ref track.curParams );
 					
 					track.curParams.volume *= fade;
 					track.curParams.volume *= AudioManager.BGM_Volume;

@@ -46,7 +46,7 @@ namespace Lunar.Audio.Sequencer {
 				lastTick = x.tick;
 				MetaNumberEvent tempo = x.e as MetaNumberEvent;
 				if(tempo != null && tempo.MetaStatus == 0x51)
-					samplesPerTick = synth.SampleRate * tempo.Value / 1e6 / midi.Division;
+					samplesPerTick = synth.SampleRate * (tempo.Value / 1e6) / midi.Division;
 				if(x.e.Channel < 0) continue;
 				list.Add(new MidiMessage(0, (byte)x.e.Channel, (byte)x.e.Command, (byte)x.e.Data1, (byte)x.e.Data2));
 				at.Add((int)sample);
