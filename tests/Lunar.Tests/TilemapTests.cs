@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using Lunar.Core;
+using Lunar.Graphics;
 using Lunar.Sprites;
 using Lunar.Tilemap;
+using Lunar.UI;
 using Lunar.Utils;
 using UnityEngine;
 using Xunit;
@@ -337,6 +340,104 @@ namespace Lunar.Tests
 				Assert.Equal(25, CheckEdgeMap(map, false, new HashSet<(int, int, int)>()));
 			}
 			Assert.True(split);
+		}
+
+		class TileView : GameView
+		{
+			public TileChunk chunk;
+			public TileMapRenderer map;
+			public CanvasRenderMode mode = CanvasRenderMode.Render2D;
+			public override void Render(ref RenderAttributes attr)
+			{
+				var a = attr;
+				a.renderMode = mode;
+				if (chunk != null)
+					ChunkBuilder.RenderTile(2, 4, canvas, chunk, 10, 0, Palette.Layer.A, a);
+				if (map != null)
+					map.Render(a);
+			}
+		}
+
+		static Mesh Drawn(GraphicCanvas canvas, string kind)
+		{
+			return canvas.transform.Find("Layers").Find("Output_" + kind).GetComponent<MeshFilter>().sharedMesh;
+		}
+
+		// Lower-left corner of each drawn quad, in world units.
+		static List<(float, float)> Quads(GraphicCanvas canvas)
+		{
+			var v = Drawn(canvas, "Color").vertices;
+			return Enumerable.Range(0, v.Length / 4).Select(q => v.Skip(4 * q).Take(4))
+				.Select(q => (q.Min(p => p.x) / 16 + canvas.Camera.X, q.Min(p => p.y) / 16 + canvas.Camera.Y)).OrderBy(p => p).ToList();
+		}
+
+		// Job 6: tile (2, 4) of a chunk drawn at x + 10 holds pieces 5 and 7, the second with a shadow;
+		// then a streamed map where the loader puts a piece on every tile with (3x + 2y) % 7 == 0.
+		[Fact]
+		public void TilesAndDecalsAreDrawnOnTheCanvas()
+		{
+			var player = StartTests.StartScene(1).FindPlayer(0);
+			var canvas = player.Canvas;
+			var view = new GameObject("tiles").AddComponent<TileView>();
+			view.transform.SetParent(player.transform);
+			StartTests.Frames(1);
+			canvas.Camera.X = 10;
+			canvas.Camera.Y = 2;
+			var terrain = SpriteBank.Instance.FindSprite("terrain").FindLayer("base");
+			view.chunk = new TileChunk(new ChunkKey(1, 0));
+			var group = view.chunk.GetTileAt(2, 4);
+			group.AddPiece(new TilePiece(terrain) { tileID = 5 });
+			group.AddPiece(new TilePiece(terrain) { tileID = 7, HasShadow = true });
+			StartTests.Frames(1);
+
+			var color = Drawn(canvas, "Color");
+			var v = color.vertices;
+			Assert.Equal(8, v.Length);
+			Assert.Equal(new[] { (12f, 4f), (12f, 4f) }, Quads(canvas));
+			Assert.True(v[4].z < v[0].z);
+			Assert.Equal(terrain.FindTile(5).FindFrame(0).Data.area.U1, color.uv.Take(4).Min(u => u.x));
+			Assert.Equal(terrain.FindTile(7).FindFrame(0).Data.area.U1, color.uv.Skip(4).Min(u => u.x));
+			var shade = Drawn(canvas, "Shadow").vertices;
+			Assert.Equal(4, shade.Length);
+			Assert.Equal((4f - 2 - 2) * 16, shade.Min(p => p.y));
+
+			view.chunk = null;
+			Func<int, int, bool> filled = (gx, gy) => ((3 * gx + 2 * gy) % 7 + 7) % 7 == 0;
+			view.map = new TileMapRenderer(player);
+			view.map.streamer = new TileStreamer(c => c.Load((g, x, y) =>
+			{
+				if (filled(c.X * 10 + x, c.Y * 10 + y)) g.AddPiece(new TilePiece(terrain) { tileID = 1 });
+				return true;
+			}));
+			canvas.Camera.X = -13;
+			canvas.Camera.Y = 4;
+			view.map.MarkPos(-7, 7);
+			Assert.Null(view.map.AddDecal(0, 0, null, new SpriteColorScheme()));
+			Assert.NotNull(view.map.AddDecal(-5, 10, terrain, new SpriteColorScheme(), 2));
+			StartTests.Frames(1);
+
+			// The canvas is 320 x 256: 20 x 16 tiles, plus one before and two after on each axis.
+			var tiles = new List<(float, float)>();
+			for (int gy = 4 - 1; gy <= 4 + 17; gy++)
+				for (int gx = -13 - 1; gx <= -13 + 21; gx++)
+					if (filled(gx, gy) && (gx, gy) != (-7, 7))
+						tiles.Add((gx, gy));
+			Assert.True(filled(-7, 7));
+			Assert.Equal(tiles.Append((-5.5f, 9.5f)).OrderBy(p => p), Quads(canvas));
+			StartTests.Frames(8);
+			Assert.Equal(tiles.OrderBy(p => p), Quads(canvas));
+
+			// In 3D each of the 3 x 3 chunks around the camera's chunk (-1, 0) is one mesh object;
+			// moving one chunk east hides the column left two chunks behind.
+			view.mode = CanvasRenderMode.Render3D;
+			StartTests.Frames(1);
+			canvas.Camera.X = -3;
+			StartTests.Frames(1);
+			var objects = canvas.WorldFolder.Cast<Transform>().Where(t => t.name.StartsWith("Chunk_")).ToList();
+			var expected = from cy in new[] { -1, 0, 1 } from cx in new[] { -2, -1, 0, 1 } select "Chunk_" + cx + "_" + cy;
+			Assert.Equal(expected.OrderBy(n => n), objects.Select(t => t.name).OrderBy(n => n));
+			Assert.All(objects, t => Assert.Equal(!t.name.StartsWith("Chunk_-2_"), t.gameObject.activeSelf));
+			Assert.All(objects, t => Assert.NotEmpty(t.GetComponent<MeshFilter>().sharedMesh.vertices));
 		}
 	}
 }
