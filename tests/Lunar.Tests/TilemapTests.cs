@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using Lunar.Core;
+using Lunar.Graphics;
 using Lunar.Sprites;
 using Lunar.Tilemap;
+using Lunar.UI;
 using Lunar.Utils;
 using UnityEngine;
 using Xunit;
@@ -94,6 +97,71 @@ namespace Lunar.Tests
 				}
 			Assert.True(loader.ConvertToChunk(new ChunkKey(0, 0)).GetTileAt(1, 0).Layers[0].FlipVertical);
 		}
+		class ChunkListener : ITileStreamerListener
+		{
+			public int changes;
+			public void OnChunkChange() { changes++; }
+		}
+
+		// Job 2: the loader makes every global tile with (x + 2y) % 3 == 0 solid; tiles by floor, chunks of 10.
+		[Fact]
+		public void StreamerUpdatesReusesChunksAndWeighsTiles()
+		{
+			Func<int, int, bool> solid = (gx, gy) => ((gx + 2 * gy) % 3 + 3) % 3 == 0;
+			var streamer = new TileStreamer(c => c.Load((g, x, y) =>
+			{
+				if (solid(c.X * 10 + x, c.Y * 10 + y)) g.SetColliderBox(new ColliderBox(Shape.Center));
+				return true;
+			}));
+			var listener = new ChunkListener();
+			streamer.listener = listener;
+
+			streamer.Update(0, 0);
+			streamer.Update(0, 0);
+			Assert.Equal(1, listener.changes);
+			Assert.Equal(new ChunkKey(0, 0, 0), streamer.currentKey);
+			Assert.False(streamer.currentChunk.Ready);
+			var east = streamer.GetRelativeChunk(1, 0);
+			Assert.Equal(new ChunkKey(1, 0), east.Key);
+			Assert.Same(east, streamer.GetRelativeChunk(1, 0));
+			for (int cy = -2; cy <= 1; cy++)
+				for (int cx = -2; cx <= 1; cx++)
+					Assert.True(streamer.LoadChunk(streamer.GetRelativeChunk(cx, cy)));
+			Assert.True(east.Ready);
+			for (int ty = -20; ty < 20; ty++)
+				for (int tx = -20; tx < 20; tx++)
+				{
+					Assert.Equal(solid(tx, ty) ? -1f : 1f, streamer.GetTileWeight(tx, ty, 0));
+					int cx = tx < 0 ? (tx + 1) / 10 - 1 : tx / 10, cy = ty < 0 ? (ty + 1) / 10 - 1 : ty / 10;
+					Assert.Same(streamer.GetChunk(new ChunkKey(cx, cy)).GetTileAt(tx - 10 * cx, ty - 10 * cy), streamer.GetTile(tx, ty));
+					Assert.Equal(new ChunkKey(cx, cy), streamer.WorldPosToChunkPos(tx, ty));
+				}
+
+			int lx, ly;
+			ChunkKey key;
+			streamer.currentFloor = 2;
+			streamer.GetLocalTileCoords(-0.5f, 12.3f, out lx, out ly, out key);
+			Assert.Equal((9, 2, new ChunkKey(-1, 1, 2)), (lx, ly, key));
+			streamer.GetGlobalTileCoords(-10.5f, 9.9f, out lx, out ly);
+			Assert.Equal((-11, 9), (lx, ly));
+			streamer.Update(0, 0);
+			Assert.Equal(2, listener.changes);
+			Assert.Equal(new ChunkKey(0, 0, 2), streamer.currentChunk.Key);
+
+			// A warp moves the centre at once; the next Update there reloads and notifies.
+			streamer.WarpToPosition(25, -3);
+			Assert.Equal((2, -1), (streamer.currentX, streamer.currentY));
+			Assert.Null(streamer.currentChunk);
+			streamer.Update(2, -1);
+			Assert.Equal(3, listener.changes);
+			Assert.Equal(new ChunkKey(2, -1, 2), streamer.currentChunk.Key);
+
+			var failing = new TileChunk(new ChunkKey(0, 0));
+			Assert.False(failing.Load((g, x, y) => x < 5));
+			Assert.False(failing.Ready);
+			Assert.NotEqual(TileChunk.GetChunkID(999, 0, 0), TileChunk.GetChunkID(0, 1, 0));
+		}
+
 		// Job 3: each shape's cells are the union of the rows/columns its name lists (y = 0 is the top row).
 		[Fact]
 		public void ColliderShapesMergeAndColliders()
@@ -272,6 +340,104 @@ namespace Lunar.Tests
 				Assert.Equal(25, CheckEdgeMap(map, false, new HashSet<(int, int, int)>()));
 			}
 			Assert.True(split);
+		}
+
+		class TileView : GameView
+		{
+			public TileChunk chunk;
+			public TileMapRenderer map;
+			public CanvasRenderMode mode = CanvasRenderMode.Render2D;
+			public override void Render(ref RenderAttributes attr)
+			{
+				var a = attr;
+				a.renderMode = mode;
+				if (chunk != null)
+					ChunkBuilder.RenderTile(2, 4, canvas, chunk, 10, 0, Palette.Layer.A, a);
+				if (map != null)
+					map.Render(a);
+			}
+		}
+
+		static Mesh Drawn(GraphicCanvas canvas, string kind)
+		{
+			return canvas.transform.Find("Layers").Find("Output_" + kind).GetComponent<MeshFilter>().sharedMesh;
+		}
+
+		// Lower-left corner of each drawn quad, in world units.
+		static List<(float, float)> Quads(GraphicCanvas canvas)
+		{
+			var v = Drawn(canvas, "Color").vertices;
+			return Enumerable.Range(0, v.Length / 4).Select(q => v.Skip(4 * q).Take(4))
+				.Select(q => (q.Min(p => p.x) / 16 + canvas.Camera.X, q.Min(p => p.y) / 16 + canvas.Camera.Y)).OrderBy(p => p).ToList();
+		}
+
+		// Job 6: tile (2, 4) of a chunk drawn at x + 10 holds pieces 5 and 7, the second with a shadow;
+		// then a streamed map where the loader puts a piece on every tile with (3x + 2y) % 7 == 0.
+		[Fact]
+		public void TilesAndDecalsAreDrawnOnTheCanvas()
+		{
+			var player = StartTests.StartScene(1).FindPlayer(0);
+			var canvas = player.Canvas;
+			var view = new GameObject("tiles").AddComponent<TileView>();
+			view.transform.SetParent(player.transform);
+			StartTests.Frames(1);
+			canvas.Camera.X = 10;
+			canvas.Camera.Y = 2;
+			var terrain = SpriteBank.Instance.FindSprite("terrain").FindLayer("base");
+			view.chunk = new TileChunk(new ChunkKey(1, 0));
+			var group = view.chunk.GetTileAt(2, 4);
+			group.AddPiece(new TilePiece(terrain) { tileID = 5 });
+			group.AddPiece(new TilePiece(terrain) { tileID = 7, HasShadow = true });
+			StartTests.Frames(1);
+
+			var color = Drawn(canvas, "Color");
+			var v = color.vertices;
+			Assert.Equal(8, v.Length);
+			Assert.Equal(new[] { (12f, 4f), (12f, 4f) }, Quads(canvas));
+			Assert.True(v[4].z < v[0].z);
+			Assert.Equal(terrain.FindTile(5).FindFrame(0).Data.area.U1, color.uv.Take(4).Min(u => u.x));
+			Assert.Equal(terrain.FindTile(7).FindFrame(0).Data.area.U1, color.uv.Skip(4).Min(u => u.x));
+			var shade = Drawn(canvas, "Shadow").vertices;
+			Assert.Equal(4, shade.Length);
+			Assert.Equal((4f - 2 - 2) * 16, shade.Min(p => p.y));
+
+			view.chunk = null;
+			Func<int, int, bool> filled = (gx, gy) => ((3 * gx + 2 * gy) % 7 + 7) % 7 == 0;
+			view.map = new TileMapRenderer(player);
+			view.map.streamer = new TileStreamer(c => c.Load((g, x, y) =>
+			{
+				if (filled(c.X * 10 + x, c.Y * 10 + y)) g.AddPiece(new TilePiece(terrain) { tileID = 1 });
+				return true;
+			}));
+			canvas.Camera.X = -13;
+			canvas.Camera.Y = 4;
+			view.map.MarkPos(-7, 7);
+			Assert.Null(view.map.AddDecal(0, 0, null, new SpriteColorScheme()));
+			Assert.NotNull(view.map.AddDecal(-5, 10, terrain, new SpriteColorScheme(), 2));
+			StartTests.Frames(1);
+
+			// The canvas is 320 x 256: 20 x 16 tiles, plus one before and two after on each axis.
+			var tiles = new List<(float, float)>();
+			for (int gy = 4 - 1; gy <= 4 + 17; gy++)
+				for (int gx = -13 - 1; gx <= -13 + 21; gx++)
+					if (filled(gx, gy) && (gx, gy) != (-7, 7))
+						tiles.Add((gx, gy));
+			Assert.True(filled(-7, 7));
+			Assert.Equal(tiles.Append((-5.5f, 9.5f)).OrderBy(p => p), Quads(canvas));
+			StartTests.Frames(8);
+			Assert.Equal(tiles.OrderBy(p => p), Quads(canvas));
+
+			// In 3D each of the 3 x 3 chunks around the camera's chunk (-1, 0) is one mesh object;
+			// moving one chunk east hides the column left two chunks behind.
+			view.mode = CanvasRenderMode.Render3D;
+			StartTests.Frames(1);
+			canvas.Camera.X = -3;
+			StartTests.Frames(1);
+			var objects = canvas.WorldFolder.Cast<Transform>().Where(t => t.name.StartsWith("Chunk_")).ToList();
+			var expected = from cy in new[] { -1, 0, 1 } from cx in new[] { -2, -1, 0, 1 } select "Chunk_" + cx + "_" + cy;
+			Assert.Equal(expected.OrderBy(n => n), objects.Select(t => t.name).OrderBy(n => n));
+			Assert.All(objects, t => Assert.Equal(!t.name.StartsWith("Chunk_-2_"), t.gameObject.activeSelf));
+			Assert.All(objects, t => Assert.NotEmpty(t.GetComponent<MeshFilter>().sharedMesh.vertices));
 		}
 	}
 }
