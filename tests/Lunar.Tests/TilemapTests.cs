@@ -97,6 +97,7 @@ namespace Lunar.Tests
 				}
 			Assert.True(loader.ConvertToChunk(new ChunkKey(0, 0)).GetTileAt(1, 0).Layers[0].FlipVertical);
 		}
+
 		class ChunkListener : ITileStreamerListener
 		{
 			public int changes;
@@ -224,7 +225,7 @@ namespace Lunar.Tests
 			Assert.Equal(16 * 0 + 0, TilesetUtils.CalculateElevationTile(5, 5, sampler, false, out a, out b, out c, out d, out flip));
 			Assert.Equal(new byte[] { 0, 1, 1, 0 }, new[] { a, b, c, d });
 			Assert.True(flip);
-			// Road: cardinals N|W; the piece changes only with the diagonal between the open sides.
+			// Road: cardinals N|W; the piece changes with the SE diagonal, opposite the open sides.
 			Assert.Equal(0, TilesetUtils.CalculateRoadTile(5, 5, sampler));
 			filled.Add((6, 4));
 			Assert.Equal(2, TilesetUtils.CalculateRoadTile(5, 5, sampler));
