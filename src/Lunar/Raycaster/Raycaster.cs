@@ -9,10 +9,7 @@ using Lunar.Utils;
 using Lunar.Core;
 
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Lunar.Audio.Core;
-using UnityEngine.UI;
-using Text = Lunar.Graphics.Text;
 
 namespace Lunar.Raycaster
 {
@@ -144,9 +141,9 @@ namespace Lunar.Raycaster
 					else
 					{
 						//move to target
-						var speed = 3;
-						// Steps 3 units per call on each axis, not scaled by deltaTime. Walking
-						// ends within 1 unit of the target.
+						var speed = 3 * Time.deltaTime;
+						// Steps 3 units per second on each axis. Walking ends within 1 unit of the
+						// target.
 						if (walkX > x)
 						{
 							this.x+=speed;
@@ -189,22 +186,22 @@ namespace Lunar.Raycaster
 							{
 								if (UnityEngine.Random.Range(0, 100) % 2 == 0)
 								{
-									walkX += mapX + UnityEngine.Random.Range(-4, 4);
+									walkX = mapX + UnityEngine.Random.Range(-4, 4);
 									walkY = mapY;
 								}
 								else
 								{
 									walkX = mapX;
-									walkY += mapY + UnityEngine.Random.Range(-4, 4);
+									walkY = mapY + UnityEngine.Random.Range(-4, 4);
 								}
 
 								//try to stay in the same room
-								if (walkX != mapX && walkY != mapY && walkX >= 0 && walkY >= 0 && walkX < raycaster.mapWidth && walkY <= raycaster.mapHeight && curRoom == raycaster.worldMap[walkX, walkY].room)
+								if ((walkX != mapX || walkY != mapY) && walkX >= 0 && walkY >= 0 && walkX < raycaster.mapWidth && walkY < raycaster.mapHeight && curRoom == raycaster.worldMap[walkX, walkY].room)
 								{
 									walking = true;
 								}
 								safety++;
-							} while (safety < 100);
+							} while (!walking && safety < 100);
 						}
 					}
 					else
@@ -256,7 +253,11 @@ namespace Lunar.Raycaster
 						if (Time.time - shootTime > 1 && !shooting && Mathf.Abs(angle) <= 15)
 						{
 							shooting = true;
-							rotation += angle;
+							rotation -= angle;
+							if (rotation < 0)
+							{
+								rotation += 360;
+							}
 							var spriteObj = SpriteBank.Instance.FindSprite(baseSprite + "_shoot");
 							this.layer = spriteObj.FindLayer("base");
 							animationFrames = 7;
@@ -822,9 +823,9 @@ namespace Lunar.Raycaster
 
 					var roomOrder = room != null ? room.order : 0;
 
-					// Floor id cycles through 5 to 8 every four room orders. Example: order 9
+					// Floor id cycles through 5 to 7 every four room orders. Example: order 9
 					// gives 5 + 2 = 7. Ceiling alternates between 6 and 7 every three orders.
-					var floorID = (int)5 + (((int)roomOrder / 4) % 4);
+					var floorID = (int)5 + (((int)roomOrder / 4) % 3);
 					var ceilingID = (int)(6 + (((int)roomOrder / 3) % 2));
 
 					var emissiveRoom = roomOrder % 9 == 8;
@@ -870,7 +871,7 @@ namespace Lunar.Raycaster
 							switch (pixel.hue)
 							{
 								case Hue.Green:
-									solidWall = 1 + (int)(room.order % 3);
+									solidWall = 1 + (int)(roomOrder % 3);
 									if ((mapX + mapY) % 7 == 5)
 									{
 										solidWall = 9;
@@ -967,6 +968,7 @@ namespace Lunar.Raycaster
 					// nothing.
 					while ((spawns > 0) && mask.Count > 0 && sprites.Count < maxSprites)
 					{
+						spawns--;
 						var ck = rand.RandomItem(mask, true);
 						var spriteID = rand.RandomInt(0, DOORID);
 						var spriteX = (ck.X + 0.5f);
@@ -1001,7 +1003,7 @@ namespace Lunar.Raycaster
 								{
 									// No enemies in the entrance, the goal, or rooms whose
 									// previous room is the entrance.
-									if (room != planner.entrance && room != planner.goal && room.previous != planner.entrance)
+									if (room != planner.entrance && room != planner.goal && room?.previous != planner.entrance)
 									{
 										// Coordinates end in .5, so % 2 is 0.5 or 1.5. This picks
 										// the sprite by cell parity.
@@ -1029,7 +1031,7 @@ namespace Lunar.Raycaster
 		}
 
 		/// <summary>
-		/// Sets wallID to 0 on every cell of the room, interior walls included. Frames are left as
+		/// Sets wallID to 0 on every door cell of the room, opening its doors. Frames are left as
 		/// they were.
 		/// </summary>
 		public void UnlockRoom(LayoutRoom lockedRoom)
@@ -1038,7 +1040,7 @@ namespace Lunar.Raycaster
 			{
 				for (int x = 0; x < this.mapWidth; x++)
 				{
-					if (this.worldMap[x, y].room == lockedRoom)
+					if (this.worldMap[x, y].room == lockedRoom && this.worldMap[x, y].wallID == DOORID)
 					{
 						this.worldMap[x, y].wallID = 0;
 					}
@@ -1597,7 +1599,7 @@ namespace Lunar.Raycaster
 				}
 
 				//draw wall
-				for (int y = drawStart; y < drawEnd; y++)
+				for (int y = drawStart; y <= drawEnd; y++)
 				{
 
 					// Iterate in place
