@@ -5,6 +5,7 @@ using System.Linq;
 using Lunar.Audio.Core;
 using Lunar.Audio.Midi;
 using Lunar.Audio.Midi.Event;
+using Lunar.MIDI;
 using Lunar.Music;
 using Lunar.Tests;
 using Lunar.Utils;
@@ -104,6 +105,44 @@ public class AudioTests : IDisposable
 		Assert.Equal((1, 72, 80), (t[1].Channel, t[1].Data1, t[1].Data2));
 		Assert.Equal(48, t[2].Data1);
 		Assert.Equal(new byte[] { 0x43, 0xF7 }, Assert.IsType<SystemExclusiveEvent>(t[3]).Data);
+	}
+
+	// Job 5: the parser reads back a song's export: names, tempo, program and the bar's notes.
+	[Fact]
+	public void MidiFileReadsBackWhatSongExportWrote()
+	{
+		var song = new Song("demo");
+		var flute = song.AddTrack(Instrument.Flute, 5);
+		var section = song.AddSection("A");
+		section.AddBar(new MusicalScale(MusicalTone.A, MusicalScaleType.Minor), MusicalDegree.I, 120).SetPattern(flute, new SimpleOctave());
+		song.SetOrder(section, 0);
+		Directory.CreateDirectory(Root);
+		string cwd = Directory.GetCurrentDirectory();
+		try
+		{
+			Directory.SetCurrentDirectory(Root);
+			song.Export();
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(cwd);
+		}
+
+		var file = new MidiFile(Path.Combine(Root, "export.mid"));
+		Assert.Equal((1, 2), (file.Format, file.Tracks.Length));
+		var meta = file.Tracks[0];
+		Assert.Equal("demo", Assert.IsType<MetaTextEvent>(meta[0]).Text);
+		Assert.Equal(60000000 / 120, meta.OfType<MetaNumberEvent>().Single(e => e.MetaStatus == 0x51).Value);
+		Assert.Equal(0x2F, ((MetaEvent)meta.Last()).MetaStatus);
+
+		var notes = file.Tracks[1];
+		Assert.Equal("Flute", Assert.IsType<MetaTextEvent>(notes[0]).Text);
+		Assert.Equal((0xC0, 0, (int)Instrument.Flute), (notes[1].Command, notes[1].Channel, notes[1].Data1));
+		int tick = 0;
+		var timed = notes.Select(e => (tick += e.DeltaTime, e)).Where(x => x.e.Channel == 0 && x.e.Command != 0xC0).ToList();
+		int a5 = MusicUtils.GetNoteMidiValue(MusicalTone.A, 5);
+		Assert.Equal(new[] { (0, 0x90, a5), (0, 0x90, a5 + 12), (4 * file.Division, 0x80, a5), (4 * file.Division, 0x80, a5 + 12) },
+			timed.Select(x => (x.Item1, x.e.Command, x.e.Data1)));
 	}
 
 	// Job 1: pooled effects with their pitch and volume; a busy or reserved emitter is not reused.
@@ -219,5 +258,49 @@ public class AudioTests : IDisposable
 		Assert.True(streamer.PlaySong(song, true));
 		blocks = Enumerable.Range(0, 10).Select(i => Output()).ToArray();
 		Assert.InRange(Frequency(blocks[9]), 438, 442);
+	}
+
+	// Job 4: the bar lasts as long as the longest clip at its transposed pitch; an intensity change
+	// blends the volumes over the rest of the bar, and a fade scales them once per frame.
+	[Fact]
+	public void DynamicMusicBarsFollowClipsAndTranspositionAndBlendIntensity()
+	{
+		WriteWav("Sounds/Loops/drums", 4);
+		WriteWav("Sounds/Loops/bass", 2);
+		AudioManager.BGM_Volume = 0.5f;
+		var levels = new Dictionary<DynamicMusicIntensity, float[]> {
+			{ DynamicMusicIntensity.Medium, new[] { 0.6f, 0.4f } }, { DynamicMusicIntensity.Intense, new[] { 1.0f, 0.8f } } };
+		var barStarts = new Dictionary<int, float>();
+		var music = new DynamicMusic(new Clock());
+		TrackControllerDelegate controller = (int track, int bar, DynamicMusicIntensity intensity, ref DynamicMusicTrackParameters p) => {
+			if (!barStarts.ContainsKey(bar)) barStarts[bar] = Time.time;
+			p.sampleName = track == 0 ? "drums" : "bass";
+			p.volume = levels[intensity][track];
+		};
+		music.AddTrack(true, controller);
+		music.AddTrack(false, controller);
+		music.SetTransposeCallback(bar => bar == 1 ? 12 : 0);
+		music.Play();
+		var drums = Source(null, "drums");
+		var bass = Source(null, "bass");
+		Assert.Equal((0.3f, 0.2f), (drums.volume, bass.volume));
+
+		// 1.5 s into the 4 s bar the blend takes the remaining 2.5 s: halfway at 2.75 s.
+		Frames(6, music.Update);
+		music.SetIntensity(DynamicMusicIntensity.Intense);
+		Frames(5, music.Update);
+		Assert.Equal(0.5f * (0.6f + 1.0f) / 2, drums.volume, 4);
+		Assert.Equal(0.5f * (0.4f + 0.8f) / 2, bass.volume, 4);
+
+		// Bar 1 is an octave up: pitch 2 halves the bar to 2 s.
+		Frames(5, music.Update);
+		Assert.Equal(4.0f, barStarts[1]);
+		Assert.Equal((2.0f, 2.0f), (drums.pitch, bass.pitch));
+		music.FadeVolume(0.5f);
+		Frames(1, music.Update);
+		Assert.Equal(1.0f * 0.75f * 0.5f, drums.volume, 4);
+		Frames(7, music.Update);
+		Assert.Equal(6.0f, barStarts[2]);
+		Assert.Equal((1.0f, 1.0f * 0.5f * 0.5f), (drums.pitch, drums.volume));
 	}
 }
