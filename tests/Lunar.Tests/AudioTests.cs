@@ -172,6 +172,8 @@ public class AudioTests : IDisposable
 	[Fact]
 	public void PositionalEffectPansAndFadesByScreenPosition()
 	{
+		// The scene loads the sprite bank once for all tests: from the repository's resources.
+		Resources.Folder = null;
 		var player = StartTests.StartScene(1).FindPlayer(0);
 		StartTests.Frames(1);
 		Resources.Folder = Root;
