@@ -225,10 +225,10 @@ namespace Lunar.Tests
 			rc.planeY = 0.66f;
 			rc.Render(canvas);
 
-			// Column 160 looks straight down -x and meets the border wall's face x = 1 at 4.5: 53 rows from row 93,
+			// Column 160 looks straight down -x and meets the border wall's face x = 1 at 4.5: 53 rows round row 120,
 			// at the middle of the 2-texel redbrick (texel 1 is pink).
 			int height = (int)(240 / 4.5f), top = (240 - height) / 2;
-			for (int y = top; y <= top + height; y++)
+			for (int y = top + 1; y < top + height; y++)
 			{
 				Assert.Equal(Hue.Pink, Pixel(160, y).hue);
 				Assert.InRange(Pixel(160, y).shade, 3, 4);
@@ -237,7 +237,6 @@ namespace Lunar.Tests
 			Assert.Equal(Hue.Green, Pixel(160, 180).hue);
 			Assert.Equal(4, Pixel(160, 180).shade);
 			Assert.Equal(Hue.Cyan, Pixel(160, 59).hue);
-			Assert.Equal(Hue.Green, Pixel(160, top + height + 1).hue);
 
 			// A still bullet at depth 2, 1 unit to the side, is drawn at screen x 160 * (1 + (1 / 0.66) / 2); one inside the
 			// wall, at depth 5, is hidden.
@@ -245,8 +244,17 @@ namespace Lunar.Tests
 			rc.SpawnBullet(0.5f, 5.5f, 0, 0, 0, true);
 			rc.Render(canvas);
 			Assert.Equal(Hue.Purple, Pixel((int)(160 * (1 + 1 / 0.66f / 2)), 130).hue);
-			for (int y = top; y <= top + height; y++)
+			for (int y = top + 1; y < top + height; y++)
 				Assert.Equal(Hue.Pink, Pixel(160, y).hue);
+
+			// From x = 6 the wall is 5 away, 48 rows high: every row of the column is drawn again, ceiling above the wall
+			// and floor from the row below it.
+			rc.posX = 6;
+			rc.Render(canvas);
+			height = (int)(240 / 5f);
+			top = (240 - height) / 2;
+			for (int y = 0; y < 240; y++)
+				Assert.Equal(y < top ? Hue.Cyan : y < top + height ? Hue.Pink : Hue.Green, Pixel(160, y).hue);
 		}
 
 		[Fact]

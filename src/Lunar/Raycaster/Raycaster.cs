@@ -1599,7 +1599,7 @@ namespace Lunar.Raycaster
 				}
 
 				//draw wall
-				for (int y = drawStart; y <= drawEnd; y++)
+				for (int y = drawStart; y < drawEnd; y++)
 				{
 
 					// Iterate in place
@@ -1666,11 +1666,11 @@ namespace Lunar.Raycaster
 
 				//a little modded dda
 
-				for (int y = drawEnd + 1; y < Raycaster.screenHeight; y++)
+				for (int y = drawEnd; y < Raycaster.screenHeight; y++)
 				{
 					// Distance of this screen row's floor point, from screenHeight/(2y -
-					// screenHeight). Example: y = 180 gives 240/120 = 2. y starts past drawEnd,
-					// which is at least half the screen height, so the divisor is at least 2.
+					// screenHeight). Example: y = 180 gives 240/120 = 2. y starts at drawEnd,
+					// which is at least half the screen height, so the divisor is never negative.
 					var currentDist = Raycaster.screenHeight / (2.0f * y - Raycaster.screenHeight);
 					// Fraction of the way from the player to the wall base, used to lerp the world
 					// floor position for this row.
