@@ -254,10 +254,6 @@ namespace Lunar.Raycaster
 						{
 							shooting = true;
 							rotation -= angle;
-							if (rotation < 0)
-							{
-								rotation += 360;
-							}
 							var spriteObj = SpriteBank.Instance.FindSprite(baseSprite + "_shoot");
 							this.layer = spriteObj.FindLayer("base");
 							animationFrames = 7;
