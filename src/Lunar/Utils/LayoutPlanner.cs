@@ -59,7 +59,7 @@ namespace Lunar.Utils
 					continue;
 				}
 				var room = new LayoutRoom() { order = _rooms.Count, previous = next.Value };
-				if (keyHolders.Count > 0 && rand.RandomInt(0, 4) == 0)
+				if (rand.RandomInt(0, 4) == 0)
 				{
 					room.locked = new LayoutKey() { order = keyCount++ };
 					rand.RandomItem(keyHolders, true).contains = room.locked;
