@@ -307,40 +307,34 @@ namespace Lunar.Tests
 			return seen.Count;
 		}
 
-		// Job 5: N = 1, E = 2, S = 4, W = 8; exits sit one cell outside the grid.
+		// Job 5: N = 1, E = 2, S = 4, W = 8; exits sit one cell outside the grid. Generate alone leaves some cells
+		// unreachable for some seed; FixConnectivity joins them, across the borders where the map wraps.
 		[Fact]
-		public void WangEdgeMapWithExitsReachesEveryCell()
+		public void WangEdgeMapsWithExitsOrWrapReachEveryCell()
 		{
-			var map = new WangEdgeMap(6, 5, 11, false, false);
-			map.AddExit(-1, 2);
-			map.AddExit(3, 5);
-			map.Generate();
-			map.FixConnectivity();
-			Assert.Equal(30, CheckEdgeMap(map, false, new HashSet<(int, int, int)> { (0, 2, 3), (3, 4, 2) }));
-			Assert.Equal(-1, map.GetTileAt(-1, 2).tileID);
-		}
-
-		[Fact]
-		public void WangEdgeMapWrapsAndJoinsSeparateAreas()
-		{
-			foreach (int seed in new[] { 1, 2, 3 })
+			foreach (bool wrap in new[] { false, true })
 			{
-				var wrapped = new WangEdgeMap(4, 3, seed, true, true);
-				wrapped.Generate();
-				wrapped.FixConnectivity();
-				Assert.Equal(12, CheckEdgeMap(wrapped, true, new HashSet<(int, int, int)>()));
+				bool split = false;
+				for (int seed = 0; seed < 20 && !split; seed++)
+				{
+					var map = new WangEdgeMap(6, 5, seed, wrap, wrap);
+					var exits = new HashSet<(int, int, int)>();
+					if (!wrap)
+					{
+						map.AddExit(-1, 2);
+						map.AddExit(3, 5);
+						exits.UnionWith(new[] { (0, 2, 3), (3, 4, 2) });
+					}
+					map.Generate();
+					split = CheckEdgeMap(map, wrap, exits) < 30;
+					map.FixConnectivity();
+					Assert.Equal(30, CheckEdgeMap(map, wrap, exits));
+					Assert.Equal(-1, map.GetTileAt(-1, 2).tileID);
+					Assert.Equal(wrap, Enumerable.Range(0, 5).Any(y => (map.GetTileAt(5, y).tileID & 2) != 0)
+						&& Enumerable.Range(0, 6).Any(x => (map.GetTileAt(x, 0).tileID & 1) != 0));
+				}
+				Assert.True(split);
 			}
-			// Generate alone leaves some cells unreachable for some seed; FixConnectivity joins them.
-			bool split = false;
-			for (int seed = 0; seed < 20 && !split; seed++)
-			{
-				var map = new WangEdgeMap(5, 5, seed, false, false);
-				map.Generate();
-				split = CheckEdgeMap(map, false, new HashSet<(int, int, int)>()) < 25;
-				map.FixConnectivity();
-				Assert.Equal(25, CheckEdgeMap(map, false, new HashSet<(int, int, int)>()));
-			}
-			Assert.True(split);
 		}
 
 		class TileView : GameView
