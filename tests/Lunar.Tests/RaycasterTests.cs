@@ -225,8 +225,8 @@ namespace Lunar.Tests
 			rc.planeY = 0.66f;
 			rc.Render(canvas);
 
-			// Column 160 looks straight down -x and meets the border wall's face x = 1 at 4.5: 53 rows round row 120,
-			// at the middle of the 2-texel redbrick (texel 1 is pink).
+			// Column 160 looks straight down -x and meets the border wall's face x = 1 at 4.5: 53 rows from row 93 (the ceiling
+			// mirrored from floor row 146 covers the first), at the middle of the 2-texel redbrick (texel 1 is pink).
 			int height = (int)(240 / 4.5f), top = (240 - height) / 2;
 			for (int y = top + 1; y < top + height; y++)
 			{
