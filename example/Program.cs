@@ -43,7 +43,7 @@ namespace Lunar.Example
 
 		static int DrawnSprites(GraphicCanvas canvas)
 		{
-			var output = canvas.transform.Find("Layers").Find("Output_Color");
+			var output = canvas.transform.FindChild("Layers").FindChild("Output_Color");
 			return output.GetComponent<MeshFilter>().sharedMesh.vertices.Length / 4;
 		}
 

@@ -22,6 +22,6 @@ namespace UnityEngine
 
 	public static class AudioSettings
 	{
-		public static int outputSampleRate { get; set; } = 48000;
+		public static int outputSampleRate { get; } = 48000;
 	}
 }

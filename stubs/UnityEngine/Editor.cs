@@ -15,8 +15,7 @@ namespace UnityEngine
 
 	public class GUIContent
 	{
-		public string text;
-		public GUIContent(string text) { this.text = text; }
+		public GUIContent(string text) { }
 	}
 
 	public enum EventType { Repaint = 7, Layout = 8 }
@@ -24,6 +23,6 @@ namespace UnityEngine
 	public class Event
 	{
 		public EventType type = EventType.Layout;
-		public static Event current { get; set; } = new Event();
+		public static Event current { get; } = new Event();
 	}
 }

@@ -8,13 +8,10 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// Plays the engine's player loop for a host program or a test: Frame advances Time and sends
-	/// Start (once), FixedUpdate, Update and LateUpdate to every active and enabled MonoBehaviour,
-	/// then renders the enabled cameras.
+	/// Start (once), FixedUpdate, Update and LateUpdate to every active and enabled MonoBehaviour.
 	/// </summary>
 	public static class HostLoop
 	{
-		internal static bool inFrame;
-		internal static readonly List<Object> pendingDestroy = new List<Object>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		public static void Frame(float deltaTime)
@@ -24,7 +21,6 @@ namespace UnityEngine
 			Time.unscaledTime += deltaTime;
 			Time.deltaTime = deltaTime * Time.timeScale;
 			Time.time += Time.deltaTime;
-			inFrame = true;
 			try
 			{
 				var list = Behaviours();
@@ -33,16 +29,9 @@ namespace UnityEngine
 				foreach (var message in new[] { "FixedUpdate", "Update", "LateUpdate" })
 					foreach (var b in list)
 						if (Live(b) && b.started) Send(b, message);
-				foreach (var go in GameObject.all.ToArray())
-					foreach (var c in go.components.ToArray())
-						if (c is Camera cam && cam.enabled && go.activeInHierarchy && !cam.destroyed) cam.Render();
 			}
 			finally
 			{
-				inFrame = false;
-				var pending = pendingDestroy.ToArray();
-				pendingDestroy.Clear();
-				foreach (var o in pending) Object.DestroyImmediate(o);
 				Input.EndFrame();
 			}
 		}
@@ -63,7 +52,6 @@ namespace UnityEngine
 			foreach (var go in GameObject.all.ToArray())
 				if (go.transform.parent == null) Object.DestroyImmediate(go);
 			GameObject.all.Clear();
-			pendingDestroy.Clear();
 			Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0;
 			Time.timeScale = 1;
 			Application.isPlaying = false;
@@ -106,7 +94,7 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float unscaledTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
-		public static float timeScale { get; set; } = 1;
+		public static float timeScale { get; internal set; } = 1;
 
 		/// <summary>Real seconds since start.</summary>
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }

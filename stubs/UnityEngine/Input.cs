@@ -1,17 +1,16 @@
-// A stand-in for the Unity engine: screen, keys and mouse as the host sets them (none pressed by default).
+// A stand-in for the Unity engine: screen and keys as the host sets them (none pressed by default; no mouse).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum KeyCode { None = 0, Return = 13, Escape = 27, A = 'a', C = 'c', D = 'd', E = 'e', Q = 'q', S = 's', U = 'u', W = 'w', X = 'x', Z = 'z', UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
 
-	/// <summary>Keys and mouse buttons the host sets; a press counts as "down" until HostLoop.Frame ends the frame.</summary>
+	/// <summary>Keys the host sets; a press counts as "down" until HostLoop.Frame ends the frame. No mouse moves or clicks.</summary>
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
-		static readonly HashSet<int> buttons = new HashSet<int>(), buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
 
-		public static Vector3 mousePosition { get; set; }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
 		/// <summary>Host side: presses or releases a key.</summary>
 		public static void SetKey(KeyCode key, bool pressed)
@@ -20,19 +19,12 @@ namespace UnityEngine
 			else if (!pressed) keys.Remove(key);
 		}
 
-		/// <summary>Host side: presses or releases a mouse button.</summary>
-		public static void SetMouseButton(int button, bool pressed)
-		{
-			if (pressed && buttons.Add(button)) buttonsDown.Add(button);
-			else if (!pressed && buttons.Remove(button)) buttonsUp.Add(button);
-		}
-
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
-		public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
 
-		internal static void EndFrame() { keysDown.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); }
-		internal static void Clear() { EndFrame(); keys.Clear(); buttons.Clear(); mousePosition = Vector3.zero; }
+		internal static void EndFrame() { keysDown.Clear(); }
+		internal static void Clear() { EndFrame(); keys.Clear(); }
 	}
 
 	public static class Screen

@@ -15,8 +15,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class RangeAttribute : Attribute
 	{
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+		public RangeAttribute(float min, float max) { }
 	}
 
 	public class UnityException : Exception
@@ -47,14 +46,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Object other ? this == other : (o == null && IsNull(this)); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return (this is Component c ? c.name : name) + " (" + GetType().FullName + ")"; }
-
-		/// <summary>Destroys at the end of the running frame (at once outside a frame).</summary>
-		public static void Destroy(Object obj)
-		{
-			if (HostLoop.inFrame) HostLoop.pendingDestroy.Add(obj);
-			else DestroyImmediate(obj);
-		}
 
 		public static void DestroyImmediate(Object obj)
 		{
@@ -344,22 +335,13 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-		/// <summary>A direct child by name, or a path of names separated by '/'.</summary>
-		public Transform Find(string n)
+		/// <summary>The first direct child of that name, or null.</summary>
+		public Transform FindChild(string n)
 		{
-			Transform t = this;
-			foreach (var part in n.Split('/'))
-			{
-				Transform next = null;
-				foreach (var c in t.children)
-					if (c.name == part) { next = c; break; }
-				if (next == null) return null;
-				t = next;
-			}
-			return t;
+			foreach (var c in children)
+				if (c.name == n) return c;
+			return null;
 		}
-
-		public Transform FindChild(string n) { return Find(n); }
 
 		Vector3 lossyScale
 		{

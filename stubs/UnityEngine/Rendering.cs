@@ -33,12 +33,8 @@ namespace UnityEngine
 		public float depth { get; set; }
 		public RenderTexture targetTexture { get; set; }
 
-		/// <summary>Draws nothing (the renderer is not rebuilt); sends OnPostRender to the scripts on this object.</summary>
-		public void Render()
-		{
-			foreach (var c in gameObject.components.ToArray())
-				if (c is MonoBehaviour b && b.enabled && b.awoken) HostLoop.Send(b, "OnPostRender");
-		}
+		/// <summary>Draws nothing: the renderer is not rebuilt.</summary>
+		public void Render() { }
 	}
 
 	public class Shader : Object
@@ -47,33 +43,25 @@ namespace UnityEngine
 		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
-	/// <summary>A property bag: what is set can be read back.</summary>
+	/// <summary>Holds the vectors set on it (read back with GetVector); nothing reads its other properties.</summary>
 	public class Material : Object
 	{
-		readonly Dictionary<string, object> values = new Dictionary<string, object>();
-		readonly HashSet<string> keywords = new HashSet<string>();
+		readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 
-		public Material(Shader shader) { this.shader = shader; }
+		public Material(Shader shader) { }
 
-		public Shader shader { get; set; }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public Texture mainTexture { get; set; }
 
-		T Get<T>(string key, T fallback) { return values.TryGetValue(key, out var v) ? (T)v : fallback; }
-
-		public void SetTexture(string key, Texture value) { values[key] = value; }
-		public Texture GetTexture(string key) { return Get<Texture>(key, null); }
-		public void SetVector(string key, Vector4 value) { values[key] = value; }
-		public Vector4 GetVector(string key) { return Get(key, default(Vector4)); }
-		public void SetColor(string key, Color value) { values[key] = value; }
-		public Color GetColor(string key) { return Get(key, Color.clear); }
-		public void SetFloat(string key, float value) { values[key] = value; }
-		public float GetFloat(string key) { return Get(key, 0f); }
-		public void SetInt(string key, int value) { values[key] = (float)value; }
-		public int GetInt(string key) { return (int)Get(key, 0f); }
-		public Vector2 GetTextureScale(string key) { return Get(key + "_ST", new Vector2(1, 1)); }
-		public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-		public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
+		public void SetTexture(string key, Texture value) { }
+		public void SetVector(string key, Vector4 value) { vectors[key] = value; }
+		public Vector4 GetVector(string key) { return vectors.TryGetValue(key, out var v) ? v : default(Vector4); }
+		public void SetColor(string key, Color value) { }
+		public void SetFloat(string key, float value) { }
+		public void SetInt(string key, int value) { }
+		/// <summary>Nothing sets a texture scale: (1, 1).</summary>
+		public Vector2 GetTextureScale(string key) { return new Vector2(1, 1); }
+		public void EnableKeyword(string keyword) { }
+		public void DisableKeyword(string keyword) { }
 	}
 
 	public class MeshFilter : Component

@@ -94,8 +94,6 @@ namespace UnityEngine
 
 		internal TextAsset(string name, byte[] data) { this.name = name; this.data = data; }
 
-		public byte[] bytes { get { return (byte[])data.Clone(); } }
-
 		/// <summary>The bytes as UTF-8 text (a byte order mark is dropped).</summary>
 		public string text
 		{

@@ -46,7 +46,7 @@ public class AudioTests : IDisposable
 	static AudioSource Source(string child, string clip = null)
 	{
 		var t = AudioManager.Instance.transform;
-		var sources = (child == null ? t.Find("Emitters").Cast<Transform>() : new[] { t.Find(child) }).Select(c => c.GetComponent<AudioSource>());
+		var sources = (child == null ? t.FindChild("Emitters").Cast<Transform>() : new[] { t.FindChild(child) }).Select(c => c.GetComponent<AudioSource>());
 		return sources.Single(s => clip == null || (s.clip != null && s.clip.name == clip));
 	}
 

@@ -272,7 +272,7 @@ namespace Lunar.Tests
 			// The circle's segments lie on its radius.
 			for (int s = 16; s < v.Length; s += 4)
 			{
-				var c = (v[s] + v[s + 1] + v[s + 2] + v[s + 3]) / 4;
+				var c = (v[s] + v[s + 1] + v[s + 2] + v[s + 3]) * 0.25f;
 				Assert.InRange(Mathf.Sqrt((c.x - 20) * (c.x - 20) + (c.y - 10) * (c.y - 10)), 9.9f, 10f);
 			}
 

@@ -48,7 +48,7 @@ namespace Lunar.Tests
 		/// </summary>
 		public static Vector3[] DrawnVertices(GraphicCanvas canvas)
 		{
-			var output = canvas.transform.Find("Layers").Find("Output_Color");
+			var output = canvas.transform.FindChild("Layers").FindChild("Output_Color");
 			return output.GetComponent<MeshFilter>().sharedMesh.vertices;
 		}
 
@@ -192,7 +192,7 @@ namespace Lunar.Tests
 			var expected = new[] { left + width, left };
 			for (int id = 0; id < 2; id++)
 			{
-				var output = manager.Composer.transform.Find("Output_" + id);
+				var output = manager.Composer.transform.FindChild("Output_" + id);
 				var size = output.GetComponent<MeshRenderer>().material.GetVector("_Size");
 				Assert.Equal(new Vector4(width, height, expected[id], bottom), size);
 

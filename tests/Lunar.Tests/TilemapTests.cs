@@ -361,7 +361,7 @@ namespace Lunar.Tests
 
 		static Mesh Drawn(GraphicCanvas canvas, string kind)
 		{
-			return canvas.transform.Find("Layers").Find("Output_" + kind).GetComponent<MeshFilter>().sharedMesh;
+			return canvas.transform.FindChild("Layers").FindChild("Output_" + kind).GetComponent<MeshFilter>().sharedMesh;
 		}
 
 		// Lower-left corner of each drawn quad, in world units.

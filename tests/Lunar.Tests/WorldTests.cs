@@ -359,7 +359,7 @@ namespace Lunar.Tests
 		/// </summary>
 		static List<float[]> Quads(GraphicCanvas canvas)
 		{
-			var mesh = canvas.transform.Find("Layers").Find("Output_Color").GetComponent<MeshFilter>().sharedMesh;
+			var mesh = canvas.transform.FindChild("Layers").FindChild("Output_Color").GetComponent<MeshFilter>().sharedMesh;
 			var quads = new List<float[]>();
 			for (int i = 0; i + 3 < mesh.vertices.Length; i += 4)
 			{
