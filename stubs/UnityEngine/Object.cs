@@ -71,25 +71,24 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)(Object)Instantiate((GameObject)(Object)original); }
 
 		/// <summary>
-		/// Clones a GameObject (or a component's GameObject) with its children: public and [SerializeField] fields
-		/// of each component are copied, references into the copied hierarchy point to the copies, and the
-		/// clone's name gets "(Clone)".
+		/// Clones a GameObject with its children at the root, where the original is in the world: public and
+		/// [SerializeField] fields of each component are copied, references into the copied hierarchy point to
+		/// the copies, and the clone's name gets "(Clone)".
 		/// </summary>
-		public static Object Instantiate(Object original)
+		static GameObject Instantiate(GameObject srcRoot)
 		{
-			var srcRoot = original is Component oc ? oc.gameObject : original as GameObject;
-			if (srcRoot == null) throw new ArgumentException("Instantiate needs a GameObject or a component.");
 			var map = new Dictionary<Object, Object>();
-			var clone = CloneTree(srcRoot, map, srcRoot.transform.parent);
+			var clone = CloneTree(srcRoot, map, null);
+			clone.transform.position = srcRoot.transform.position;
 			clone.name = srcRoot.name + "(Clone)";
 			foreach (var pair in map)
 				if (pair.Key is Component src && !(src is Transform))
 					CopyFields(src, pair.Value, map);
 			clone.Activate();
-			return original is Component ? map[original] : clone;
+			return clone;
 		}
 
 		static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, Transform parent)
