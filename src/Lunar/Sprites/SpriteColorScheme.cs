@@ -29,11 +29,11 @@ namespace Lunar.Sprites
 		public static SpriteColorScheme Default => Colorize(Hue.None, 0);
 
 		/// <summary>
-		/// Every channel gets the hue and the shade, clamped to the sbyte range.
+		/// Every channel gets the hue and the shade.
 		/// </summary>
 		public static SpriteColorScheme Colorize(Hue hue, int shade)
 		{
-			var color = new SpriteColor(hue, (sbyte)Math.Clamp(shade, sbyte.MinValue, sbyte.MaxValue));
+			var color = new SpriteColor(hue, (sbyte)shade);
 			return new SpriteColorScheme { firstChannel = color, secondChannel = color, thirdChannel = color, fourthChannel = color };
 		}
 

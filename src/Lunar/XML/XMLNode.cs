@@ -20,7 +20,7 @@ namespace Lunar.XML
 		/// <summary>
 		/// The element's own text, trimmed.
 		/// </summary>
-		public string Value { get; set; }
+		public string Value { get; }
 
 		public List<XMLNode> Children => _children;
 

@@ -14,7 +14,7 @@ namespace Lunar.XML
 		/// </summary>
 		public static XMLNode ReadFromString(string text)
 		{
-			return Convert(XDocument.Parse(text.TrimStart('\uFEFF')).Root);
+			return Convert(XDocument.Parse(text).Root);
 		}
 
 		/// <summary>
