@@ -13,20 +13,16 @@ namespace Lunar.Audio.Midi {
         private byte[] d;
         private int p;
 
-        public int Format { get; private set; }
         public int Division { get; private set; }
         public MidiEvent[][] Tracks { get; private set; }
 
         public MidiFile(string path) {
             d = File.ReadAllBytes(path);
-            if(Encoding.ASCII.GetString(d, 0, 4) != "MThd") throw new InvalidDataException("Not a MIDI file: " + path);
-            p = 8;
-            Format = ReadInt(2);
+            p = 10;
             Tracks = new MidiEvent[ReadInt(2)][];
             Division = ReadInt(2);
             p = 8 + ReadIntAt(4, 4);
             for(int t = 0; t < Tracks.Length; t++) {
-                if(Encoding.ASCII.GetString(d, p, 4) != "MTrk") throw new InvalidDataException("Missing track " + t + ": " + path);
                 p += 4;
                 int end = ReadInt(4) + p;
                 Tracks[t] = ReadTrack(end);
