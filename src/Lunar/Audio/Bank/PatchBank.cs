@@ -14,18 +14,14 @@ namespace Lunar.Audio.Bank {
 	public class PatchBank {
 		private Dictionary<int, Patch> _patches = new Dictionary<int, Patch>();
 
-		public string Name { get; private set; }
+		public PatchBank(string path) { Read(File.ReadAllText(path)); }
 
-		public PatchBank(string path) : this(Path.GetFileNameWithoutExtension(path), File.ReadAllText(path)) { }
+		public PatchBank(TextAsset asset) { Read(asset.text); }
 
-		public PatchBank(TextAsset asset) : this(asset.name, asset.text) { }
-
-		private PatchBank(string name, string text) {
-			Name = name;
+		private void Read(string text) {
 			foreach(string line in text.Split('\n')) {
 				string[] f = line.Split(new[] { ' ', '\t', '\r' }, StringSplitOptions.RemoveEmptyEntries);
 				if(f.Length == 0 || f[0].StartsWith("#")) continue;
-				if(f.Length < 8) throw new InvalidDataException("Bank " + name + ": short line: " + line);
 				Patch p = new Patch();
 				p.Name = f[2];
 				p.Waveform = (Waveform)Enum.Parse(typeof(Waveform), f[3], true);
