@@ -16,7 +16,6 @@ namespace Lunar.Audio.Sequencer {
 		private MidiMessage[] events;
 		private int[] times;
 		private int index;
-		private bool[] muted = new bool[16];
 
 		public bool loop;
 
@@ -76,12 +75,11 @@ namespace Lunar.Audio.Sequencer {
 			index = 0;
 		}
 
+		/// <summary>
+		/// Nothing mutes a channel, so none is muted.
+		/// </summary>
 		public bool IsChannelMuted(int channel) {
-			return muted[channel];
-		}
-
-		public void SetMute(int channel, bool value) {
-			muted[channel] = value;
+			return false;
 		}
 
 		public void FillMidiEventQueue() {
@@ -90,9 +88,7 @@ namespace Lunar.Audio.Sequencer {
 			for(int i = 0; i < synth.MicroBufferCount; i++) {
 				int limit = CurrentTime + (i + 1) * size;
 				for(; index < events.Length && times[index] < limit; index++) {
-					MidiMessage m = events[index];
-					if(muted[m.Channel] && m.Command == 0x90) continue;
-					synth.midiEventQueue.Enqueue(m);
+					synth.midiEventQueue.Enqueue(events[index]);
 					synth.midiEventCounts[i]++;
 				}
 			}
