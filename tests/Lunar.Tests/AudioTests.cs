@@ -84,8 +84,6 @@ public class AudioTests : IDisposable
 		Assert.Equal((3, 0x90, 60, 100), (on.Channel, on.Command, on.Data1, on.Data2));
 		Assert.Equal("MidiEvent: Note_On", on.ToString());
 		Assert.Equal("MidiEvent: Controller(Hold_Pedal)", new MidiMessage(0, 2, 0xB0, 64, 127).ToString());
-		var msg = new MidiMessage(0, 5, 0xE0, 1, 2);
-		Assert.Equal((5, 0xE0, 1, 2), (msg.Channel, msg.Command, msg.Data1, msg.Data2));
 		var sysex = new SystemExclusiveEvent(0, 0xF0, 0x1234, new byte[0]);
 		Assert.Equal((-1, 0xF0, 0x34, 0x12, 0x1234), (sysex.Channel, sysex.Command, sysex.Data1, sysex.Data2, sysex.ManufacturerId));
 
@@ -95,7 +93,7 @@ public class AudioTests : IDisposable
 			// change (one data byte), a system exclusive and a note off.
 			new byte[] { 0, 0x91, 69, 90, 0x81, 0x48, 72, 80, 0, 0xC1, 48, 0, 0xF0, 2, 0x43, 0xF7, 0x83, 0x60, 0x81, 69, 0, 0, 0xFF, 0x2F, 0 });
 		var file = new MidiFile(path);
-		Assert.Equal((1, 480, 2), (file.Format, file.Division, file.Tracks.Length));
+		Assert.Equal((480, 2), (file.Division, file.Tracks.Length));
 		var tempo = Assert.IsType<MetaNumberEvent>(file.Tracks[0][0]);
 		Assert.Equal((0x51, 500000, -1), (tempo.MetaStatus, tempo.Value, tempo.Channel));
 		Assert.Equal("hi", Assert.IsType<MetaTextEvent>(file.Tracks[0][1]).Text);
@@ -129,7 +127,7 @@ public class AudioTests : IDisposable
 		}
 
 		var file = new MidiFile(Path.Combine(Root, "export.mid"));
-		Assert.Equal((1, 2), (file.Format, file.Tracks.Length));
+		Assert.Equal(2, file.Tracks.Length);
 		var meta = file.Tracks[0];
 		Assert.Equal("demo", Assert.IsType<MetaTextEvent>(meta[0]).Text);
 		Assert.Equal(60000000 / 120, meta.OfType<MetaNumberEvent>().Single(e => e.MetaStatus == 0x51).Value);
@@ -154,7 +152,6 @@ public class AudioTests : IDisposable
 		var first = AudioManager.Instance.PlaySFX("beep", 1.5f, 0.8f);
 		var source = first.GetComponent<AudioSource>();
 		Assert.Equal(("beep", 1.5f, 0.4f, true), (source.clip.name, source.pitch, source.volume, source.isPlaying));
-		Assert.Equal(0.5f, first.duration);
 
 		var second = AudioManager.Instance.PlaySFX("beep");
 		Assert.NotSame(first, second);

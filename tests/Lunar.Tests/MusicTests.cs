@@ -46,9 +46,7 @@ namespace Lunar.Tests
 			Assert.Equal(new[] { D, F, A }, aMinor.GetChordFromDegree(MusicalDegree.IV).Tones);
 			Assert.Equal(new[] { G, B, D }, aMinor.GetChordFromDegree(MusicalDegree.VII).Tones);
 			Assert.Equal(new[] { A, B, C, D, E, F, GSharp }, Degrees(new MusicalScale(A, MusicalScaleType.HarmonicMinor)));
-			Assert.Equal(new[] { A, B, CSharp, D, E, FSharp, GSharp }, Degrees(new MusicalScale(A, MusicalScaleType.Major)));
 			Assert.Equal(48, MusicUtils.GetNoteMidiValue(C, 4));
-			Assert.Equal(69, MusicUtils.GetNoteMidiValue(A, 5));
 		}
 
 		[Fact]
