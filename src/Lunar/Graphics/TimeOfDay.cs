@@ -48,7 +48,6 @@ namespace Lunar.Graphics
 		{
 			// Find the current slot
 			TimeSlot slot = null;
-			// With no slots, slot stays null and the lookup below throws NullReferenceException.
 			float distance = 0.0f;
 			int lastID = timeSlots.Count - 1;
 
@@ -72,7 +71,6 @@ namespace Lunar.Graphics
 
 			// A timeslot is found, look up the information for both parts of the day
 			var lutSrcB = partOfDayInfo[slot.partA];
-			// The dictionary indexer throws KeyNotFoundException for a part without info.
 			var lutDstB = partOfDayInfo[slot.partB];
 
 			_lightManager.sunIntensity = Mathf.Lerp(lutSrcB.sunIntensity, lutDstB.sunIntensity, distance);
