@@ -19,7 +19,7 @@ namespace Lunar.Core {
 
 		public int ID {
 			get { return _id; }
-			set { _id = value; _input = null; }
+			set { _id = value; }
 		}
 
 		public Clock clock {
@@ -28,7 +28,6 @@ namespace Lunar.Core {
 
 		public PlayerState State {
 			get { return _state; }
-			set { _state = value; }
 		}
 
 		/// <summary>

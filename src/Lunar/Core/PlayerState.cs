@@ -1,7 +1,6 @@
 namespace Lunar.Core {
 	/// <summary>
-	/// The game's state of one local player; a game derives from it and hands it to
-	/// PlayerInstance.State.
+	/// The game's state of one local player, read through PlayerInstance.State.
 	/// </summary>
 	public class PlayerState {
 	}
