@@ -11,7 +11,6 @@ namespace Lunar.Input
 		SecondaryAction,
 		TertiaryAction,
 		Cancel,
-		LeftTrigger,
-		RightTrigger
+		LeftTrigger
 	}
 }

@@ -24,7 +24,7 @@ namespace Lunar.Input
 			get
 			{
 				if (_activeDevice == null)
-					_activeDevice = new InputDevice("Keyboard");
+					_activeDevice = new InputDevice();
 				return _activeDevice;
 			}
 		}
@@ -37,10 +37,10 @@ namespace Lunar.Input
 			return true;
 		}
 
-		public static void UpdateInternal()
-		{
-			ActiveDevice.Update();
-		}
+		/// <summary>
+		/// UnityEngine.Input keeps the key states, so there is nothing to poll.
+		/// </summary>
+		public static void UpdateInternal() {}
 
 		public static void ResetInternal()
 		{
@@ -63,18 +63,6 @@ namespace Lunar.Input
 	/// </summary>
 	public class InputDevice
 	{
-		public string Name;
-
-		public InputDevice(string name)
-		{
-			Name = name;
-		}
-
-		/// <summary>
-		/// UnityEngine.Input keeps the key states, so there is nothing to poll.
-		/// </summary>
-		public void Update() {}
-
 		public void Vibrate(float intensity) {}
 	}
 }

@@ -34,19 +34,15 @@ namespace Lunar.Input
 
 	/// <summary>
 	/// A local player's buttons and directions, fed from the keys of UnityEngine.Input. The keyboard
-	/// methods (WASD, arrow keys) bind Z or Return to the primary action, X, C, Escape, Q and E to the
+	/// methods (WASD, arrow keys) bind Z or Return to the primary action, X, C, Escape and Q to the
 	/// others; gamepads are not part of the stand-in, so a gamepad-only scheme has no keys.
 	/// </summary>
 	public class PlayerInputScheme
 	{
-		public PlayerInputMethod method;
-
 		public PlayerInputControl primaryAction;
 		public PlayerInputControl secondaryAction;
 		public PlayerInputControl tertiaryAction;
 		public PlayerInputControl cancel;
-		public PlayerInputControl leftTrigger;
-		public PlayerInputControl rightTrigger;
 		public PlayerInputControl moveUp;
 		public PlayerInputControl moveDown;
 		public PlayerInputControl moveLeft;
@@ -56,7 +52,6 @@ namespace Lunar.Input
 
 		public PlayerInputScheme(PlayerInputMethod method)
 		{
-			this.method = method;
 			bool wasd = (method & PlayerInputMethod.WASD) != 0;
 			bool arrows = (method & PlayerInputMethod.Arrow_Keys) != 0;
 			bool keyboard = wasd || arrows;
@@ -65,8 +60,7 @@ namespace Lunar.Input
 			secondaryAction = Bind(InputButtonKind.SecondaryAction, keyboard, KeyCode.X);
 			tertiaryAction = Bind(InputButtonKind.TertiaryAction, keyboard, KeyCode.C);
 			cancel = Bind(InputButtonKind.Cancel, keyboard, KeyCode.Escape);
-			leftTrigger = Bind(InputButtonKind.LeftTrigger, keyboard, KeyCode.Q);
-			rightTrigger = Bind(InputButtonKind.RightTrigger, keyboard, KeyCode.E);
+			Bind(InputButtonKind.LeftTrigger, keyboard, KeyCode.Q);
 
 			moveUp = Move(wasd, arrows, KeyCode.W, KeyCode.UpArrow);
 			moveDown = Move(wasd, arrows, KeyCode.S, KeyCode.DownArrow);
