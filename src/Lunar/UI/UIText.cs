@@ -12,7 +12,6 @@ namespace Lunar.UI
   {
     [SerializeField] private string _content;
     [SerializeField] private bool _outline;
-    [SerializeField] private string _fontName = "normal";
 
     private TextRenderer _label;
 
@@ -54,25 +53,6 @@ namespace Lunar.UI
       }
     }
 
-    public string FontName
-    {
-      get
-      {
-        return _fontName;
-      }
-
-      set
-      {
-        if (_fontName == value)
-        {
-          return;
-        }
-
-        _fontName = value;
-        RequestChange();
-      }
-    }
-
     /// <summary>
     /// Not solid, so a tap on the text reaches its parent.
     /// </summary>
@@ -94,7 +74,6 @@ namespace Lunar.UI
       _label.LinkColor = GetColor(WidgetColorKind.Link);
       _label.Content = _content;
       _label.Outline = _outline;
-      _label.Font = _fontName;
       _label.brightness = Brightness;
       _label.SetRect(x1, y1, x2, y2);
       _label.Render(canvas, attributes, WidgetHorizontalAlign.Left, WidgetVerticalAlign.Top);
@@ -106,7 +85,6 @@ namespace Lunar.UI
 
       root.AddValue("content", _content);
       root.AddValue("outline", _outline);
-      root.AddValue("fontName", _fontName);
     }
 
     public override void Cache()
