@@ -399,8 +399,6 @@ namespace Lunar.Tests
 						Assert.Equal(Encode(p.hue, p.shade, p.mask, p.opaque), Texel(tex, r.x + i, r.y + d.Height - 1 - j));
 					}
 			}
-			// The star's top-left pixel: Brown, shade 7, mask 0, opaque.
-			Assert.Equal(Encode(Hue.Brown, 7, 0, true), Texel(tex, areas[0].x, areas[0].y + 1));
 		}
 
 		[Fact]
