@@ -340,17 +340,13 @@ namespace Lunar.Tests
 			Assert.Equal(-1, text.DisplayIndex);
 
 			text.Content = "#menu.ok";
-			Assert.Equal(Lunar.Localization.LocalManager.Translate("system.menu.ok"), text.Value);
-			Assert.NotEqual("system.menu.ok", text.Value);
+			// Resources/Localization/english.txt holds "system.menu.ok=OK".
+			Assert.Equal("OK", text.Value);
 			text.Content = "#menu.none";
 			Assert.Equal("system.menu.none", text.Value);
 
-			var label = Add<UIText>(canvas, "label");
-			label.Content = "Hi";
-			label.tilesX = 4;
-			label.tilesY = 2;
-			Frames(1);
 			// Centred text: two 8-pixel glyphs in the middle of a 64-pixel-wide rect.
+			Frames(1);
 			text.Content = "Hi";
 			text.SetRect(100, 0, 164, 32);
 			text.Render(canvas, new RenderAttributes { alpha = 1, scale = 1 }, WidgetHorizontalAlign.Center, WidgetVerticalAlign.Center);
