@@ -15,8 +15,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class RangeAttribute : Attribute
 	{
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+		public RangeAttribute(float min, float max) { }
 	}
 
 	public class UnityException : Exception
@@ -47,14 +46,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Object other ? this == other : (o == null && IsNull(this)); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return (this is Component c ? c.name : name) + " (" + GetType().FullName + ")"; }
-
-		/// <summary>Destroys at the end of the running frame (at once outside a frame).</summary>
-		public static void Destroy(Object obj)
-		{
-			if (HostLoop.inFrame) HostLoop.pendingDestroy.Add(obj);
-			else DestroyImmediate(obj);
-		}
 
 		public static void DestroyImmediate(Object obj)
 		{
@@ -80,25 +71,24 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)(Object)Instantiate((GameObject)(Object)original); }
 
 		/// <summary>
-		/// Clones a GameObject (or a component's GameObject) with its children: public and [SerializeField] fields
-		/// of each component are copied, references into the copied hierarchy point to the copies, and the
-		/// clone's name gets "(Clone)".
+		/// Clones a GameObject with its children at the root, where the original is in the world: public and
+		/// [SerializeField] fields of each component are copied, references into the copied hierarchy point to
+		/// the copies, and the clone's name gets "(Clone)".
 		/// </summary>
-		public static Object Instantiate(Object original)
+		static GameObject Instantiate(GameObject srcRoot)
 		{
-			var srcRoot = original is Component oc ? oc.gameObject : original as GameObject;
-			if (srcRoot == null) throw new ArgumentException("Instantiate needs a GameObject or a component.");
 			var map = new Dictionary<Object, Object>();
-			var clone = CloneTree(srcRoot, map, srcRoot.transform.parent);
+			var clone = CloneTree(srcRoot, map, null);
+			clone.transform.position = srcRoot.transform.position;
 			clone.name = srcRoot.name + "(Clone)";
 			foreach (var pair in map)
 				if (pair.Key is Component src && !(src is Transform))
 					CopyFields(src, pair.Value, map);
 			clone.Activate();
-			return original is Component ? map[original] : clone;
+			return clone;
 		}
 
 		static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, Transform parent)
@@ -344,22 +334,13 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-		/// <summary>A direct child by name, or a path of names separated by '/'.</summary>
-		public Transform Find(string n)
+		/// <summary>The first direct child of that name, or null.</summary>
+		public Transform FindChild(string n)
 		{
-			Transform t = this;
-			foreach (var part in n.Split('/'))
-			{
-				Transform next = null;
-				foreach (var c in t.children)
-					if (c.name == part) { next = c; break; }
-				if (next == null) return null;
-				t = next;
-			}
-			return t;
+			foreach (var c in children)
+				if (c.name == n) return c;
+			return null;
 		}
-
-		public Transform FindChild(string n) { return Find(n); }
 
 		Vector3 lossyScale
 		{
