@@ -309,6 +309,13 @@ namespace Lunar.Tests
 			Assert.Equal(5.6f - 0.1f * 0.707f, mover.PositionX, 4);
 			Assert.Equal(5.5f + 0.1f * 0.707f, mover.PositionY, 4);
 
+			// A wall east of x = 7: the box stops short of it.
+			world.solid = (x, y) => x >= 7;
+			mover.SetPosition(6.35f, 5.5f);
+			Assert.True(mover.Move(world, 0.1f, 0));
+			Assert.False(mover.Move(world, 0.1f, 0));
+			Assert.Equal(6.45f, mover.PositionX, 4);
+
 			// A wall west of x = 5: a blocked diagonal keeps its free axis, a straight move stops.
 			world.solid = (x, y) => x < 5;
 			mover.SetPosition(5.55f, 5.5f);

@@ -218,10 +218,11 @@ namespace Lunar.Gameplay
             Single wide = (lx2 - lx1);
             Single tall = (ly2 - ly1);
 
-            // The probe point starts at the box's min corner and is pushed ahead by the move times
-            // the box size plus margin; with a 1x1 box and moveX 0.1 it lies 0.11 ahead.
-            Single tx = posX + lx1 + (moveX * (wide + margin));
-            Single ty = posY + ly1 + (moveY * (tall + margin));
+            // The probe point starts at the box's side that faces the move (the max side for a
+            // positive move, else the min side) and is pushed ahead by the move times the box size
+            // plus margin; with a 1x1 box and moveX 0.1 it lies 0.11 ahead.
+            Single tx = posX + (moveX > 0 ? lx2 : lx1) + (moveX * (wide + margin));
+            Single ty = posY + (moveY > 0 ? ly2 : ly1) + (moveY * (tall + margin));
 
             Boolean canMove = true;
 
