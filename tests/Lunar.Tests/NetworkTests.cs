@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Lunar.Multiplayer;
+using Lunar.Tests;
 using Xunit;
 
 public class NetworkTests
@@ -217,10 +218,14 @@ public class NetworkTests
 		Assert.True(client.receiving.Wait(5000));
 		Assert.False(server.receiver.IsBackground);
 
-		server.Close();
-		client.Close();
-		Assert.True(server.receiver.Join(5000));
-		Assert.True(client.receiver.Join(5000));
+		// Closing decodes nothing, so nothing is logged as an error.
+		Assert.Equal("", ScriptTests.Errors(() =>
+		{
+			server.Close();
+			client.Close();
+			Assert.True(server.receiver.Join(5000));
+			Assert.True(client.receiver.Join(5000));
+		}));
 		using (new UdpClient(port)) { }
 	}
 }

@@ -61,7 +61,7 @@ namespace Lunar.Tests
 		/// <summary>
 		/// What the engine reports through Debug.LogError while action runs.
 		/// </summary>
-		static string Errors(Action action)
+		internal static string Errors(Action action)
 		{
 			var old = Console.Error;
 			var writer = new StringWriter();

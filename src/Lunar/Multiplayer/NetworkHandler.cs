@@ -96,7 +96,7 @@ namespace Lunar.Multiplayer
 
         /// <summary>
         /// Runs on the receive thread; Close disposes the socket under the blocked Receive, which
-        /// throws and ends the loop.
+        /// throws or returns an empty datagram, and ends the loop.
         /// </summary>
         private void WaitForMessage()
         {
@@ -218,6 +218,12 @@ namespace Lunar.Multiplayer
         protected NetworkMessage DecodeMessage(byte[] data, int port, IPEndPoint endpoint)
         {
             NetworkMessage msg;
+
+            // A closing handler decodes nothing: its last receive is the socket closing.
+            if (!_active)
+            {
+                return null;
+            }
 
             // Anything shorter than the 2-byte opcode cannot even be routed.
             if (data == null || data.Length < sizeof(ushort))
