@@ -325,10 +325,15 @@ namespace Lunar.Tests
 			var exit = s.Nodes.OfType<ExitNode>().Single();
 			var start = s.Nodes.OfType<StartNode>().Single();
 			Link(start, "Arg 0", exit, "Output 1");
-			exit.AddInput().text = "z";
 			var text = Add(s, new ConstStringNode(), 40, 300);
 			text.SetValue("hi there");
 			Link(text, "Value", exit, "Output 3");
+			exit.FindInput("Output 2").text = "z";
+			// Split's Flow 1 goes to a node earlier in the list than Flow 0's, so it loads first.
+			var split = Add(s, new SplitNode());
+			Link(start, "Next", split, "Previous");
+			Link(split, "Flow 0", Add(s, new ExitNode()), "Previous");
+			Link(split, "Flow 1", s.Nodes.OfType<RepeatNode>().Single(), "Previous");
 
 			var loaded = new NodeScript();
 			loaded.LoadFromString(s.SaveToString());

@@ -566,7 +566,10 @@ namespace Lunar.Script.Runtime {
 			if (res.Count > 0) return res[0];
 			// Try loading input
 			if (sizableInputs && name.Contains(extraInputName)) {
-				return AddInput();
+				NodeInput added;
+				while ((added = AddInput()) != null) {
+					if (added.name.Equals(name)) return added;
+				}
 			}
 			return null;
 		}
@@ -575,7 +578,10 @@ namespace Lunar.Script.Runtime {
 			if (res.Count > 0) return res[0];
 			// Try loading output
 			if (sizableOutputs && name.Contains(extraOutputName)) {
-				return AddOutput();
+				NodeOutput added;
+				while ((added = AddOutput()) != null) {
+					if (added.name.Equals(name)) return added;
+				}
 			}
 			return null;
 		}
