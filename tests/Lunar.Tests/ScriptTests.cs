@@ -326,9 +326,9 @@ namespace Lunar.Tests
 			var start = s.Nodes.OfType<StartNode>().Single();
 			Link(start, "Arg 0", exit, "Output 1");
 			var text = Add(s, new ConstStringNode(), 40, 300);
-			text.SetValue("hi there");
+			text.SetValue("Tom & Jerry's");
 			Link(text, "Value", exit, "Output 3");
-			exit.FindInput("Output 2").text = "z";
+			exit.FindInput("Output 2").text = "<z>";
 			// Split's Flow 1 goes to a node earlier in the list than Flow 0's, so it loads first.
 			var split = Add(s, new SplitNode());
 			Link(start, "Next", split, "Previous");
@@ -343,7 +343,7 @@ namespace Lunar.Tests
 
 			RunAll(s, "a");
 			RunAll(loaded, "a");
-			Assert.Equal(new List<string> { "3", "a", "z", "hi there" }, loaded.End());
+			Assert.Equal(new List<string> { "3", "a", "<z>", "Tom & Jerry's" }, loaded.End());
 			Assert.Equal(s.End(), loaded.End());
 		}
 

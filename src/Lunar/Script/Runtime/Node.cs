@@ -588,8 +588,8 @@ namespace Lunar.Script.Runtime {
 		
 		protected void SaveLine (int tabs, StringBuilder sb, string s) {
 			for (int i = 1; i <= tabs; i++) sb.Append('\t');
-			// Lines are written with single quotes and then every ' is swapped for ", including
-			// any inside names or values.
+			// Lines are written with single quotes and then every ' is swapped for ". Values are
+			// escaped before, so the swap leaves them as they are.
 			sb.AppendLine(s.Replace("'", "\""));
 		}
 		public void SaveToString (StringBuilder sb, int tabs) {
@@ -608,7 +608,7 @@ namespace Lunar.Script.Runtime {
 						// its typed text.
 						exValue = "connection='"+input.connection.body.GID+"' slot='"+input.connection.name+"'";
 					} else if (!string.IsNullOrEmpty(input.text)) {
-						exValue = "value='"+input.text+"'";
+						exValue = "value='"+System.Security.SecurityElement.Escape(input.text)+"'";
 					} else {
 						exValue = "";
 					}
@@ -618,7 +618,7 @@ namespace Lunar.Script.Runtime {
 					// Outputs are written only when they hold text. Connections are saved from the
 					// input side.
 					if (!string.IsNullOrEmpty(output.text)) {
-						SaveLine(tabs+1, sb, "<output name='"+output.name+"' value='"+output.text+"' />");
+						SaveLine(tabs+1, sb, "<output name='"+output.name+"' value='"+System.Security.SecurityElement.Escape(output.text)+"' />");
 					}
 				}
 			SaveLine(tabs, sb, "</node>");
