@@ -328,6 +328,10 @@ namespace Lunar.Tests
 			Assert.Equal(2, text.LineCount);
 			Assert.Equal(24, text.TextWidth);
 			Assert.Equal(16 + 8, text.TextHeight);
+			// Tags take no width: "ab " and "cdef" are 24 + 32 pixels, within 64.
+			text.SetRect(0, 0, 64, 16);
+			text.Content = "ab <hue=red>cdef</hue>";
+			Assert.Equal(1, text.LineCount);
 
 			text.DisplayIndex = 1;
 			int revealed = 0;
@@ -345,14 +349,15 @@ namespace Lunar.Tests
 			text.Content = "#menu.none";
 			Assert.Equal("system.menu.none", text.Value);
 
-			// Centred text: two 8-pixel glyphs in the middle of a 64-pixel-wide rect.
+			// Centred text: two 8-pixel glyphs in the middle of a 64-by-32-pixel rect.
 			Frames(1);
 			text.Content = "Hi";
 			text.SetRect(100, 0, 164, 32);
 			text.Render(canvas, new RenderAttributes { alpha = 1, scale = 1 }, WidgetHorizontalAlign.Center, WidgetVerticalAlign.Center);
 			Frames(1);
-			var xs = DrawnVertices(canvas).Select(v => v.x).Where(x => x >= 100).ToList();
-			Assert.Equal(new[] { 124f, 140f }, new[] { xs.Min(), xs.Max() });
+			var glyphs = DrawnVertices(canvas).Where(v => v.x >= 100).ToList();
+			Assert.Equal(new[] { 124f, 140f }, new[] { glyphs.Min(v => v.x), glyphs.Max(v => v.x) });
+			Assert.Equal(new[] { 16f - 4, 16f + 4 }, new[] { glyphs.Min(v => v.y), glyphs.Max(v => v.y) });
 		}
 
 		[Fact]

@@ -40,6 +40,7 @@ namespace Lunar.UI {
 
 		private int _textWidth;
 		private int _textHeight;
+		private int _firstLineHeight;
 		private int _charCount;
 		private int _lineCount;
 		private int _x1;
@@ -244,8 +245,8 @@ namespace Lunar.UI {
 
 			int startY;
 			if (verticalAlign == WidgetVerticalAlign.Center) {
-				// The first line sits 16 pixels below the top of the centred block.
-				startY = (_y2 + _y1 + TextHeight) / 2 - 16;
+				// The first line sits its own glyph height below the top of the centred block.
+				startY = (_y2 + _y1 + TextHeight) / 2 - _firstLineHeight;
 			} else {
 				// Non-centred text starts one 16-pixel line below the top edge, and lines then
 				// move down in y.
@@ -401,6 +402,7 @@ namespace Lunar.UI {
 									if (ch == '>')
 										break;
 								}
+								continue;
 							}
 
 							if (isWordBreak(ch))
@@ -495,13 +497,15 @@ namespace Lunar.UI {
 		}
 
 		/// <summary>
-		/// Measures by walking the layout from the origin with the same wrapping rules as Render.
+		/// Measures by walking the layout from the origin with the same wrapping rules as Render,
+		/// and keeps the first line's glyph height for vertical centring.
 		/// </summary>
 		public void GetTextSize(string text, out int width, out int height, out int charCount, out int lineCount) {
 			int xwidth = 0;
 			int xheight = 0;
 			int xcharCount = 0;
 			int xlineCount = 1;
+			_firstLineHeight = 0;
 
 			Iterate(0, 0, (TextAttributeState textAttr) => {
 				int localX = textAttr.curX - textAttr.baseX;
@@ -511,6 +515,8 @@ namespace Lunar.UI {
 					// Icons count toward width but not height.
 					// Lines go down in y, so a later line adds its depth below the first.
 					xheight = Math.Max(xheight, textAttr.frame.Height - localY);
+					if (textAttr.lineCount == 1)
+						_firstLineHeight = Math.Max(_firstLineHeight, textAttr.frame.Height);
 				}
 				xcharCount++;
 				xlineCount = textAttr.lineCount;
