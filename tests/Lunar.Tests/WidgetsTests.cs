@@ -455,13 +455,21 @@ namespace Lunar.Tests
 			var label = Add<UIText>(canvas, "label");
 			label.Content = "Level 3";
 			label.HorizontalAlign = WidgetHorizontalAlign.Right;
+			var use = Add<UIButton>(hud, "use");
+			use.ButtonKind = InputButtonKind.SecondaryAction;
 			Frames(1);
+			use.Content = "Use";
 			string saved = canvas.Save();
+			Frames(1);
+			var drawn = DrawnVertices(canvas);
 
+			// Loaded in play, as a game loads it, and drawn at the same time.
 			var copy = StartScene(1).FindPlayer(0).Canvas;
+			Frames(1);
 			Assert.True(copy.Load(saved));
 			Frames(1);
 			Assert.Equal(saved, copy.Save());
+			Assert.Equal(drawn, DrawnVertices(copy));
 			var loadedHud = copy.FindWidget<UIWindow>("hud");
 			Assert.Same(loadedHud.FindWidget<UISprite>("bar"), loadedHud.FindWidget<UIGauge>("hp").TargetUp);
 			Assert.Equal(30, loadedHud.FindWidget<UIGauge>("hp").Percent);

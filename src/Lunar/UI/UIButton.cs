@@ -103,6 +103,10 @@ namespace Lunar.UI
           return;
         }
         _buttonKind = value;
+        // A prepared button (a loaded one gets its content first) becomes a hotkey button now.
+        if (canvas != null) {
+          UpdateHotkey();
+        }
       }
     }
 
@@ -166,10 +170,10 @@ namespace Lunar.UI
     protected void UpdateHotkey() {
       _isHotkey = Application.isPlaying && ButtonKind != InputButtonKind.None && canvas.playerInstance != null;
 
-      if (_isHotkey) {
-        // Adds the hotkey glyph in front of _content. Running it again on the same content adds
-        // another glyph.
-        _content = TextAttribute.InsertKey(ButtonKind) + " " + _content;
+      string key = TextAttribute.InsertKey(ButtonKind);
+      if (_isHotkey && (_content == null || !_content.StartsWith(key))) {
+        // Adds the hotkey glyph in front of _content, unless it is there already (saved with it).
+        _content = key + " " + _content;
       } 
     }
     

@@ -165,9 +165,17 @@ namespace Lunar.UI
       }
     }
 
+    /// <summary>
+    /// The sprite name is saved even without OverrideSprite, since the widget draws it.
+    /// </summary>
     protected override void SaveProperties(XMLNode root)
     {
       base.SaveProperties(root);
+
+      if (!OverrideSprite)
+      {
+        root.AddValue("spriteName", SpriteName);
+      }
 
       foreach (UISpriteLayer layer in _layers)
       {
