@@ -60,6 +60,11 @@ namespace Lunar.Tests
 			Assert.NotEqual(hash, palette.Hash);
 			for (int n = 8; n < 88; n++)
 				Assert.InRange((float)palette.Colors[n].g, before[n].g / 2f - 1, before[n].g / 2f + 1);
+			// Half-way through a one-second ease back to 1: three quarters.
+			palette.Brightness.Transition(1f, 1f);
+			HostLoop.Frame(0.5f);
+			int light = (int)Hue.Red * 8 + 6;
+			Assert.InRange((float)palette.Colors[light].g, before[light].g * 0.75f - 1, before[light].g * 0.75f + 1);
 			palette.Reset();
 
 			palette.Saturation.SetValue(0f);

@@ -384,6 +384,14 @@ namespace Lunar.Graphics
 
 		protected void TryUpdate()
 		{
+			// Eases advance only when read: a running transition marks the palette dirty through
+			// its change callback.
+			_saturation.GetValue();
+			_contrast.GetValue();
+			_brightness.GetValue();
+			_hueShift.GetValue();
+			_overlayStrength.GetValue();
+
 			if (_needsUpdate)
 				Update();
 		}
