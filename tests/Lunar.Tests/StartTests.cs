@@ -103,7 +103,8 @@ namespace Lunar.Tests
 			}
 			Assert.Same(canvas, manager.FindPlayer(0).Canvas);
 			Assert.Same(manager.FindPlayer(0), canvas.playerInstance);
-			Assert.Equal(Math.Min(1920 / 320, 1080 / 256), GameManager.ReferenceScale);
+			// Two players stacked: both views fit in the screen's height.
+			Assert.Equal(Math.Min(1920 / 320, 1080 / (2 * 256)), GameManager.ReferenceScale);
 
 			Screen.width = 1280;
 			Screen.height = 720;
@@ -185,7 +186,8 @@ namespace Lunar.Tests
 			manager.FindPlayer(1).SetCanvas(second);
 			Frames(2);
 
-			int scale = Math.Min(1920 / 320, 1080 / 256);
+			// Side by side: both views fit in the screen's width.
+			int scale = Math.Min(1920 / (2 * 320), 1080 / 256);
 			float width = 320 * scale, height = 256 * scale;
 			float left = (1920 - 2 * width) / 2, bottom = (1080 - height) / 2;
 			// Vertical split: player 0 on the right, player 1 on the left.

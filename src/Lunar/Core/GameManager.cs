@@ -130,12 +130,12 @@ namespace Lunar.Core {
 		static int _vPlayerCount = 1;
 		
 		void UpdateReferenceResolution() {
-			// One screen
+			// The grid of player views
 			ReferenceScale = 1;
-			// Largest integer scale at which both reference sizes fit, never below 1. For example,
+			// Largest integer scale at which the grid of views fits, never below 1. For example, one view
 			// on 1920x1080, 4*256 = 1024 fits but 5*256 does not, so the scale is 4.
-			while((ReferenceScale+1) * ReferenceWidth <= Screen.width && 
-			      (ReferenceScale+1) * ReferenceHeight <= Screen.height) {
+			while((ReferenceScale+1) * ReferenceWidth * _hPlayerCount <= Screen.width && 
+			      (ReferenceScale+1) * ReferenceHeight * _vPlayerCount <= Screen.height) {
 				ReferenceScale++;
 			}
 			Debug.Log("Selected reference scale: " + ReferenceScale);
