@@ -1,16 +1,18 @@
-// A stand-in for the Unity engine: screen and keys as the host sets them (none pressed by default; no mouse).
+// A stand-in for the Unity engine: screen, keys and mouse as the host sets them (none pressed by default).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum KeyCode { None = 0, Return = 13, Escape = 27, A = 'a', C = 'c', D = 'd', E = 'e', Q = 'q', S = 's', U = 'u', W = 'w', X = 'x', Z = 'z', UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
 
-	/// <summary>Keys the host sets; a press counts as "down" until HostLoop.Frame ends the frame. No mouse moves or clicks.</summary>
+	/// <summary>Keys and mouse button 0 the host sets; a press counts as "down" (a release as "up") until HostLoop.Frame ends the frame.</summary>
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
+		static bool mouse, mouseDown, mouseUp;
 
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		/// <summary>Host side: the mouse's screen pixel, from the bottom left.</summary>
+		public static Vector3 mousePosition { get; set; }
 
 		/// <summary>Host side: presses or releases a key.</summary>
 		public static void SetKey(KeyCode key, bool pressed)
@@ -19,12 +21,19 @@ namespace UnityEngine
 			else if (!pressed) keys.Remove(key);
 		}
 
-		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		/// <summary>Host side: presses or releases mouse button 0.</summary>
+		public static void SetMouseButton(bool pressed)
+		{
+			if (pressed != mouse) { mouseDown = pressed; mouseUp = !pressed; }
+			mouse = pressed;
+		}
 
-		internal static void EndFrame() { keysDown.Clear(); }
-		internal static void Clear() { EndFrame(); keys.Clear(); }
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
+
+		internal static void EndFrame() { keysDown.Clear(); mouseDown = mouseUp = false; }
+		internal static void Clear() { EndFrame(); keys.Clear(); mouse = false; mousePosition = Vector3.zero; }
 	}
 
 	public static class Screen

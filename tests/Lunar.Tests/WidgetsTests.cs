@@ -40,10 +40,17 @@ namespace Lunar.Tests
 			Frames(1);
 		}
 
-		static void Tap(GraphicCanvas canvas, int x, int y)
+		/// <summary>
+		/// Clicks canvas pixel (x, y) on the 1920x1080 screen, where the 320x256 view sits centred
+		/// at scale 4: pressed in one frame, released in the next.
+		/// </summary>
+		static void Tap(int x, int y)
 		{
-			canvas.OnTouchDown(x, y);
-			canvas.OnTouchUp(x, y);
+			UnityEngine.Input.mousePosition = new Vector3((1920 - 320 * 4) / 2 + x * 4 + 2, (1080 - 256 * 4) / 2 + y * 4 + 2, 0);
+			UnityEngine.Input.SetMouseButton(true);
+			Frames(1);
+			UnityEngine.Input.SetMouseButton(false);
+			Frames(1);
 		}
 
 		UIWindow Window(int tilesX, int tilesY)
@@ -113,7 +120,7 @@ namespace Lunar.Tests
 			Assert.Same(c, canvas.GetWidgetAt(Rect(a)[0] + 1, Rect(a)[1] + 1));
 			// The frame is not solid: its tap reaches the window, which flashes before calling back.
 			Assert.Same(frame, canvas.GetWidgetAt(Rect(frame)[0] + 1, Rect(frame)[1] + 1));
-			Tap(canvas, Rect(frame)[0] + 1, Rect(frame)[1] + 1);
+			Tap(Rect(frame)[0] + 1, Rect(frame)[1] + 1);
 			Assert.Equal(0, interacted);
 			Frames(2);
 			Assert.Equal(1, interacted);
@@ -169,7 +176,7 @@ namespace Lunar.Tests
 			Assert.Equal(1, spinner.Value);
 			Assert.Equal(1, changes);
 
-			Tap(canvas, 40, Rect(slider)[1] + 8);
+			Tap(40, Rect(slider)[1] + 8);
 			Assert.Equal(40 * 100 / 160, slider.CurrentValue);
 
 			radios[0].OnInput(InputButtonKind.PrimaryAction);
@@ -182,9 +189,11 @@ namespace Lunar.Tests
 
 			Assert.Equal("0", field.Content);
 			int y = Rect(field)[1] + 8;
-			Tap(canvas, Rect(field)[2] - 4, y);
-			Tap(canvas, Rect(field)[2] - 4, y);
-			Tap(canvas, Rect(field)[0] + 4, y);
+			Tap(Rect(field)[2] - 4, y);
+			// A tap's sparkle takes the taps on its spot until it is drawn faded out.
+			Frames(2);
+			Tap(Rect(field)[2] - 4, y);
+			Tap(Rect(field)[0] + 4, y);
 			Assert.Equal("1", field.Content);
 		}
 
@@ -290,7 +299,7 @@ namespace Lunar.Tests
 			Assert.True(second.Visible);
 
 			var tab = window.Tabs.First();
-			Tap(canvas, tab.x1 + 1, tab.y1 + 1);
+			Tap(tab.x1 + 1, tab.y1 + 1);
 			Frames(1);
 			Assert.Equal(0, window.SelectedTab);
 			Assert.True(first.Visible);
