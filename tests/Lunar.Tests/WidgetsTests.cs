@@ -145,6 +145,12 @@ namespace Lunar.Tests
 			Assert.Equal(0, interacted);
 			Frames(1);
 			Assert.Equal(1, interacted);
+
+			// A click on the button, at the canvas's top left where the cursor widget keeps its rect,
+			// presses it as well.
+			Tap(Rect(button)[0] + 1, Rect(button)[3] - 1);
+			Frames(3);
+			Assert.Equal(2, interacted);
 		}
 
 		[Fact]

@@ -120,5 +120,12 @@ namespace Lunar.UI
     public override bool isSolid() {
       return false;
     }
+
+    /// <summary>
+    /// The cursor is drawn at the focused widget, not at its own rect, so it takes no taps.
+    /// </summary>
+    public override bool Intersects(int touchX, int touchY) {
+      return false;
+    }
   }
 }
