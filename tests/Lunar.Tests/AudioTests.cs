@@ -194,7 +194,8 @@ public class AudioTests : IDisposable
 		Assert.Null(AudioManager.Instance.PlaySFX(entity, "step"));
 	}
 
-	// Job 2: the second track fades in through silence over 3 s while the first fades out.
+	// Job 2: the first track plays at the music volume; the second fades in through silence over
+	// 3 s while the first fades out.
 	[Fact]
 	public void ChangeBgmCrossfadesThroughSilence()
 	{
@@ -202,11 +203,13 @@ public class AudioTests : IDisposable
 		WriteWav("Music/night", 1);
 		AudioManager.BGM_Volume = 0.8f;
 		AudioManager.Instance.ChangeBGM("day");
-		AudioManager.Instance.ChangeBGM("night");
 		var a = Source("BGMA");
+		Frames(1);
+		Assert.Equal(0.8f, a.volume);
+		AudioManager.Instance.ChangeBGM("night");
 		var b = Source("BGMB");
 		Assert.Equal(("day", "night", true), (a.clip.name, b.clip.name, b.isPlaying && b.loop));
-		var expected = new[] { (0.75f, 0.4f, 0f), (1.5f, 0f, 0f), (2.25f, 0f, 0.4f), (3.25f, 0f, 0.8f) };
+		var expected = new[] { (1f, 0.4f, 0f), (1.75f, 0f, 0f), (2.5f, 0f, 0.4f), (3.5f, 0f, 0.8f) };
 		foreach (var (time, va, vb) in expected)
 		{
 			Frames((int)((time - Time.time) / 0.25f));

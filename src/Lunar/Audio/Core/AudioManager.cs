@@ -230,6 +230,8 @@ namespace Lunar.Audio.Core {
 					_currentBGM.volume = ((t - 0.5f) * 2.0f) * BGM_Volume;
 					_otherBGM.volume = 0.0f;
 				}
+			} else if(_currentBGM != null) {
+				_currentBGM.volume = BGM_Volume;
 			}
 		}
 
