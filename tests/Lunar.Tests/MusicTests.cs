@@ -251,9 +251,9 @@ namespace Lunar.Tests
 			float start = Time.time;
 			int left = count, loud = 0;
 			bool looped = false;
+			// The frames alone play the song: the engine updates the started streamer.
 			for(int frame = 0; frame < 70 && !looped; frame++) {
 				HostLoop.Frame(0.1f);
-				streamer.Update();
 				var rest = streamer.Events.ToList();
 				looped = rest.Count > left;
 				if(looped) break;

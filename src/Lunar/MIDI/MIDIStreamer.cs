@@ -9,7 +9,7 @@ using Lunar.Audio.Midi;
 namespace Lunar.MIDI {
 	/// <summary>
 	/// Collects timed MIDI events from patterns and plays them in real time: after Start, each call
-	/// to Update (once per frame, by the host) sends the events that are due to the output.
+	/// to Update (once per frame, by the AudioManager) sends the events that are due to the output.
 	/// </summary>
 	public class MIDIStreamer {
 		/// <summary>
@@ -94,12 +94,14 @@ namespace Lunar.MIDI {
 		}
 
 		/// <summary>
-		/// Plays the collected events, their timestamps counted from now.
+		/// Plays the collected events, their timestamps counted from now; the AudioManager updates
+		/// the streamer every frame.
 		/// </summary>
 		public void Start() {
 			SortEvents();
 			startTime = Time.time;
 			playing = true;
+			AudioManager.Instance.AddStreamer(this);
 		}
 
 		/// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Lunar.Utils;
 using Lunar.Core;
 using Lunar.Graphics;
+using Lunar.MIDI;
 
 namespace Lunar.Audio.Core {
 	/// <summary>
@@ -48,6 +49,8 @@ namespace Lunar.Audio.Core {
 		private string _BGMname;
 
 		private List<AudioEmitter> _emitters = new List<AudioEmitter>();
+
+		private List<MIDIStreamer> _midiStreamers = new List<MIDIStreamer>();
 
 		private bool _crossfading;
 		private EaseValue _crossfade;
@@ -154,6 +157,14 @@ namespace Lunar.Audio.Core {
 			return emitter;
 		}
 
+		/// <summary>
+		/// From now on Update sends the streamer's due events every frame.
+		/// </summary>
+		public void AddStreamer(MIDIStreamer streamer) {
+			if(!_midiStreamers.Contains(streamer))
+				_midiStreamers.Add(streamer);
+		}
+
 		public void ChangeBGM(string trackName) {
 			// Only a switch from an already playing track crossfades; the first call just starts
 			// the track.
@@ -204,6 +215,9 @@ namespace Lunar.Audio.Core {
 		}
 
 		void Update() {
+			for(int i = 0; i < _midiStreamers.Count; i++)
+				_midiStreamers[i].Update();
+
 			if(_BGM1 == null || _BGM2 == null)
 				return;
 
