@@ -234,7 +234,8 @@ public class AudioTests : IDisposable
 	}
 
 	// Job 3: a MIDI file through the sequencer and the shipped bank's synthesizer: the notes sound
-	// at their pitch and at the times the file's tempo gives, and stop with Stop.
+	// at their pitch and at the times the file's tempo gives, and stop with Stop; a single note
+	// ends after its duration.
 	[Fact]
 	public void MidiSongPlaysThroughTheSynthesizerAtThePitchAndTempoOfTheFile()
 	{
@@ -255,6 +256,12 @@ public class AudioTests : IDisposable
 
 		streamer.Stop();
 		Assert.All(Output(), v => Assert.Equal(0, v));
+
+		// 250 ms, then the 0.4 s release of the bank's String Ensemble 1: silent from 0.75 s on.
+		streamer.PlayNote(0, 69, 100, 250);
+		blocks = Enumerable.Range(0, 4).Select(i => Output()).ToArray();
+		Assert.True(blocks[0].Max(Math.Abs) > 0.1f);
+		Assert.All(blocks[3], v => Assert.Equal(0, v));
 
 		// Looping starts the song again after its 2 s.
 		Assert.True(streamer.PlaySong(song, true));

@@ -5,6 +5,7 @@ using Lunar.Audio.Bank;
 using Lunar.Audio.Bank.Patches;
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 namespace Lunar.Audio.Core {
 	/// <summary>
@@ -24,6 +25,12 @@ namespace Lunar.Audio.Core {
 
 		private CircularBuffer circularBuffer;
 		private float[] sbuff;
+
+		/// <summary>
+		/// Samples rendered so far, and the note-offs of PlayNote, each due at a rendered sample.
+		/// </summary>
+		private long rendered;
+		private List<KeyValuePair<long, MidiMessage>> noteOffs = new List<KeyValuePair<long, MidiMessage>>();
 
 		/// <summary>
 		/// Serializes sequencer and synthesizer access between Read on the audio thread and Stop on
@@ -208,6 +215,8 @@ namespace Lunar.Audio.Core {
 			//Set instrument to 48 and play note
 			AddMidiEvent(new MidiMessage(0, channel, (byte)0xC0, 48, 0));
 			AddMidiEvent(new MidiMessage(0, channel, (byte)0x90, pitch, velocity));
+			lock(lockObj)
+				noteOffs.Add(new KeyValuePair<long, MidiMessage>(rendered + (long)duration * synth.SampleRate / 1000, new MidiMessage(0, channel, (byte)0x80, pitch, 0)));
 		}
 
 		public void OnAudioFilterRead(float[] data, int channels) {
@@ -221,7 +230,11 @@ namespace Lunar.Audio.Core {
 			while(circularBuffer.Count < nbuffer) {
 				lock(lockObj) {
 					mseq.FillMidiEventQueue();
+					foreach(KeyValuePair<long, MidiMessage> off in noteOffs.FindAll(n => n.Key <= rendered))
+						AddMidiEvent(off.Value);
+					noteOffs.RemoveAll(n => n.Key <= rendered);
 					synth.GetNext(circularBuffer);
+					rendered += synth.MicroBufferSize * synth.MicroBufferCount;
 				}
 			}
 
