@@ -270,20 +270,23 @@ public class AudioTests : IDisposable
 	}
 
 	// Job 4: the bar lasts as long as the longest clip at its transposed pitch; an intensity change
-	// blends the volumes over the rest of the bar, and a fade scales them once per frame.
+	// blends the volumes over the rest of the bar and switches samples at the next, a fade scales
+	// them once per frame, and Stop gives the emitters back.
 	[Fact]
 	public void DynamicMusicBarsFollowClipsAndTranspositionAndBlendIntensity()
 	{
 		WriteWav("Sounds/Loops/drums", 4);
 		WriteWav("Sounds/Loops/bass", 2);
+		WriteWav("Sounds/Loops/bass2", 2);
 		AudioManager.BGM_Volume = 0.5f;
+		AudioManager.SFX_Volume = 0.25f;
 		var levels = new Dictionary<DynamicMusicIntensity, float[]> {
 			{ DynamicMusicIntensity.Medium, new[] { 0.6f, 0.4f } }, { DynamicMusicIntensity.Intense, new[] { 1.0f, 0.8f } } };
 		var barStarts = new Dictionary<int, float>();
 		var music = new DynamicMusic(new Clock());
 		TrackControllerDelegate controller = (int track, int bar, DynamicMusicIntensity intensity, ref DynamicMusicTrackParameters p) => {
 			if (!barStarts.ContainsKey(bar)) barStarts[bar] = Time.time;
-			p.sampleName = track == 0 ? "drums" : "bass";
+			p.sampleName = track == 0 ? "drums" : intensity == DynamicMusicIntensity.Intense ? "bass2" : "bass";
 			p.volume = levels[intensity][track];
 		};
 		music.AddTrack(true, controller);
@@ -304,12 +307,21 @@ public class AudioTests : IDisposable
 		// Bar 1 is an octave up: pitch 2 halves the bar to 2 s.
 		Frames(5, music.Update);
 		Assert.Equal(4.0f, barStarts[1]);
-		Assert.Equal((2.0f, 2.0f), (drums.pitch, bass.pitch));
+		var bass2 = Source(null, "bass2");
+		Assert.Equal((2.0f, 2.0f, true), (drums.pitch, bass2.pitch, bass2.isPlaying));
 		music.FadeVolume(0.5f);
 		Frames(1, music.Update);
 		Assert.Equal(1.0f * 0.75f * 0.5f, drums.volume, 4);
-		Frames(7, music.Update);
+		Frames(1, music.Update);
+		Assert.Equal(1.0f * 0.5f * 0.5f, drums.volume, 4);
+		Frames(6, music.Update);
 		Assert.Equal(6.0f, barStarts[2]);
 		Assert.Equal((1.0f, 1.0f * 0.5f * 0.5f), (drums.pitch, drums.volume));
+
+		// Once the 4 s and 2 s clips are over, every emitter the loops took is stopped and free.
+		music.Stop();
+		Frames(17);
+		Assert.All(AudioManager.Instance.transform.FindChild("Emitters").Cast<Transform>(),
+			e => Assert.True(!e.GetComponent<AudioSource>().isPlaying && e.GetComponent<AudioEmitter>().isFree));
 	}
 }

@@ -18,6 +18,7 @@ namespace Lunar.Music {
 		private DynamicMusicIntensity _previousIntensity = DynamicMusicIntensity.Medium;
 		private System.Func<int,int>	_transposeCallback = null;
 		private bool _blending = false;
+		private bool _fading = false;
 		private float _blendTime = 0.0f;
 		private float _blendDuration = 0.0f;
 		public bool isBlending { get { return _blending; } }
@@ -43,6 +44,7 @@ namespace Lunar.Music {
 		//---------------------------------------------------------------------------
 		public void FadeVolume(float volume, TweenCallback callback = null) {
 			_volume.Transition(volume, 0.5f);
+			_fading = true;
 			if(callback != null) {
 				_volume.OnFinish( callback );
 			}
@@ -90,6 +92,9 @@ namespace Lunar.Music {
 		//---------------------------------------------------------------------------
 		public void Stop() {
 			_playing = false;
+			for(int i = 0; i < _tracks.Count; ++i) {
+				if(_tracks[i].emitter != null) ReleaseTrack( _tracks[i] );
+			}
 		}
 		//---------------------------------------------------------------------------
 		public void AddTrack( bool isPercussion, TrackControllerDelegate controller ) {
@@ -110,7 +115,9 @@ namespace Lunar.Music {
 			
 			if(barPassed >= barLength) {
 				NewBar();
-			} else if(_blending || _volume.Active ) {
+			} else if(_blending || _fading ) {
+				// The frame the fade ends still applies its last value.
+				_fading = _volume.Active;
 				
 				// A value of 0 to 1 across the blend, used only while _blending. When only the
 				// fade is active, _blendDuration may be stale, but targetVolume then ignores it.
@@ -146,7 +153,16 @@ namespace Lunar.Music {
 			if(track.emitter != null) {
 				// Reserved emitters are held so the bar can restart or re-volume them later.
 				track.emitter.SetReserve(true);
+				// The loops are music: BGM_Volume alone scales them, not the effects' SFX_Volume.
+				track.emitter.SetVolume( targetVolume );
 			}
+		}
+		//---------------------------------------------------------------------------
+		private void ReleaseTrack( DynamicMusicTrack track ) {
+			// Stopped and no longer reserved, the emitter goes back to the manager's pool.
+			track.emitter.Stop();
+			track.emitter.SetReserve(false);
+			track.emitter = null;
 		}
 		//---------------------------------------------------------------------------
 		private void NewBar() {
@@ -186,9 +202,11 @@ namespace Lunar.Music {
 				float pitch = track.GetPitch( _barNote );
 				
 				// We are changing samples, or starting anew
-				if (track.emitter != null && track.curParams.sampleName.Equals( track.lastParams.sampleName ) ) {
+				if (track.emitter != null && track.emitter.GetComponent<AudioSource>().clip == AudioManager.Instance.FindClip( "Loops/"+curParams.sampleName ) ) {
 					track.emitter.Restart( track.GetPitch(_barNote), track.curParams.volume);
+					track.emitter.SetVolume( track.curParams.volume );
 				} else {
+					if(track.emitter != null) ReleaseTrack( track );
 					EmitTrack ( track, curParams.volume );
 				}
 
