@@ -176,13 +176,13 @@ namespace Lunar.Tests
 					Assert.Same(room, tile.room);
 					Assert.NotNull(tile.floorFrame);
 					int u = x % 10, v = y % 10;
-					if (room != null && room.locked != null && (u == 0 || v == 0 || u == 9 || v == 9))
+					if (x == 0 || y == 0 || x == 59 || y == 59)
+						Assert.Equal(1, tile.wallID);
+					else if (room != null && room.locked != null && (u == 0 || v == 0 || u == 9 || v == 9))
 					{
 						Assert.Equal(RC.DOORID, tile.wallID);
 						Assert.Same(door, tile.wallFrame);
 					}
-					else if (x == 0 || y == 0 || x == 59 || y == 59)
-						Assert.Equal(1, tile.wallID);
 					else if (IsWall(map.GetTileAt(x / 10, y / 10).tileID, u, v))
 						Assert.NotEqual(0, tile.wallID);
 					else

@@ -880,14 +880,6 @@ namespace Lunar.Raycaster
 									break;
 							}
 
-							//mark map edge
-							if ((mapX == 0) || (mapY == 0) || (mapX == (mapWidth - 1)) || (mapY == (mapHeight - 1)))
-							{
-								// The outer ring of the map is always solid, which keeps rays and
-								// movement inside the array.
-								solidWall = 1;
-							}
-							
 							//mark locked room edge
 							if (room != null && room.locked != null)
 							{
@@ -897,6 +889,14 @@ namespace Lunar.Raycaster
 								{
 									solidWall = DOORID;
 								}
+							}
+							
+							//mark map edge
+							if ((mapX == 0) || (mapY == 0) || (mapX == (mapWidth - 1)) || (mapY == (mapHeight - 1)))
+							{
+								// The outer ring of the map is always solid, locked-room doors included, which
+								// keeps rays and movement inside the array.
+								solidWall = 1;
 							}
 
 
