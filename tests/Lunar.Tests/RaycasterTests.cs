@@ -35,26 +35,10 @@ namespace Lunar.Tests
 			return string.Concat(Enumerable.Range(0, count).Select(i => Tile(i, 1, hue, alpha)));
 		}
 
-		/// <summary>
-		/// Wang frame pixel, green for walls and brown for floor. Tile 0 is a room walled round with a pillar at (7, 2); the others
-		/// are corridors from (4, 4) through each open edge (N 1, E 2, S 4, W 8; north is v 0).
-		/// </summary>
-		static bool IsWall(int mask, int u, int v)
-		{
-			if (mask == 0)
-				return u == 0 || v == 0 || u == 9 || v == 9 || u == 7 && v == 2;
-			return !(u == 4 && (v <= 4 && (mask & 1) != 0 || v >= 4 && (mask & 4) != 0 || v == 4)
-				|| v == 4 && (u >= 4 && (mask & 2) != 0 || u <= 4 && (mask & 8) != 0));
-		}
-
 		static string Atlas()
 		{
-			var wang = new StringBuilder();
-			for (int m = 0; m < 16; m++)
-				wang.Append(Tile(m, 10, string.Concat(Enumerable.Range(0, 100).Select(i => IsWall(m, i % 10, i / 10) ? '5' : '1'))));
 			var sb = new StringBuilder("<node name=\"rctest\">");
-			sb.Append(Sprite("wang", "base", wang.ToString()));
-			sb.Append(Sprite("wall", "redbrick", Tile(0, 2, "23"), "conveyor", Tile(0, 1, "4"), "wood", Tile(0, 1, "0"), "bluestone", Tile(0, 1, "1"),
+			sb.Append(Sprite("wall", "redbrick", Tile(0, 1, "1"), "conveyor", Tile(0, 1, "4"), "wood", Tile(0, 1, "0"), "bluestone", Tile(0, 2, "23"),
 				"colorstone", Tile(0, 1, "5"), "gridblock", Tile(0, 1, "6"), "gridvent", Tile(0, 1, "7"), "eagle", Tile(0, 1, "0"), "metaldoor", Tile(0, 1, "9")));
 			sb.Append(Sprite("sky", "right", Tiles(1), "left", Tiles(1), "up", Tiles(1), "down", Tiles(1), "front", Tiles(1), "back", Tiles(1)));
 			foreach (var name in new[] { "gun", "light", "barrel", "pillar", "exit", "keycard" })
@@ -78,15 +62,21 @@ namespace Lunar.Tests
 			player = new GameObject("player").AddComponent<PlayerInstance>();
 			player.SetCanvas(canvas);
 			HostLoop.Frame(0);
-			// The test atlas goes first, so its sprites are found before any placeholder of the same name.
+			RC.dead = false;
+			RC.showMinimap = false;
+		}
+
+		/// <summary>
+		/// The test atlas goes first, so its coloured walls and clear props are found before the shipped sprites of the same name.
+		/// </summary>
+		void UseTestAtlas()
+		{
 			bank.LoadAtlas("rctest", Atlas());
 			var others = bank.children.Where(c => c.Key != "rctest").ToList();
 			var mine = bank.children["rctest"];
 			bank.children.Clear();
 			bank.children["rctest"] = mine;
 			foreach (var c in others) bank.children.Add(c.Key, c.Value);
-			RC.dead = false;
-			RC.showMinimap = false;
 		}
 
 		public void Dispose()
@@ -100,7 +90,7 @@ namespace Lunar.Tests
 		}
 
 		/// <summary>
-		/// A 1x1 map (no open edge): one 10x10 room, border and pillar walls, the rest open.
+		/// A 1x1 map (no open edge): the shipped wang frame 0, whose floor is the block from (2, 2) to (7, 7).
 		/// </summary>
 		RC Room()
 		{
@@ -175,7 +165,7 @@ namespace Lunar.Tests
 					var room = planner.FindRoomAt(new LayoutCoord(x / 10, y / 10));
 					Assert.Same(room, tile.room);
 					Assert.NotNull(tile.floorFrame);
-					int u = x % 10, v = y % 10;
+					int u = x % 10, v = y % 10, open = map.GetTileAt(x / 10, y / 10).tileID;
 					if (x == 0 || y == 0 || x == 59 || y == 59)
 						Assert.Equal(1, tile.wallID);
 					else if (room != null && room.locked != null && (u == 0 || v == 0 || u == 9 || v == 9))
@@ -183,15 +173,24 @@ namespace Lunar.Tests
 						Assert.Equal(RC.DOORID, tile.wallID);
 						Assert.Same(door, tile.wallFrame);
 					}
-					else if (IsWall(map.GetTileAt(x / 10, y / 10).tileID, u, v))
+					else if (v == 0 && (open & 1) == 0 || u == 9 && (open & 2) == 0 || v == 9 && (open & 4) == 0 || u == 0 && (open & 8) == 0)
 						Assert.NotEqual(0, tile.wallID);
-					else
-						Assert.Equal(0, tile.wallID);
 				}
 
+			// The player starts on floor, from which floor and doors reach open cells of every chunk.
 			var start = rc.worldMap[(int)rc.posX, (int)rc.posY];
 			Assert.Same(planner.entrance, start.room);
 			Assert.Equal(0, start.wallID);
+			var seen = new HashSet<(int, int)> { ((int)rc.posX, (int)rc.posY) };
+			var todo = new Stack<(int, int)>(seen);
+			while (todo.Count > 0)
+			{
+				var (x, y) = todo.Pop();
+				foreach (var (nx, ny) in new[] { (x + 1, y), (x - 1, y), (x, y + 1), (x, y - 1) })
+					if (rc.worldMap[nx, ny].wallID % RC.DOORID == 0 && seen.Add((nx, ny)))
+						todo.Push((nx, ny));
+			}
+			Assert.All(Cells(map), c => Assert.Contains(seen, p => p.Item1 / 10 == c.X && p.Item2 / 10 == c.Y && rc.worldMap[p.Item1, p.Item2].wallID == 0));
 
 			Assert.Contains(PickupsIn(rc, CoordOf(map, planner, planner.goal)), p => p.Item1.key == null);
 			var holder = Cells(map).First(c => planner.FindRoomAt(c)?.contains != null);
@@ -217,6 +216,7 @@ namespace Lunar.Tests
 		[Fact]
 		public void FrameShowsWallsFloorCeilingAndUnhiddenSprites()
 		{
+			UseTestAtlas();
 			var rc = Room();
 			rc.posX = rc.posY = 5.5f;
 			rc.dirX = -1;
@@ -225,9 +225,9 @@ namespace Lunar.Tests
 			rc.planeY = 0.66f;
 			rc.Render(canvas);
 
-			// Column 160 looks straight down -x and meets the border wall's face x = 1 at 4.5: 53 rows from row 93 (the ceiling
-			// mirrored from floor row 146 covers the first), at the middle of the 2-texel redbrick (texel 1 is pink).
-			int height = (int)(240 / 4.5f), top = (240 - height) / 2;
+			// Column 160 looks straight down -x and meets the wall's face x = 2 at 3.5: 68 rows from row 86, at the middle of the
+			// 2-texel bluestone of grey wall pixels (texel 1 is pink).
+			int height = (int)(240 / 3.5f), top = (240 - height) / 2;
 			for (int y = top + 1; y < top + height; y++)
 			{
 				Assert.Equal(Hue.Pink, Pixel(160, y).hue);
@@ -247,11 +247,11 @@ namespace Lunar.Tests
 			for (int y = top + 1; y < top + height; y++)
 				Assert.Equal(Hue.Pink, Pixel(160, y).hue);
 
-			// From x = 6 the wall is 5 away, 48 rows high: every row of the column is drawn again, ceiling above the wall
+			// From x = 6 the wall is 4 away, 60 rows high: every row of the column is drawn again, ceiling above the wall
 			// and floor from the row below it.
 			rc.posX = 6;
 			rc.Render(canvas);
-			height = (int)(240 / 5f);
+			height = (int)(240 / 4f);
 			top = (240 - height) / 2;
 			for (int y = 0; y < 240; y++)
 				Assert.Equal(y < top ? Hue.Cyan : y < top + height ? Hue.Pink : Hue.Green, Pixel(160, y).hue);
@@ -261,26 +261,26 @@ namespace Lunar.Tests
 		public void PlayerMovesTurnsOpensDoorsIsShotAndTakesPickups()
 		{
 			var rc = Room();
-			rc.posX = 1.5f;
+			rc.posX = 2.5f;
 			rc.posY = 5.5f;
 			rc.dirX = -1;
 			rc.dirY = 0;
 			rc.Move(0.6f, out var door);
-			Assert.Equal(1.5f, rc.posX);
+			Assert.Equal(2.5f, rc.posX);
 			Assert.Null(door);
 			rc.Move(-0.6f, out door);
-			Assert.Equal(2.1f, rc.posX, 4);
-			// Strafing goes along (dirY, -dirX) = +y, up to the border at y = 9.
-			rc.Strafe(3f);
-			Assert.Equal(8.5f, rc.posY, 4);
+			Assert.Equal(3.1f, rc.posX, 4);
+			// Strafing goes along (dirY, -dirX) = +y, up to the wall at y = 8.
+			rc.Strafe(2f);
+			Assert.Equal(7.5f, rc.posY, 4);
 			rc.Strafe(0.6f);
-			Assert.Equal(8.5f, rc.posY, 4);
+			Assert.Equal(7.5f, rc.posY, 4);
 			rc.Rotate(Mathf.PI / 2);
 			Assert.Equal(0f, rc.dirX, 4);
 			Assert.Equal(-1f, rc.dirY, 4);
 			Assert.Equal(-0.66f, rc.planeX, 4);
 			rc.Move(1f, out door);
-			Assert.Equal(7.5f, rc.posY, 4);
+			Assert.Equal(6.5f, rc.posY, 4);
 
 			// A hostile bullet flying at the player kills; a friendly one passes.
 			rc.posX = rc.posY = 5.5f;
@@ -326,7 +326,7 @@ namespace Lunar.Tests
 			rc.Move(1f, out door);
 			Assert.Same(locked, rc.worldMap[(int)rc.posX, (int)rc.posY].room);
 			// Unlocking opens the doors only: the walls between the corridors stay.
-			Assert.NotEqual(0, rc.worldMap[to.X * 10 + 2, to.Y * 10 + 2].wallID);
+			Assert.NotEqual(0, rc.worldMap[to.X * 10 + 1, to.Y * 10 + 1].wallID);
 		}
 	}
 }
