@@ -247,14 +247,17 @@ namespace Lunar.Tests
 			for (int y = top + 1; y < top + height; y++)
 				Assert.Equal(Hue.Pink, Pixel(160, y).hue);
 
-			// From x = 6 the wall is 4 away, 60 rows high: every row of the column is drawn again, ceiling above the wall
-			// and floor from the row below it.
-			rc.posX = 6;
-			rc.Render(canvas);
-			height = (int)(240 / 4f);
-			top = (240 - height) / 2;
-			for (int y = 0; y < 240; y++)
-				Assert.Equal(y < top ? Hue.Cyan : y < top + height ? Hue.Pink : Hue.Green, Pixel(160, y).hue);
+			// From x = 6.2 the wall is 4.2 away, 57 rows high, and from 2.25 it fills the column: every row of the column is
+			// drawn again, ceiling above the wall and floor from the row below it.
+			foreach (var x in new[] { 6.2f, 2.25f })
+			{
+				rc.posX = x;
+				rc.Render(canvas);
+				height = (int)(240 / (x - 2));
+				top = (240 - height) / 2;
+				for (int y = 0; y < 240; y++)
+					Assert.Equal(y < top ? Hue.Cyan : y < top + height ? Hue.Pink : Hue.Green, Pixel(160, y).hue);
+			}
 		}
 
 		[Fact]

@@ -1558,7 +1558,7 @@ namespace Lunar.Raycaster
 				drawEnd = drawEnd / 2;
 				if (drawEnd >= Raycaster.screenHeight)
 				{
-					drawEnd = Raycaster.screenHeight - 1;
+					drawEnd = Raycaster.screenHeight;
 				}
 
 				int oldDrawEnd = drawEnd;
@@ -1716,7 +1716,8 @@ namespace Lunar.Raycaster
 
 					// The ceiling reuses the floor texture coordinates, mirrored to row
 					// screenHeight - 1 - y, so each column's floor and ceiling are filled by one
-					// loop.
+					// loop. An odd wall height leaves one more floor row than ceiling rows: the
+					// last mirrored row is the wall's top row, which keeps the wall.
 					SpritePixel ceilPixel;
 					if (ceilFrame != null)
 					{
@@ -1728,7 +1729,8 @@ namespace Lunar.Raycaster
 						ceilPixel = SampleSky(rayDirX, rayDirY, Raycaster.screenHeight - 1 - y);
 					}
 					//ceil
-					this.WritePixel(x, Raycaster.screenHeight - 1 - y, floorTexX, floorTexY, ceilPixel, fog);
+					if (Raycaster.screenHeight - 1 - y < drawStart)
+						this.WritePixel(x, Raycaster.screenHeight - 1 - y, floorTexX, floorTexY, ceilPixel, fog);
 				}
 			}
 
