@@ -422,16 +422,16 @@ namespace Lunar.Tests
 			StartTests.Frames(8);
 			Assert.Equal(tiles.OrderBy(p => p), Quads(canvas));
 
-			// In 3D each of the 3 x 3 chunks around the camera's chunk (-1, 0) is one mesh object;
-			// moving one chunk east hides the column left two chunks behind.
+			// In 3D each of the 3 x 3 chunks around the camera's chunk (-2, 0) (x -13 lies in -20..-11) is one mesh object;
+			// moving one chunk east, to x -3 in chunk -1, hides the column left two chunks behind.
 			view.mode = CanvasRenderMode.Render3D;
 			StartTests.Frames(1);
 			canvas.Camera.X = -3;
 			StartTests.Frames(1);
 			var objects = canvas.WorldFolder.Cast<Transform>().Where(t => t.name.StartsWith("Chunk_")).ToList();
-			var expected = from cy in new[] { -1, 0, 1 } from cx in new[] { -2, -1, 0, 1 } select "Chunk_" + cx + "_" + cy;
+			var expected = from cy in new[] { -1, 0, 1 } from cx in new[] { -3, -2, -1, 0 } select "Chunk_" + cx + "_" + cy;
 			Assert.Equal(expected.OrderBy(n => n), objects.Select(t => t.name).OrderBy(n => n));
-			Assert.All(objects, t => Assert.Equal(!t.name.StartsWith("Chunk_-2_"), t.gameObject.activeSelf));
+			Assert.All(objects, t => Assert.Equal(!t.name.StartsWith("Chunk_-3_"), t.gameObject.activeSelf));
 			Assert.All(objects, t => Assert.NotEmpty(t.GetComponent<MeshFilter>().sharedMesh.vertices));
 		}
 	}

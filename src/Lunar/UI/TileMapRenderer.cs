@@ -218,8 +218,8 @@ namespace Lunar.UI
 			//
 			//Determine current position of camera in chunk space
 			//
-			int cx = (int)(camera.X / 10.0f);
-			int cy = (int)(camera.Y / 10.0f);
+			int cx = Mathf.FloorToInt(camera.X / 10.0f);
+			int cy = Mathf.FloorToInt(camera.Y / 10.0f);
 			streamer.Update(cx, cy);
 			if (attributes.renderMode == CanvasRenderMode.Render3D)
 			{
