@@ -39,7 +39,7 @@ namespace Lunar.Tests
 				+ Convert.ToBase64String(packed.ToArray()) + "\n  </data></layer>";
 		}
 
-		// Job 1: a 12 x 3 map with two layers; GIDs carry flip flags in their top byte.
+		// Job 1: a 12 x 3 map with two layers and a csv one, which is refused; GIDs carry flip flags in their top byte.
 		[Fact]
 		public void TiledMapLoadsAndConvertsToChunks()
 		{
@@ -52,7 +52,8 @@ namespace Lunar.Tests
 			string folder = Path.Combine(Path.GetTempPath(), "lunar-tmx-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			File.WriteAllText(Path.Combine(folder, "level.xml"), "<?xml version=\"1.0\"?>\n<map><properties><property name=\"Music\" value=\"Theme1\"/></properties>"
-				+ "<tileset firstgid=\"1\" source=\"terrain.tsx\"/>" + Layer("Ground", ground) + "<objectgroup name=\"things\"/>" + Layer("Top", top) + "</map>");
+				+ "<tileset firstgid=\"1\" source=\"terrain.tsx\"/>" + Layer("Ground", ground) + "<objectgroup name=\"things\"/>" + Layer("Top", top)
+				+ "<layer name=\"Notes\" width=\"12\" height=\"3\"><data encoding=\"csv\">1,2,3</data></layer></map>");
 			var loader = new MapLoader();
 			try
 			{
@@ -81,6 +82,7 @@ namespace Lunar.Tests
 			Assert.True(t.tileID == 36 && t.flipHorizontal && !t.flipVertical);
 			loader.GetLayer("top").GetTileAt(10, 1, out t);
 			Assert.Equal(300 % 256, t.tileID);
+			Assert.Null(loader.GetLayer("notes"));
 
 			// Chunk (1, 0) holds map columns 10 and 11; the rest lies outside the map.
 			var chunk = loader.ConvertToChunk(new ChunkKey(1, 0));

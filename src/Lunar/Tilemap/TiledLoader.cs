@@ -85,9 +85,9 @@ namespace Lunar.Tilemap
 		}
 		/// <summary>
 		/// Only base64 data is read, and it is always decompressed; any other encoding logs an
-		/// error and leaves the tiles unread.
+		/// error, leaves the tiles unread and returns false.
 		/// </summary>
-		public void LoadTiles(XMLNode baseLayer)
+		public bool LoadTiles(XMLNode baseLayer)
 		{
 			Debug.Log("Loading tile layer: " + baseLayer.ReadString("name", string.Empty));
 			_width = baseLayer.ReadInt("width", 0);
@@ -108,7 +108,7 @@ namespace Lunar.Tilemap
 					break;
 				default:
 					Debug.LogError("Layer encoding not supported: " + encodingType);
-					return;
+					return false;
 			}
 			// The tile array is built and reset through the owner hook only on the first load, so
 			// a reload with a new size keeps the old array.
@@ -151,6 +151,7 @@ namespace Lunar.Tilemap
 					y2++;
 				}
 			}
+			return true;
 		}
 	}
 	/// <summary>
@@ -266,8 +267,10 @@ namespace Lunar.Tilemap
 					{
 						string name = child.ReadString("name", string.Empty).ToLower();
 						TiledLayer newLayer = new TiledLayer(name, this);
-						newLayer.LoadTiles(child);
-						_layers[name] = newLayer;
+						if (newLayer.LoadTiles(child))
+						{
+							_layers[name] = newLayer;
+						}
 						continue;
 					}
 				}
