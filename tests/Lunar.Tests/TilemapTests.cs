@@ -39,7 +39,7 @@ namespace Lunar.Tests
 				+ Convert.ToBase64String(packed.ToArray()) + "\n  </data></layer>";
 		}
 
-		// Job 1: a 12 x 3 map with two layers; GIDs carry flip flags in their top byte.
+		// Job 1: a 12 x 3 map with two layers and a csv one, which is refused; GIDs carry flip flags in their top byte.
 		[Fact]
 		public void TiledMapLoadsAndConvertsToChunks()
 		{
@@ -52,7 +52,8 @@ namespace Lunar.Tests
 			string folder = Path.Combine(Path.GetTempPath(), "lunar-tmx-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			File.WriteAllText(Path.Combine(folder, "level.xml"), "<?xml version=\"1.0\"?>\n<map><properties><property name=\"Music\" value=\"Theme1\"/></properties>"
-				+ "<tileset firstgid=\"1\" source=\"terrain.tsx\"/>" + Layer("Ground", ground) + "<objectgroup name=\"things\"/>" + Layer("Top", top) + "</map>");
+				+ "<tileset firstgid=\"1\" source=\"terrain.tsx\"/>" + Layer("Ground", ground) + "<objectgroup name=\"things\"/>" + Layer("Top", top)
+				+ "<layer name=\"Notes\" width=\"12\" height=\"3\"><data encoding=\"csv\">1,2,3</data></layer></map>");
 			var loader = new MapLoader();
 			try
 			{
@@ -81,6 +82,7 @@ namespace Lunar.Tests
 			Assert.True(t.tileID == 36 && t.flipHorizontal && !t.flipVertical);
 			loader.GetLayer("top").GetTileAt(10, 1, out t);
 			Assert.Equal(300 % 256, t.tileID);
+			Assert.Null(loader.GetLayer("notes"));
 
 			// Chunk (1, 0) holds map columns 10 and 11; the rest lies outside the map.
 			var chunk = loader.ConvertToChunk(new ChunkKey(1, 0));
@@ -422,16 +424,16 @@ namespace Lunar.Tests
 			StartTests.Frames(8);
 			Assert.Equal(tiles.OrderBy(p => p), Quads(canvas));
 
-			// In 3D each of the 3 x 3 chunks around the camera's chunk (-1, 0) is one mesh object;
-			// moving one chunk east hides the column left two chunks behind.
+			// In 3D each of the 3 x 3 chunks around the camera's chunk (-2, 0) (x -13 lies in -20..-11) is one mesh object;
+			// moving one chunk east, to x -3 in chunk -1, hides the column left two chunks behind.
 			view.mode = CanvasRenderMode.Render3D;
 			StartTests.Frames(1);
 			canvas.Camera.X = -3;
 			StartTests.Frames(1);
 			var objects = canvas.WorldFolder.Cast<Transform>().Where(t => t.name.StartsWith("Chunk_")).ToList();
-			var expected = from cy in new[] { -1, 0, 1 } from cx in new[] { -2, -1, 0, 1 } select "Chunk_" + cx + "_" + cy;
+			var expected = from cy in new[] { -1, 0, 1 } from cx in new[] { -3, -2, -1, 0 } select "Chunk_" + cx + "_" + cy;
 			Assert.Equal(expected.OrderBy(n => n), objects.Select(t => t.name).OrderBy(n => n));
-			Assert.All(objects, t => Assert.Equal(!t.name.StartsWith("Chunk_-2_"), t.gameObject.activeSelf));
+			Assert.All(objects, t => Assert.Equal(!t.name.StartsWith("Chunk_-3_"), t.gameObject.activeSelf));
 			Assert.All(objects, t => Assert.NotEmpty(t.GetComponent<MeshFilter>().sharedMesh.vertices));
 		}
 	}
