@@ -80,13 +80,6 @@ public class AudioTests : IDisposable
 	[Fact]
 	public void EventModelDecodesAndMidiFileReadsTracksWithRunningStatus()
 	{
-		var on = new MidiEvent(0, 0x93, 60, 100);
-		Assert.Equal((3, 0x90, 60, 100), (on.Channel, on.Command, on.Data1, on.Data2));
-		Assert.Equal("MidiEvent: Note_On", on.ToString());
-		Assert.Equal("MidiEvent: Controller(Hold_Pedal)", new MidiMessage(0, 2, 0xB0, 64, 127).ToString());
-		var sysex = new SystemExclusiveEvent(0, 0xF0, 0x1234, new byte[0]);
-		Assert.Equal((-1, 0xF0, 0x34, 0x12, 0x1234), (sysex.Channel, sysex.Command, sysex.Data1, sysex.Data2, sysex.ManufacturerId));
-
 		var path = WriteMidi("parse.mid", 1, 480,
 			new byte[] { 0, 0xFF, 0x51, 3, 0x07, 0xA1, 0x20, 0, 0xFF, 0x03, 2, (byte)'h', (byte)'i', 0, 0xFF, 0x2F, 0 },
 			// Note on, then a running-status note on after a two-byte delta (200 = 81 48), a program

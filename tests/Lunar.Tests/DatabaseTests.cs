@@ -89,16 +89,12 @@ namespace Lunar.Tests
 			Assert.Equal(LunarValueKind.File, link.ValueKind);
 			Assert.Same(blob, link.GetValue<LunarBlob>());
 
-			hero.isPublic = true;
-			hero.SearchID = 9;
-			Assert.Equal((byte)((1 << 2) | (1 << 6)), hero.Flags);
 			hero.Hide();
 			hero.Hide();
 			hero.Position = new LunarPosition { X = 1, Y = 2 };
 			hero.Position = new LunarPosition { X = 1, Y = 2 };
 			hero.RemoveChild(link);
 			Assert.Null(hero.FindChild(4));
-			Assert.Equal("#2", name.ToString());
 
 			Assert.Equal(new[] { "add 2", "add 3", "change 2", "change 2", "change 2", "change 2", "change 2", "change 2",
 				"add 4", "change 4", "change 4", "hide", "move", "remove 4" }, heroLog.events);

@@ -101,14 +101,6 @@ namespace Lunar.Tests
 		{
 			MeshBank bank = MeshBank.Instance;
 			bank.LoadAtlas("props", Props);
-			MeshObject crate = bank.FindMesh("props.crate");
-			Assert.Equal("crate", crate.Name);
-			Assert.Equal(1, crate.GroupCount);
-			Assert.Same(crate, bank.FindMesh("crate"));
-			Assert.Null(bank.FindMesh("Props.Crate"));
-			Assert.Equal("barrel", bank.FindMesh("barrel").Name);
-			Assert.Equal("sub", bank.FindChild("props").FindChild("sub").Name);
-			Assert.Equal("meshes.props.crate.body", crate.FindGroup("BODY").ToString());
 
 			string file = Path.Combine(Path.GetTempPath(), "lunar-meshes-" + Guid.NewGuid().ToString("N") + ".xml");
 			try

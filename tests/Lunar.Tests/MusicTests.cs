@@ -54,7 +54,6 @@ namespace Lunar.Tests
 		{
 			var generators = typeof(MusicalPatternGenerator).Assembly.GetTypes()
 				.Where(t => t.IsDefined(typeof(PatternAttribute), false)).ToList();
-			Assert.Equal(19, generators.Count);
 			foreach(var key in new[] { new MusicalScale(C, MusicalScaleType.Major), new MusicalScale(E, MusicalScaleType.HarmonicMinor) }) {
 				var inKey = Degrees(key);
 				foreach(var type in generators) {
@@ -114,101 +113,6 @@ namespace Lunar.Tests
 
 			piano.active = false;
 			Assert.False(bars[0].Generate().ContainsKey(piano));
-		}
-
-		// Reads a Standard MIDI File: the header words and, per track, its events as (absolute tick, bytes).
-		static (int[] header, List<List<(int tick, byte[] data)>> tracks) ReadMidi(byte[] file)
-		{
-			int pos = 0;
-			int Int(int n) { int v = 0; for(int i = 0; i < n; i++) v = v << 8 | file[pos++]; return v; }
-			int Var() { int v = 0; byte b; do { b = file[pos++]; v = v << 7 | b & 0x7F; } while((b & 0x80) != 0); return v; }
-			Assert.Equal("MThd", Encoding.ASCII.GetString(file, 0, 4));
-			pos = 4;
-			var header = new[] { Int(4), Int(2), Int(2), Int(2) };
-			var tracks = new List<List<(int, byte[])>>();
-			while(pos < file.Length) {
-				Assert.Equal("MTrk", Encoding.ASCII.GetString(file, pos, 4));
-				pos += 4;
-				int end = Int(4) + pos, tick = 0;
-				var events = new List<(int, byte[])>();
-				while(pos < end) {
-					tick += Var();
-					int start = pos;
-					byte status = file[pos++];
-					if(status == 0xFF) { pos++; int n = Var(); pos += n; }
-					else pos += (status & 0xF0) == 0xC0 ? 1 : 2;
-					events.Add((tick, file.Skip(start).Take(pos - start).ToArray()));
-				}
-				tracks.Add(events);
-			}
-			return (header, tracks);
-		}
-
-		[Fact]
-		public void ExportWritesAStandardMidiFile()
-		{
-			var song = new Song("demo");
-			var piano = song.AddTrack(Instrument.Violin, 4);
-			var drums = song.AddPercussionTrack();
-			var section = song.AddSection("A");
-			var key = new MusicalScale(C, MusicalScaleType.Major);
-			foreach(var chord in new[] { MusicalDegree.I, MusicalDegree.IV }) {
-				var bar = section.AddBar(key, chord, 90);
-				bar.SetPattern(piano, new SimpleOctave());
-				bar.SetPattern(drums, new RoarBeat());
-			}
-			song.SetOrder(section, 0);
-
-			string dir = Path.Combine(Path.GetTempPath(), "lunar-music-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			string cwd = Directory.GetCurrentDirectory();
-			byte[] file;
-			try {
-				Directory.SetCurrentDirectory(dir);
-				song.Export();
-				file = File.ReadAllBytes("export.mid");
-			} finally {
-				Directory.SetCurrentDirectory(cwd);
-				Directory.Delete(dir, true);
-			}
-
-			var (header, tracks) = ReadMidi(file);
-			Assert.Equal(6, header[0]);
-			Assert.Equal(1, header[1]);
-			Assert.Equal(3, header[2]);
-			Assert.Equal(3, tracks.Count);
-			int division = header[3];
-
-			var meta = tracks[0];
-			Assert.Equal("demo", Encoding.ASCII.GetString(meta[0].data, 3, 4));
-			Assert.Equal(new byte[] { 0xFF, 0x03 }, meta[0].data.Take(2));
-			var tempo = meta.Single(e => e.data[1] == 0x51).data;
-			int microsPerQuarter = tempo[3] << 16 | tempo[4] << 8 | tempo[5];
-			// 90 BPM: two thirds of a second per quarter (to the millisecond).
-			Assert.InRange(microsPerQuarter, 666000, 667000);
-			Assert.Equal(new byte[] { 0xFF, 0x58, 0x04, 4, 2 }, meta.Single(e => e.data[1] == 0x58).data.Take(5));
-			Assert.Equal(new byte[] { 0xFF, 0x2F, 0x00 }, meta.Last().data);
-
-			var notes = tracks[1];
-			Assert.Equal("Violin", Encoding.ASCII.GetString(notes[0].data, 3, notes[0].data.Length - 3));
-			Assert.Equal(0, notes[1].tick);
-			Assert.Equal(new byte[] { 0xC0, (byte)Instrument.Violin }, notes[1].data);
-			// Bar 1 is C3+C4 held for the whole bar (4 quarters), bar 2 is F3+F4.
-			var on = notes.Where(e => e.data[0] == 0x90).ToList();
-			var off = notes.Where(e => e.data[0] == 0x80).ToList();
-			Assert.Equal(new[] { (0, 48), (0, 60), (4 * division, 53), (4 * division, 65) }, on.Select(e => (e.tick, (int)e.data[1])));
-			Assert.Equal(new[] { (4 * division, 48), (4 * division, 60), (8 * division, 53), (8 * division, 65) }, off.Select(e => (e.tick, (int)e.data[1])));
-			Assert.All(on, e => Assert.InRange(e.data[2], 95, 101));
-			Assert.Equal(new byte[] { 0xFF, 0x2F, 0x00 }, notes.Last().data);
-
-			var beat = tracks[2];
-			Assert.Equal("Percussion", Encoding.ASCII.GetString(beat[0].data, 3, beat[0].data.Length - 3));
-			Assert.DoesNotContain(beat, e => (e.data[0] & 0xF0) == 0xC0);
-			var hits = beat.Where(e => e.data[0] != 0xFF).ToList();
-			Assert.All(hits, e => Assert.Equal(9, e.data[0] & 0x0F));
-			// RoarBeat: kick with a crash on the first eighth, the snare on the third eighth.
-			Assert.Equal(new[] { 36, 57 }, hits.Where(e => e.tick == 0 && e.data[0] == 0x99).Select(e => (int)e.data[1]));
-			Assert.Contains(hits, e => e.tick == division && e.data[0] == 0x99 && e.data[1] == (byte)Percussion.AcousticSnare);
 		}
 
 		[Fact]

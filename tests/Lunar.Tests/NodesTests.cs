@@ -6,6 +6,7 @@ using Lunar.Database.Core;
 using Lunar.Script.Runtime;
 using UnityEngine;
 using Xunit;
+using static Lunar.Tests.ScriptTests;
 
 namespace Lunar.Tests
 {
@@ -17,18 +18,6 @@ namespace Lunar.Tests
 
 	public class NodesTests
 	{
-		static T Add<T>(NodeScript script, T node) where T : Node
-		{
-			script.AddNode(node);
-			node.Init(Vector2.zero);
-			return node;
-		}
-
-		static void Link(Node from, string output, Node to, string input)
-		{
-			to.FindInput(input).ApplyConnection(from.FindOutput(output));
-		}
-
 		static void Set(Node node, params string[] inputsAndTexts)
 		{
 			for (int i = 0; i < inputsAndTexts.Length; i += 2)

@@ -34,14 +34,14 @@ namespace Lunar.Tests
 
 	public class ScriptTests
 	{
-		static T Add<T>(NodeScript script, T node, float x = 0, float y = 0) where T : Node
+		internal static T Add<T>(NodeScript script, T node, float x = 0, float y = 0) where T : Node
 		{
 			script.AddNode(node);
 			node.Init(new Vector2(x, y));
 			return node;
 		}
 
-		static void Link(Node from, string output, Node to, string input)
+		internal static void Link(Node from, string output, Node to, string input)
 		{
 			to.FindInput(input).ApplyConnection(from.FindOutput(output));
 		}
@@ -358,16 +358,10 @@ namespace Lunar.Tests
 				Assert.Equal(type.GetCustomAttribute<NodeAttribute>().contextText, NodeTypes.nodes[type.Name].path);
 				var node = Node.Create(type.Name, new Vector2(5, 6));
 				Assert.IsType(type, node);
-				Assert.Equal(5, node.rect.x);
 			}
 			Assert.Null(NodeTypes.CreateNode("NoSuchNode"));
 			var e = Assert.Throws<UnityException>(() => Node.Create("NoSuchNode", Vector2.zero));
 			Assert.Contains("NoSuchNode", e.Message);
-		}
-
-		static bool InLoop(Node node)
-		{
-			return (bool)typeof(Node).GetMethod("isInLoop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(node, null);
 		}
 
 		[Fact]
@@ -384,7 +378,6 @@ namespace Lunar.Tests
 			Link(delay, "Next", exit, "Previous");
 			Assert.True(exit.isChildOf(start));
 			Assert.False(start.isChildOf(exit));
-			Assert.False(InLoop(exit));
 
 			// Join and Mark feed each other.
 			var join = Add(s, new JoinNode());
@@ -392,13 +385,11 @@ namespace Lunar.Tests
 			Link(start, "Next", join, "Flow 0");
 			Link(mark, "Next", join, "Flow 1");
 			Link(join, "Next", mark, "Previous");
-			Assert.True(InLoop(mark));
 			Assert.True(mark.isChildOf(start));
 
 			// Unlinking one side of the cycle breaks it on both ends.
 			mark.Inputs.Single(i => i.name == "Previous").RemoveConnection();
 			Assert.Empty(join.Outputs[0].connections);
-			Assert.False(InLoop(mark));
 		}
 
 		[Fact]

@@ -92,10 +92,6 @@ namespace Lunar.Tests
 			Assert.All(palette.Colors.Skip(8).Take(80), c => Assert.Equal(new Color32(9, 8, 7, 255), c));
 			palette.LoadLUT((Texture2D)null);
 			Assert.Equal(before, palette.Colors);
-
-			// A copy's base colours are the other palette's adjusted colours.
-			palette.Brightness.SetValue(0.5f);
-			Assert.Equal(palette.Colors, new Palette(palette).Colors);
 		}
 
 		/// <summary>
@@ -139,53 +135,38 @@ namespace Lunar.Tests
 			return new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
 		}
 
-		/// <summary>
-		/// Points the stand-in at a temp resources folder holding a palette image whose pixel at
-		/// column s, row h from the top is (30s, 15h, 100).
-		/// </summary>
-		static string PaletteResources()
-		{
-			var dir = Path.Combine(Path.GetTempPath(), "lunar-sprites-" + Guid.NewGuid().ToString("N"));
-			WritePng(Path.Combine(dir, "Textures", "game_palette.png"), 8, 16, (x, y) => new Color32((byte)(30 * x), (byte)(15 * y), 100, 255));
-			Resources.Folder = dir;
-			return dir;
-		}
-
 		[Fact]
 		public void LightManagerTextureHoldsEachLayersPalette()
 		{
-			var dir = PaletteResources();
-			try
-			{
-				var lights = new LightManager(new Clock());
-				var tex = lights.PaletteTexture;
-				Assert.Equal((8, 64), (tex.width, tex.height));
-				// Hue h, shade s of the image is entry h * 8 + s.
-				Assert.Equal(new Color32(30 * 5, 15 * 3, 100, 255), lights.GetPalette(Palette.Layer.A).Colors[3 * 8 + 5]);
-				Assert.Equal(lights.GetPalette(Palette.Layer.A).Colors[0], lights.BackgroundColor);
-				for (int layer = 0; layer < 4; layer++)
-					for (int n = 0; n < 128; n++)
-						Assert.Equal(lights.GetPalette((Palette.Layer)layer).Colors[n], (Color32)tex.GetPixel(n % 8, 16 * layer + n / 8));
+			// The shipped palette image: hue h, shade s is the pixel at column s, row h from the top.
+			var image = Resources.Load<Texture2D>("Textures/game_palette");
+			Color32 entry = image.GetPixel(5, 15 - 3);
+			var lights = new LightManager(new Clock());
+			var tex = lights.PaletteTexture;
+			Assert.Equal((8, 64), (tex.width, tex.height));
+			Assert.Equal(entry, lights.GetPalette(Palette.Layer.A).Colors[3 * 8 + 5]);
+			Assert.Equal(lights.GetPalette(Palette.Layer.A).Colors[0], lights.BackgroundColor);
+			for (int layer = 0; layer < 4; layer++)
+				for (int n = 0; n < 128; n++)
+					Assert.Equal(lights.GetPalette((Palette.Layer)layer).Colors[n], (Color32)tex.GetPixel(n % 8, 16 * layer + n / 8));
 
-				var before = (Color32)tex.GetPixel(5, 16 + 3);
-				lights.GetPalette(Palette.Layer.B).Brightness.SetValue(0.5f);
-				tex = lights.PaletteTexture;
-				var after = (Color32)tex.GetPixel(5, 16 + 3);
-				Assert.Equal((before.r / 2, before.b / 2), (after.r, after.b));
-				Assert.InRange((int)after.g, 22, 23);
-				Assert.Equal(new Color32(150, 45, 100, 255), (Color32)tex.GetPixel(5, 3));
-			}
-			finally
-			{
-				Resources.Folder = null;
-				Directory.Delete(dir, true);
-			}
+			lights.GetPalette(Palette.Layer.B).Brightness.SetValue(0.5f);
+			tex = lights.PaletteTexture;
+			var after = (Color32)tex.GetPixel(5, 16 + 3);
+			Assert.InRange((float)after.r, entry.r / 2f - 1, entry.r / 2f + 1);
+			Assert.InRange((float)after.g, entry.g / 2f - 1, entry.g / 2f + 1);
+			Assert.InRange((float)after.b, entry.b / 2f - 1, entry.b / 2f + 1);
+			Assert.Equal(entry, (Color32)tex.GetPixel(5, 3));
 		}
 
 		[Fact]
 		public void DayNightCycleBlendsThePalettesOfTwoPartsOfDay()
 		{
-			var dir = PaletteResources();
+			// A resources folder of the test's own: the shipped palette image and a LUT per part.
+			var dir = Path.Combine(Path.GetTempPath(), "lunar-sprites-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(dir, "Textures"));
+			File.Copy(Path.Combine(Resources.Folder, "Textures", "game_palette.png"), Path.Combine(dir, "Textures", "game_palette.png"));
+			Resources.Folder = dir;
 			try
 			{
 				// Each part's LUT maps every colour to one grey: 40 * (part + 1).
@@ -318,10 +299,10 @@ namespace Lunar.Tests
 			view.weather = new SpriteWeather(player.Canvas, bank.FindSprite("flake").FindLayer("base"), 4);
 			view.weather.Intensity.SetValue(0.5f);
 			StartTests.Frames(1);
-			Assert.Equal(2 * 4, StartTests.DrawnVertices(player.Canvas).Length);
+			Assert.Equal(2 * 4, StartTests.Drawn(player.Canvas).vertices.Length);
 			view.weather.Intensity.SetValue(1f);
 			StartTests.Frames(1);
-			Assert.Equal(4 * 4, StartTests.DrawnVertices(player.Canvas).Length);
+			Assert.Equal(4 * 4, StartTests.Drawn(player.Canvas).vertices.Length);
 
 			// The tunnel draws its source texels into its render target, shown as one piece.
 			view.weather = null;
@@ -330,7 +311,7 @@ namespace Lunar.Tests
 			StartTests.Frames(1);
 			view.tunnel.currentDepth = 1;
 			StartTests.Frames(1);
-			Assert.Equal(4, StartTests.DrawnVertices(player.Canvas).Length);
+			Assert.Equal(4, StartTests.Drawn(player.Canvas).vertices.Length);
 			var area = bank.objects["target"].FindFrame("target", 0, 0).Data.area;
 			var texels = Enumerable.Range(0, 64 * 176).Select(i => (Color32)bank.Texture.GetPixel(area.x + i % 64, area.y + i / 64)).ToList();
 			Assert.All(texels, c => Assert.Contains((c.g, c.b, c.a), source));

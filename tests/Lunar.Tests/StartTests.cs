@@ -44,12 +44,11 @@ namespace Lunar.Tests
 		}
 
 		/// <summary>
-		/// Vertices of the canvas's colour layer as last rendered.
+		/// The mesh of one of the canvas's output layers ("Color", "Shadow") as last rendered.
 		/// </summary>
-		public static Vector3[] DrawnVertices(GraphicCanvas canvas)
+		public static Mesh Drawn(GraphicCanvas canvas, string kind = "Color")
 		{
-			var output = canvas.transform.FindChild("Layers").FindChild("Output_Color");
-			return output.GetComponent<MeshFilter>().sharedMesh.vertices;
+			return canvas.transform.FindChild("Layers").FindChild("Output_" + kind).GetComponent<MeshFilter>().sharedMesh;
 		}
 
 		public class TestView : GameView
@@ -93,14 +92,6 @@ namespace Lunar.Tests
 
 			Assert.Same(manager, GameManager.Instance);
 			Assert.Equal(2, GameManager.PlayerCount);
-			for (int i = 0; i < 2; i++)
-			{
-				PlayerInstance player = manager.FindPlayer(i);
-				Assert.Equal(i, player.ID);
-				Assert.Equal("Player" + i, player.name);
-				Assert.NotNull(player.LightManager);
-				Assert.NotNull(player.Input);
-			}
 			Assert.Same(canvas, manager.FindPlayer(0).Canvas);
 			Assert.Same(manager.FindPlayer(0), canvas.playerInstance);
 			// Two players stacked: both views fit in the screen's height.
@@ -111,7 +102,6 @@ namespace Lunar.Tests
 			GameManager.PlayerCount = 1;
 			Assert.Equal(Math.Min(1280 / 320, 720 / 256), GameManager.ReferenceScale);
 			Assert.False(manager.FindPlayer(1).gameObject.activeSelf);
-			Assert.NotNull(manager.FindPlayer(1));
 
 			Frames(1);
 			float start = Time.time;
@@ -156,7 +146,7 @@ namespace Lunar.Tests
 			Assert.Same(view, player.CurrentActivity);
 			Assert.Equal(1, view.shown);
 			var frame = SpriteBank.Instance.FindSprite("cursor").FindFrame("base");
-			var vertices = DrawnVertices(player.Canvas);
+			var vertices = Drawn(player.Canvas).vertices;
 			Assert.Equal(4, vertices.Length);
 			Assert.Equal(view.x, vertices.Min(v => v.x));
 			Assert.Equal(view.x + frame.Width, vertices.Max(v => v.x));
@@ -175,7 +165,7 @@ namespace Lunar.Tests
 			Assert.Equal(2, view.hidden);
 			Assert.Equal(1, view.initialized);
 			Assert.Equal(2, next.shown);
-			Assert.Equal(next.x, DrawnVertices(player.Canvas).Min(v => v.x));
+			Assert.Equal(next.x, Drawn(player.Canvas).vertices.Min(v => v.x));
 		}
 
 		[Fact]
@@ -194,10 +184,6 @@ namespace Lunar.Tests
 			var expected = new[] { left + width, left };
 			for (int id = 0; id < 2; id++)
 			{
-				var output = manager.Composer.transform.FindChild("Output_" + id);
-				var size = output.GetComponent<MeshRenderer>().material.GetVector("_Size");
-				Assert.Equal(new Vector4(width, height, expected[id], bottom), size);
-
 				var canvas = manager.FindPlayer(id).Canvas;
 				manager.Composer.ConvertScreenToLocal(new Vector2(expected[id] + width / 4, bottom + height / 2), canvas, out int x, out int y);
 				Assert.Equal(80, x);

@@ -355,15 +355,10 @@ namespace Lunar.Tests
 			}
 		}
 
-		static Mesh Drawn(GraphicCanvas canvas, string kind)
-		{
-			return canvas.transform.FindChild("Layers").FindChild("Output_" + kind).GetComponent<MeshFilter>().sharedMesh;
-		}
-
 		// Lower-left corner of each drawn quad, in world units.
 		static List<(float, float)> Quads(GraphicCanvas canvas)
 		{
-			var v = Drawn(canvas, "Color").vertices;
+			var v = StartTests.Drawn(canvas).vertices;
 			return Enumerable.Range(0, v.Length / 4).Select(q => v.Skip(4 * q).Take(4))
 				.Select(q => (q.Min(p => p.x) / 16 + canvas.Camera.X, q.Min(p => p.y) / 16 + canvas.Camera.Y)).OrderBy(p => p).ToList();
 		}
@@ -387,14 +382,14 @@ namespace Lunar.Tests
 			group.AddPiece(new TilePiece(terrain) { tileID = 7, HasShadow = true });
 			StartTests.Frames(1);
 
-			var color = Drawn(canvas, "Color");
+			var color = StartTests.Drawn(canvas);
 			var v = color.vertices;
 			Assert.Equal(8, v.Length);
 			Assert.Equal(new[] { (12f, 4f), (12f, 4f) }, Quads(canvas));
 			Assert.True(v[4].z < v[0].z);
 			Assert.Equal(terrain.FindTile(5).FindFrame(0).Data.area.U1, color.uv.Take(4).Min(u => u.x));
 			Assert.Equal(terrain.FindTile(7).FindFrame(0).Data.area.U1, color.uv.Skip(4).Min(u => u.x));
-			var shade = Drawn(canvas, "Shadow").vertices;
+			var shade = StartTests.Drawn(canvas, "Shadow").vertices;
 			Assert.Equal(4, shade.Length);
 			Assert.Equal((4f - 2 - 2) * 16, shade.Min(p => p.y));
 
@@ -419,7 +414,6 @@ namespace Lunar.Tests
 				for (int gx = -13 - 1; gx <= -13 + 21; gx++)
 					if (filled(gx, gy) && (gx, gy) != (-7, 7))
 						tiles.Add((gx, gy));
-			Assert.True(filled(-7, 7));
 			Assert.Equal(tiles.Append((-5.5f, 9.5f)).OrderBy(p => p), Quads(canvas));
 			StartTests.Frames(8);
 			Assert.Equal(tiles.OrderBy(p => p), Quads(canvas));

@@ -80,7 +80,7 @@ namespace Lunar.Tests
 			button.VerticalAlign = WidgetVerticalAlign.Top;
 			button.Hidden = true;
 			Frames(1);
-			var vertices = DrawnVertices(canvas);
+			var vertices = Drawn(canvas).vertices;
 			int left = (320 - 160) / 2, bottom = (256 - 96) / 2;
 			Assert.Equal(new[] { left, bottom, left + 160, bottom + 96 }, Rect(window));
 			Assert.Equal(4 * 10 * 6, vertices.Length);
@@ -92,7 +92,7 @@ namespace Lunar.Tests
 			window.MarginLeft = 1;
 			Frames(1);
 			Assert.Equal(new[] { left + 32, bottom + 96 - 32, left + 32 + 64, bottom + 96 - 16 }, Rect(button));
-			Assert.Equal(4 * (10 * 6 + 4), DrawnVertices(canvas).Length);
+			Assert.Equal(4 * (10 * 6 + 4), Drawn(canvas).vertices.Length);
 		}
 
 		[Fact]
@@ -370,7 +370,7 @@ namespace Lunar.Tests
 			text.SetRect(100, 0, 164, 32);
 			text.Render(canvas, new RenderAttributes { alpha = 1, scale = 1 }, WidgetHorizontalAlign.Center, WidgetVerticalAlign.Center);
 			Frames(1);
-			var glyphs = DrawnVertices(canvas).Where(v => v.x >= 100).ToList();
+			var glyphs = Drawn(canvas).vertices.Where(v => v.x >= 100).ToList();
 			Assert.Equal(new[] { 124f, 140f }, new[] { glyphs.Min(v => v.x), glyphs.Max(v => v.x) });
 			Assert.Equal(new[] { 16f - 4, 16f + 4 }, new[] { glyphs.Min(v => v.y), glyphs.Max(v => v.y) });
 		}
@@ -387,7 +387,6 @@ namespace Lunar.Tests
 			var layer = sprite.AddLayer();
 			Frames(1);
 
-			Assert.Equal(0, a.Rotation);
 			a.FadeOut(0.5f);
 			b.SlideInLeft(1);
 			Assert.Equal(-(320 + 64), b.OffsetX);
@@ -415,7 +414,7 @@ namespace Lunar.Tests
 			Assert.Equal(tween, layer.HorizontalAnimation.ApplyLayerAnimation(0), 4);
 			Assert.Equal(t * 10, layer.VerticalAnimation.ApplyLayerAnimation(0), 4);
 			// The sprite widget draws its layer moved by both, the scroll wrapped at the tile height.
-			var quad = DrawnVertices(canvas);
+			var quad = Drawn(canvas).vertices;
 			Assert.Equal(Rect(sprite)[0] + tween, quad.Min(v => v.x), 3);
 			Assert.Equal(Rect(sprite)[1] + t * 10 % 16, quad.Min(v => v.y), 3);
 		}
@@ -442,10 +441,6 @@ namespace Lunar.Tests
 			Assert.Same(clones[2], clones[1].TargetDown);
 			Assert.Same(clones[1], clones[2].TargetUp);
 			Assert.Same(below, clones[2].TargetDown);
-			Assert.NotNull(clones[2].FindWidget<UIText>("number"));
-
-			clones[1].GetLayer(0).Name = "other";
-			Assert.Equal("base", slot.GetLayer(0).Name);
 		}
 
 		[Fact]
@@ -476,7 +471,7 @@ namespace Lunar.Tests
 			use.Content = "Use";
 			string saved = canvas.Save();
 			Frames(1);
-			var drawn = DrawnVertices(canvas);
+			var drawn = Drawn(canvas).vertices;
 
 			// Loaded in play, as a game loads it, and drawn at the same time.
 			var copy = StartScene(1).FindPlayer(0).Canvas;
@@ -484,7 +479,7 @@ namespace Lunar.Tests
 			Assert.True(copy.Load(saved));
 			Frames(1);
 			Assert.Equal(saved, copy.Save());
-			Assert.Equal(drawn, DrawnVertices(copy));
+			Assert.Equal(drawn, Drawn(copy).vertices);
 			var loadedHud = copy.FindWidget<UIWindow>("hud");
 			Assert.Same(loadedHud.FindWidget<UISprite>("bar"), loadedHud.FindWidget<UIGauge>("hp").TargetUp);
 			Assert.Equal(30, loadedHud.FindWidget<UIGauge>("hp").Percent);

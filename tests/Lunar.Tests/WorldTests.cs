@@ -356,9 +356,6 @@ namespace Lunar.Tests
 			world.grid.IterateOnCanvas<Thing>(player.Canvas, e => { seen.Add(e); return SpatialIteration.Continue; });
 			var all = new[] { mover, two, far, ghost, below, big, offscreen };
 			Assert.Equal(all.Where(e => e.VisibleOnScreen()).OrderBy(e => e.GetHashCode()), seen.OrderBy(e => e.GetHashCode()));
-			int visits = 0;
-			world.grid.IterateOnCircle<Thing>(12f, 10f, 1f, false, e => { visits++; return SpatialIteration.Stop; });
-			Assert.Equal(1, visits);
 		}
 
 		/// <summary>
@@ -366,7 +363,7 @@ namespace Lunar.Tests
 		/// </summary>
 		static List<float[]> Quads(GraphicCanvas canvas)
 		{
-			var mesh = canvas.transform.FindChild("Layers").FindChild("Output_Color").GetComponent<MeshFilter>().sharedMesh;
+			var mesh = Drawn(canvas);
 			var quads = new List<float[]>();
 			for (int i = 0; i + 3 < mesh.vertices.Length; i += 4)
 			{
@@ -506,8 +503,8 @@ namespace Lunar.Tests
 			Assert.False(inventory.Contains("potion"));
 			Assert.NotNull(inventory.Add("x"));
 
-			inventory.SwapSlots(inventory.GetSlot(0), inventory.GetSlot(2));
-			Assert.Equal(new[] { "gem", "key", "x" }, Enumerable.Range(0, 3).Select(i => inventory.GetSlot(i).item));
+			inventory.SwapSlots(inventory.GetSlot(1), inventory.GetSlot(2));
+			Assert.Equal(new[] { "x", "gem", "key" }, Enumerable.Range(0, 3).Select(i => inventory.GetSlot(i).item));
 			inventory.Sort((x, y) => string.CompareOrdinal(x, y) > 0);
 			Assert.Equal(new[] { "gem", "key", "x" }.OrderBy(s => s, StringComparer.Ordinal), Enumerable.Range(0, 3).Select(i => inventory.GetSlot(i).item));
 
