@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None = 0, Return = 13, Escape = 27, A = 'a', C = 'c', D = 'd', E = 'e', Q = 'q', S = 's', U = 'u', W = 'w', X = 'x', Z = 'z', UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
+	public enum KeyCode { Return = 13, Escape = 27, A = 'a', C = 'c', D = 'd', Q = 'q', S = 's', U = 'u', W = 'w', X = 'x', Z = 'z', UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
 
 	/// <summary>Keys and mouse button 0 the host sets; a press counts as "down" (a release as "up") until HostLoop.Frame ends the frame.</summary>
 	public static class Input

@@ -1,6 +1,5 @@
 // A stand-in for the Unity engine: camera, shader, material, renderers and light only hold what is set;
 // nothing is drawn.
-using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
@@ -20,7 +19,7 @@ namespace UnityEngine
 	{
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5;
-		public float fieldOfView { get; set; } = 60;
+		public float fieldOfView { get; } = 60;
 		public float aspect { get { return rect.height * Screen.height > 0 ? rect.width * Screen.width / (rect.height * Screen.height) : 1; } }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public int cullingMask { get; set; } = -1;
@@ -43,18 +42,15 @@ namespace UnityEngine
 		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
-	/// <summary>Holds the vectors set on it (read back with GetVector); nothing reads its other properties.</summary>
+	/// <summary>Nothing reads back what is set on it.</summary>
 	public class Material : Object
 	{
-		readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
-
 		public Material(Shader shader) { }
 
 		public Texture mainTexture { get; set; }
 
 		public void SetTexture(string key, Texture value) { }
-		public void SetVector(string key, Vector4 value) { vectors[key] = value; }
-		public Vector4 GetVector(string key) { return vectors.TryGetValue(key, out var v) ? v : default(Vector4); }
+		public void SetVector(string key, Vector4 value) { }
 		public void SetColor(string key, Color value) { }
 		public void SetFloat(string key, float value) { }
 		public void SetInt(string key, int value) { }
@@ -68,11 +64,7 @@ namespace UnityEngine
 	{
 		public Mesh sharedMesh { get; set; }
 
-		public Mesh mesh
-		{
-			get { if (sharedMesh == null) sharedMesh = new Mesh(); return sharedMesh; }
-			set { sharedMesh = value; }
-		}
+		public Mesh mesh { set { sharedMesh = value; } }
 	}
 
 	public class Renderer : Component
