@@ -37,11 +37,10 @@ namespace Lunar.Core {
 	}
 
 	/// <summary>
-	/// What a query callback asks for: the next entity, or the end of the query.
+	/// What a query callback returns: go on to the next entity.
 	/// </summary>
 	public enum SpatialIteration {
-		Continue,
-		Stop
+		Continue
 	}
 
 	/// <summary>
@@ -159,8 +158,8 @@ namespace Lunar.Core {
 						}
 						entity.queryID = query;
 						T target = entity as T;
-						if (target != null && callback(target) == SpatialIteration.Stop) {
-							return;
+						if (target != null) {
+							callback(target);
 						}
 					}
 				}

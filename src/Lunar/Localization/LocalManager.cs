@@ -13,18 +13,6 @@ namespace Lunar.Localization
 		private static Language _language = Language.English;
 		private static Dictionary<string, string> _table;
 
-		public static Language Language
-		{
-			get { return _language; }
-			set
-			{
-				if (_language == value)
-					return;
-				_language = value;
-				_table = null;
-			}
-		}
-
 		/// <summary>
 		/// The text for the key, or the key itself when the table has none.
 		/// </summary>

@@ -5,12 +5,6 @@ namespace Lunar.MIDI
 	/// </summary>
 	public enum MIDIMetaTextType
 	{
-		Text = 1,
-		Copyright = 2,
-		TrackName = 3,
-		InstrumentName = 4,
-		Lyric = 5,
-		Marker = 6,
-		CuePoint = 7
+		TrackName = 3
 	}
 }

@@ -7,9 +7,6 @@ namespace Lunar.MIDI
 	{
 		AcousticBassDrum = 35, BassDrum1, SideStick, AcousticSnare, HandClap, ElectricSnare, LowFloorTom,
 		ClosedHi_Hat, HighFloorTom, PedalHi_Hat, LowTom, OpenHi_Hat, Low_MidTom, Hi_MidTom, CrashCymbal1,
-		HighTom, RideCymbal1, ChineseCymbal, RideBell, Tambourine, SplashCymbal, Cowbell, CrashCymbal2,
-		Vibraslap, RideCymbal2, HiBongo, LowBongo, MuteHiConga, OpenHiConga, LowConga, HighTimbale,
-		LowTimbale, HighAgogo, LowAgogo, Cabasa, Maracas, ShortWhistle, LongWhistle, ShortGuiro, LongGuiro,
-		Claves, HiWoodBlock, LowWoodBlock, MuteCuica, OpenCuica, MuteTriangle, OpenTriangle
+		HighTom, RideCymbal1, ChineseCymbal, RideBell, Tambourine, SplashCymbal, Cowbell, CrashCymbal2
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.IO.Compression;
-using System.Text;
 
 namespace Lunar.Utils
 {
@@ -35,14 +34,11 @@ namespace Lunar.Utils
 		}
 
 		/// <summary>
-		/// Decodes Base64 text, skipping white space and line breaks.
+		/// Decodes Base64 text; Convert skips white space and line breaks.
 		/// </summary>
 		public static byte[] Base64Decode(string text)
 		{
-			var clean = new StringBuilder(text.Length);
-			foreach (char c in text)
-				if (!char.IsWhiteSpace(c)) clean.Append(c);
-			return Convert.FromBase64String(clean.ToString());
+			return Convert.FromBase64String(text);
 		}
 
 		/// <summary>
