@@ -330,6 +330,17 @@ namespace Lunar.Tests
 			Assert.True(mover.Move(world, -0.1f, 0));
 			Assert.Equal(5.55f, mover.PositionX, 4);
 			Assert.Equal(5.5f - 0.05f, mover.PositionY, 4);
+			// A straight move probes across its whole box: a wall ahead of its east half blocks it,
+			// one ahead but west of the box does not.
+			world.solid = (x, y) => x >= 5.8f && y >= 6.1f;
+			mover.SetPosition(5.5f, 5.5f);
+			Assert.True(mover.Move(world, 0, 0.2f));
+			Assert.Equal(5.5f, mover.PositionY, 4);
+			world.solid = (x, y) => x < 4.8f && y >= 6.1f;
+			mover.SetPosition(5.5f, 5.5f);
+			Assert.True(mover.Move(world, 0, 0.2f));
+			Assert.Equal(5.5f, mover.PositionX, 4);
+			Assert.Equal(5.7f, mover.PositionY, 4);
 
 			// Near: within 4 units, collidable, same floor, the nearest first.
 			var two = new Thing(world, player, 7.5f, 5.5f);

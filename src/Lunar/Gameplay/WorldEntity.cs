@@ -219,10 +219,11 @@ namespace Lunar.Gameplay
             Single tall = (ly2 - ly1);
 
             // The probe point starts at the box's side that faces the move (the max side for a
-            // positive move, else the min side) and is pushed ahead by the move times the box size
-            // plus margin; with a 1x1 box and moveX 0.1 it lies 0.11 ahead.
-            Single tx = posX + (moveX > 0 ? lx2 : lx1) + (moveX * (wide + margin));
-            Single ty = posY + (moveY > 0 ? ly2 : ly1) + (moveY * (tall + margin));
+            // positive move, the min side for a negative one, the centre on an axis that does not
+            // move) and is pushed ahead by the move times the box size plus margin; with a 1x1 box
+            // and moveX 0.1 it lies 0.11 ahead.
+            Single tx = posX + (moveX > 0 ? lx2 : moveX < 0 ? lx1 : (lx1 + lx2) * 0.5f) + (moveX * (wide + margin));
+            Single ty = posY + (moveY > 0 ? ly2 : moveY < 0 ? ly1 : (ly1 + ly2) * 0.5f) + (moveY * (tall + margin));
 
             Boolean canMove = true;
 
