@@ -27,7 +27,7 @@ public class AverageCollectionNode : Node
     	int count = 0;
     	int value;
     	List<string> values = new List<string>();
-    	collectionInput.connection.body.EvaluateCollection(values);
+    	collectionInput.connection?.body.EvaluateCollection(values);
     	foreach (string s in values)
     	{
     		// Items that do not parse as int are skipped and not counted.

@@ -23,7 +23,7 @@ public class CollectionLastNode : Node
 	public override string EvaluateOutput (NodeOutput output)
 	{
 		var values = new List<string> ();
-		Inputs [0].connection.body.EvaluateCollection (values);
+		Inputs [0].connection?.body.EvaluateCollection (values);
 		return values.LastOrDefault () ?? "";
 	}
 }

@@ -19,7 +19,7 @@ public class CollectionSizeNode : Node
 	public override string EvaluateOutput (NodeOutput output)
 	{
 		var values = new List<string> ();
-		Inputs [0].connection.body.EvaluateCollection (values);
+		Inputs [0].connection?.body.EvaluateCollection (values);
 		return values.Count.ToString ();
 	}
 }

@@ -23,7 +23,7 @@ public class CollectionsecondChannelNode : Node
 	public override string EvaluateOutput (NodeOutput output)
 	{
 		var values = new List<string> ();
-		Inputs [0].connection.body.EvaluateCollection (values);
+		Inputs [0].connection?.body.EvaluateCollection (values);
 		return values.FirstOrDefault () ?? "";
 	}
 }

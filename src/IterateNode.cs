@@ -52,7 +52,7 @@ public class IterateNode : CounterNode
 			// Starting at -1 lets the first Run increment to index 0.
 			context.currentCounter.index = -1;
 			context.currentCounter.items = new List<string>();
-			valuesInput.connection.body.EvaluateCollection(context.currentCounter.items);
+			valuesInput.connection?.body.EvaluateCollection(context.currentCounter.items);
 		}
 	}
 	

@@ -27,7 +27,7 @@ public class SelectMaxCollectionNode : Node
     	int value;
 	    int maxValue = 0;    	
     	List<string> values = new List<string>();
-    	collectionInput.connection.body.EvaluateCollection(values);
+    	collectionInput.connection?.body.EvaluateCollection(values);
     	foreach (string s in values)
     	{
     		if (int.TryParse(s, out value))

@@ -27,7 +27,7 @@ public class SelectMinCollectionNode : Node
     	int value;
 	    int minValue = 0;    	
     	List<string> values = new List<string>();
-    	collectionInput.connection.body.EvaluateCollection(values);
+    	collectionInput.connection?.body.EvaluateCollection(values);
     	foreach (string s in values)
     	{
     		if (int.TryParse(s, out value))

@@ -26,7 +26,7 @@ public class SumCollectionNode : Node
     	int total = 0;
     	int value;
     	List<string> values = new List<string>();
-    	collectionInput.connection.body.EvaluateCollection(values);
+    	collectionInput.connection?.body.EvaluateCollection(values);
     	foreach (string s in values)
     	{
     		// Items that do not parse as int are ignored; an empty collection gives 0.

@@ -65,6 +65,18 @@ namespace Lunar.Tests
 			Assert.Equal(new[] { values[0], values[values.Length - 1], values.Length.ToString() }, end.Take(3));
 			var drawn = Enumerable.Range(0, 100).Select(i => s.End()[3]).Distinct().OrderBy(v => v);
 			Assert.Equal(values.OrderBy(v => v), drawn);
+
+			// A collection input left unlinked reads as no items: Iterate goes straight to Break.
+			var loop = new NodeScript();
+			var iterate = Add(loop, new IterateNode());
+			var body = Add(loop, new MarkNode());
+			Link(iterate, "Repeat", body, "Previous");
+			var none = Add(loop, new CollectionSizeNode());
+			Reading(loop, (none, "Count"));
+			Link(iterate, "Break", loop.Nodes.OfType<ExitNode>().Single(), "Previous");
+			Link(loop.Nodes.OfType<StartNode>().Single(), "Next", iterate, "Previous");
+			Assert.Equal(new List<string> { "0" }, RunToEnd(loop));
+			Assert.Equal(0, body.hits);
 		}
 
 		static string Text(double x, double y, double z)

@@ -20,7 +20,7 @@ namespace Lunar.Script.Runtime {
 		/// </summary>
 		public override string EvaluateOutput(NodeOutput output) {
 			var values = new List<string>();
-			Inputs[0].connection.body.EvaluateCollection(values);
+			Inputs[0].connection?.body.EvaluateCollection(values);
 			return values.Count > 0 ? values[Random.Range(0, values.Count)] : "";
 		}
 	}
