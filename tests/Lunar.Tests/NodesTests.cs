@@ -189,6 +189,16 @@ namespace Lunar.Tests
 			s.RaiseEvent(DoorEvent.Close);
 			while (s.Run()) { }
 			Assert.Equal((1, 1), (knocked.hits, closed.hits));
+
+			// A flow whose first node waits is held once, and released by its channel.
+			Link(events, "Flow " + (int)DoorEvent.Open, wait, "Previous");
+			s.RaiseEvent(DoorEvent.Open);
+			for (int i = 0; i < 5; i++)
+				Assert.True(s.Run());
+			s.RaiseEvent(DoorEvent.Knock);
+			for (int i = 0; i < 5; i++)
+				s.Run();
+			Assert.Equal((2, 1), (knocked.hits, closed.hits));
 		}
 
 		class Labels : LunarWatcher

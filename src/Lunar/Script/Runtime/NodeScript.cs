@@ -163,7 +163,12 @@ namespace Lunar.Script.Runtime
                 if (currentNode == null) return false;
 
                 if(previousNode == null)
+                {
                     currentNode.BeforeRun(this);
+                    // The start node stands as its own previous node, so a start node that
+                    // returns itself is not begun again.
+                    previousNode = currentNode;
+                }
 
                 Node nextNode = currentNode.Run(this);
 
