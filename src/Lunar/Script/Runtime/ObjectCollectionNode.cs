@@ -15,7 +15,7 @@ namespace Lunar.Script.Runtime {
 			InitBox("Object Collection", pos);
 			// Call after InitBox, which resets maxInputs. Up to 9999 extra inputs are allowed
 			// beyond the fixed ones.
-			AllowInputExpansion(9999, "Value", ConnectionKind.Number);
+			AllowInputExpansion(9999, "Value", ConnectionKind.Object);
 		}
 		
 		public override ConnectionKind GetCollectionKind() {
