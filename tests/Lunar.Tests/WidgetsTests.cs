@@ -93,6 +93,12 @@ namespace Lunar.Tests
 			Frames(1);
 			Assert.Equal(new[] { left + 32, bottom + 96 - 32, left + 32 + 64, bottom + 96 - 16 }, Rect(button));
 			Assert.Equal(4 * (10 * 6 + 4), Drawn(canvas).vertices.Length);
+
+			// A window whose sprite is missing draws nothing, but its button still draws.
+			window.OverrideSprite = true;
+			window.SpriteName = "missing";
+			Frames(1);
+			Assert.Equal(4 * 4, Drawn(canvas).vertices.Length);
 		}
 
 		[Fact]
@@ -309,6 +315,11 @@ namespace Lunar.Tests
 			Frames(1);
 			Assert.Equal(0, window.SelectedTab);
 			Assert.True(first.Visible);
+
+			// Removing the selected last tab selects the one now last.
+			Press(KeyCode.RightArrow);
+			window.RemoveTab(window.Tabs.Last());
+			Assert.Equal(0, window.SelectedTab);
 		}
 
 		class TextProbe : TextRenderer

@@ -86,6 +86,8 @@ namespace Lunar.UI
         {
             // Children whose TabIndex points at or past the removed tab are not renumbered here.
             _tabs.Remove(tab);
+            if (_selectedTab >= TabCount)
+                _selectedTab = Mathf.Max(0, TabCount - 1);
             RequestChange();
         }
 
@@ -242,8 +244,8 @@ namespace Lunar.UI
         {
             _windowSprite = FindSprite("window", true);
 
-            // Without a window sprite there is nothing to render from. The layers are cleared, and
-            // the tab sprite lookup below is skipped.
+            // Without a window sprite there is nothing to render from. The layers are cleared, so
+            // Render draws nothing, and the tab sprite lookup below is skipped.
             if (_windowSprite == null)
             {
                 _windowLayer = null;
@@ -270,6 +272,9 @@ namespace Lunar.UI
 
         protected override void Render(RenderAttributes attributes)
         {
+            if (_windowLayer == null)
+                return;
+
             int x1, y1, x2, y2;
             GetRect(out x1, out y1, out x2, out y2);
             SpriteColorScheme color = GetColor(WidgetColorKind.Main);
