@@ -99,6 +99,14 @@ namespace Lunar.Tests
 			window.SpriteName = "missing";
 			Frames(1);
 			Assert.Equal(4 * 4, Drawn(canvas).vertices.Length);
+
+			// Expanding right from the canvas's left edge, a frame stops at the nearer of two on its row.
+			var grow = Add<UIFrame>(canvas, "grow");
+			grow.ExpandMode = WidgetExpandMode.Horizontal;
+			foreach (int x in new[] { 12, 6 })
+				Add<UIFrame>(canvas, "block" + x).PositionX = x;
+			Frames(2);
+			Assert.Equal(6 * 16, Rect(grow)[2]);
 		}
 
 		[Fact]

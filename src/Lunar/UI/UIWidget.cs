@@ -881,9 +881,8 @@ namespace Lunar.UI
 
                 int dx  = x2 - cx2;
 
-                // Takes the largest gap, not the smallest, so the farthest blocking sibling sets
-                // the span.
-                dx_max  = dx > dx_max ? dx : dx_max;
+                // Takes the smallest gap, so the nearest blocking sibling sets the span.
+                dx_max  = dx_max == 0 || dx < dx_max ? dx : dx_max;
             }
 
             // A gap of exactly zero is treated as "no sibling" and falls back to the parent edge.
@@ -934,7 +933,7 @@ namespace Lunar.UI
 
                 int dx = cx1 - x1;
 
-                dx_max = dx > dx_max ? dx : dx_max;
+                dx_max = dx_max == 0 || dx < dx_max ? dx : dx_max;
             }
 
             if (dx_max == 0)
@@ -977,7 +976,7 @@ namespace Lunar.UI
 
                 int dy = y2 - cy2;
 
-                dy_max = dy > dy_max ? dy : dy_max;
+                dy_max = dy_max == 0 || dy < dy_max ? dy : dy_max;
             }
 
             if (dy_max == 0)
@@ -1019,7 +1018,7 @@ namespace Lunar.UI
 
                 int dy = cy1 - y1;
 
-                dy_max = dy > dy_max ? dy : dy_max;
+                dy_max = dy_max == 0 || dy < dy_max ? dy : dy_max;
             }
 
             if (dy_max == 0)
