@@ -196,8 +196,10 @@ namespace Lunar.Tests
 			Assert.Equal(1, spinner.Value);
 			Assert.Equal(1, changes);
 
+			slider.Changed = false;
 			Tap(40, Rect(slider)[1] + 8);
 			Assert.Equal(40 * 100 / 160, slider.CurrentValue);
+			Assert.True(slider.Changed);
 
 			radios[0].OnInput(InputButtonKind.PrimaryAction);
 			Frames(2);

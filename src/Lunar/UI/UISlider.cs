@@ -218,9 +218,8 @@ namespace Lunar.UI
       div = Mathf.Min(1, div);
       div = Mathf.Max(0, div);
 
-      // Touch input writes the field directly, so no change request is made and the value is
-      // truncated towards the minimum.
-      _currentValue = (int)Mathf.Lerp(_minValue, _maxValue, div);
+      // The value is truncated towards the minimum.
+      CurrentValue = (int)Mathf.Lerp(_minValue, _maxValue, div);
 
       return true;
     }
