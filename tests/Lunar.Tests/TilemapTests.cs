@@ -405,8 +405,11 @@ namespace Lunar.Tests
 			canvas.Camera.Y = 4;
 			view.map.MarkPos(-7, 7);
 			Assert.Null(view.map.AddDecal(0, 0, null, new SpriteColorScheme()));
-			Assert.NotNull(view.map.AddDecal(-5, 10, terrain, new SpriteColorScheme(), 2));
+			Assert.NotNull(view.map.AddDecal(-5, 10, terrain, SpriteColorScheme.Colorize(Hue.Red, 2), 2));
 			StartTests.Frames(1);
+			// The decal's four channels are baked as hue * 16 + shade + 8.
+			byte red = (int)Hue.Red * 16 + 2 + 8;
+			Assert.Contains(new Color32(red, red, red, red), StartTests.Drawn(canvas).colors32);
 
 			// The canvas is 320 x 256: 20 x 16 tiles, plus one before and two after on each axis.
 			var tiles = new List<(float, float)>();

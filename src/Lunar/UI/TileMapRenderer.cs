@@ -93,6 +93,7 @@ namespace Lunar.UI
 			decal.rotation = 0.0f;
 			decal.orderOfs = 1.0f;
 			decal.layer = layer;
+			decal.palette = palette;
 			decal.orientation = SpriteOrientation.Horizontal;
 			decal.flipHorizontal = false;
 			decal.flipVertical = false;
