@@ -36,7 +36,7 @@ namespace Lunar.UI
     }
 
     protected override void Render(RenderAttributes attributes) {
-      if (canvas.Focus == null)
+      if (canvas.Focus == null || _tile == null)
         return;
       
       // On the first frame the current focus is adopted without animating.
