@@ -93,6 +93,20 @@ namespace Lunar.Tests
 			Frames(1);
 			Assert.Equal(new[] { left + 32, bottom + 96 - 32, left + 32 + 64, bottom + 96 - 16 }, Rect(button));
 			Assert.Equal(4 * (10 * 6 + 4), Drawn(canvas).vertices.Length);
+
+			// A window whose sprite is missing draws nothing, but its button still draws.
+			window.OverrideSprite = true;
+			window.SpriteName = "missing";
+			Frames(1);
+			Assert.Equal(4 * 4, Drawn(canvas).vertices.Length);
+
+			// Expanding right from the canvas's left edge, a frame stops at the nearer of two on its row.
+			var grow = Add<UIFrame>(canvas, "grow");
+			grow.ExpandMode = WidgetExpandMode.Horizontal;
+			foreach (int x in new[] { 12, 6 })
+				Add<UIFrame>(canvas, "block" + x).PositionX = x;
+			Frames(2);
+			Assert.Equal(6 * 16, Rect(grow)[2]);
 		}
 
 		[Fact]
@@ -182,8 +196,10 @@ namespace Lunar.Tests
 			Assert.Equal(1, spinner.Value);
 			Assert.Equal(1, changes);
 
+			slider.Changed = false;
 			Tap(40, Rect(slider)[1] + 8);
 			Assert.Equal(40 * 100 / 160, slider.CurrentValue);
+			Assert.True(slider.Changed);
 
 			radios[0].OnInput(InputButtonKind.PrimaryAction);
 			Frames(2);
@@ -309,6 +325,11 @@ namespace Lunar.Tests
 			Frames(1);
 			Assert.Equal(0, window.SelectedTab);
 			Assert.True(first.Visible);
+
+			// Removing the selected last tab selects the one now last.
+			Press(KeyCode.RightArrow);
+			window.RemoveTab(window.Tabs.Last());
+			Assert.Equal(0, window.SelectedTab);
 		}
 
 		class TextProbe : TextRenderer
