@@ -227,8 +227,8 @@ public class AudioTests : IDisposable
 	}
 
 	// Job 3: a MIDI file through the sequencer and the shipped bank's synthesizer: the notes sound
-	// at their pitch and at the times the file's tempo gives, and stop with Stop; a single note
-	// ends after its duration.
+	// at their pitch and at the times the file's tempo gives, pause with TogglePause and stop with
+	// Stop; a single note ends after its duration.
 	[Fact]
 	public void MidiSongPlaysThroughTheSynthesizerAtThePitchAndTempoOfTheFile()
 	{
@@ -242,7 +242,12 @@ public class AudioTests : IDisposable
 		Assert.Equal("Flute", streamer.getProgramNames(0)[73]);
 		Assert.True(streamer.PlaySong(song, false));
 
-		var blocks = Enumerable.Range(0, 8).Select(i => Output()).ToArray();
+		// A pause is silent and holds the song where it was.
+		var first = Output();
+		streamer.TogglePause();
+		Assert.All(Output(), v => Assert.Equal(0, v));
+		streamer.TogglePause();
+		var blocks = new[] { first }.Concat(Enumerable.Range(0, 7).Select(i => Output())).ToArray();
 		Assert.True(blocks[0].Max(Math.Abs) > 0.1f);
 		Assert.InRange(Frequency(blocks[0], blocks[1]), 438, 442);
 		Assert.InRange(Frequency(blocks[5], blocks[6]), 656, 662);

@@ -224,6 +224,10 @@ namespace Lunar.Audio.Core {
 		}
 
 		public void Read(float[] buffer, int channels) {
+			// While paused nothing is rendered or advanced, and the buffer passes through unchanged.
+			if(state == PlayerState.Paused)
+				return;
+
 			int nbuffer = buffer.Length;
 			// Whole blocks are rendered until the ring holds the full request, and the lock is
 			// held per block so Stop can run in between.
