@@ -88,6 +88,18 @@ namespace Lunar.Tests
 			return pattern.GetEvent(0).Contents.Any(c => c.percussion == Percussion.CrashCymbal2);
 		}
 
+		// Keeps whether its last bar was told of a chord change.
+		class ChordWatch : MusicalPatternGenerator
+		{
+			public bool changed;
+
+			public override MusicalPattern Generate(MusicalScale key, MusicalDegree chord, BarChange change)
+			{
+				changed = change.chordChanged;
+				return new MusicalPattern(NoteDuration.Whole);
+			}
+		}
+
 		[Fact]
 		public void RunsOfAGeneratorAreCountedAcrossBars()
 		{
@@ -110,6 +122,13 @@ namespace Lunar.Tests
 			Assert.Equal(Enumerable.Repeat((int)Percussion.AcousticSnare, 4), Notes(beats[3]).Skip(6).Select(n => n.Single()));
 			// Each bar keeps its own chord: bar 4 (chord V) plays G.
 			Assert.Equal(new[] { 55, 67 }, Notes(bars[4].Generate()[piano]).Single());
+
+			// A new chord in the same key is a chord change; the same chord in a key built anew is not.
+			var watch = new ChordWatch();
+			var watched = song.AddTrack(Instrument.AcousticGrandPiano, 4);
+			var last = section.AddBar(new MusicalScale(C, MusicalScaleType.Major), MusicalDegree.VII);
+			bool Changed(MusicBar bar) { bar.SetPattern(watched, watch); bar.Generate(); return watch.changed; }
+			Assert.Equal((true, false), (Changed(bars[1]), Changed(last)));
 
 			piano.active = false;
 			Assert.False(bars[0].Generate().ContainsKey(piano));

@@ -5,6 +5,7 @@ using System.Collections;
 using Lunar;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Lunar.MIDI;
 
 /* Music Library
@@ -256,8 +257,8 @@ namespace Lunar.Music {
 				change.index = sameGeneratorInSequence;
 				change.started = sameGeneratorInSequence == 0;
 				change.finished = (sameGeneratorInSequence % 4) >= 3;
-				// This compares the key object references, not the chord.
-				change.chordChanged = this.previous != null && this.previous.key != this.key;
+				// This compares the tones of the two bars' chords, whichever key objects they hold.
+				change.chordChanged = this.previous != null && !this.previous.key.GetChordFromDegree( this.previous.chord ).Tones.SequenceEqual( key.GetChordFromDegree( chord ).Tones );
 				
 				var pattern = generatorKVP.Value.Generate(key, chord, change);
 				result.Add ( generatorKVP.Key, pattern );

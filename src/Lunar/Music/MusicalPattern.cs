@@ -53,7 +53,7 @@ namespace Lunar.Music {
 		
 		/// <summary>
 		/// change describes how many earlier bars in a row used the same generator type, and
-		/// whether the key changed.
+		/// whether the chord changed.
 		/// </summary>
 		public abstract MusicalPattern Generate( MusicalScale key, MusicalDegree chord, BarChange change  );
 		
