@@ -168,6 +168,7 @@ namespace Lunar.Music {
 			this.duration = other.duration;
 			this.beamed = other.beamed;
 			this.tied = other.tied;
+			this.triplet = other.triplet;
 			
 			// The content list is replaced with deep copies, so the two events share no content.
 			// next is not copied.
