@@ -53,7 +53,7 @@ namespace Lunar.Music {
 		
 		/// <summary>
 		/// change describes how many earlier bars in a row used the same generator type, and
-		/// whether the key changed.
+		/// whether the chord changed.
 		/// </summary>
 		public abstract MusicalPattern Generate( MusicalScale key, MusicalDegree chord, BarChange change  );
 		
@@ -168,6 +168,7 @@ namespace Lunar.Music {
 			this.duration = other.duration;
 			this.beamed = other.beamed;
 			this.tied = other.tied;
+			this.triplet = other.triplet;
 			
 			// The content list is replaced with deep copies, so the two events share no content.
 			// next is not copied.
