@@ -121,6 +121,30 @@ namespace Lunar.Tests
 			Assert.Equal((int)(1 / Step) + " fps", canvas.FindWidget<UIText>("fps").Content);
 		}
 
+		/// <summary>A script of the scene whose Awake runs before the manager's.</summary>
+		class EarlyReader : MonoBehaviour
+		{
+			public GameManager seen;
+			void Awake() { seen = GameManager.Instance; }
+		}
+
+		[Fact]
+		public void AScriptReadingTheManagerBeforeItsAwakeGetsItStarted()
+		{
+			HostLoop.Reset();
+			var obj = new GameObject("GameManager");
+			obj.SetActive(false);
+			var reader = obj.AddComponent<EarlyReader>();
+			var manager = obj.AddComponent<GameManager>();
+			manager.startCount = 2;
+			obj.SetActive(true);
+
+			Assert.Same(manager, reader.seen);
+			Assert.Equal(2, GameManager.PlayerCount);
+			Assert.NotNull(manager.FindPlayer(1));
+			Assert.NotNull(manager.Composer);
+		}
+
 		[Fact]
 		public void GrowingAfterAShrinkReactivatesTheInactivePlayers()
 		{

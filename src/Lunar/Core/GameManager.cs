@@ -58,18 +58,18 @@ namespace Lunar.Core {
 		}
 		
 		/// <summary>
-		/// Finds a scene manager or creates one. Awake and this getter both call Initialize, and
-		/// its guard makes the second call a no-op.
+		/// Finds a scene manager or creates one. Awake and this getter both call Initialize, which
+		/// sets the instance, and its guard makes the second call a no-op.
 		/// </summary>
 		public static GameManager Instance {
 			get {
 				if(_instance == null) {
-					_instance = GameObject.FindObjectOfType<GameManager>() as GameManager;
-					if(_instance == null){
+					GameManager manager = GameObject.FindObjectOfType<GameManager>() as GameManager;
+					if(manager == null){
 						GameObject managerObj = new GameObject("GameManager");
-						_instance = managerObj.AddComponent<GameManager>();
+						manager = managerObj.AddComponent<GameManager>();
 					}
-					_instance.Initialize();
+					manager.Initialize();
 				}
 				return _instance;
 			}
