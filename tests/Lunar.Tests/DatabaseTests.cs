@@ -23,6 +23,9 @@ namespace DbGen.Schema
 		public Item items;
 		[LunarNullable] public int charm;
 		public Lunar.Orm.Bitmap face;
+		public long gold;
+		public double weight;
+		public char mark;
 	}
 
 	public class Item
@@ -187,6 +190,9 @@ namespace Lunar.Tests
 			hero.Speed = 1.25f;
 			hero.Weapon.Title = "Axe";
 			hero.Face = new LunarBlob(new byte[] { 5 });
+			hero.Gold = 5000000000L;
+			hero.Weight = 72.5;
+			hero.Mark = 'x';
 			Assert.Equal("Ann", node.FindChild(1).GetValue<string>());
 			Assert.Equal(12, node.FindChild(2).GetValue<int>());
 			Assert.Equal((int)DbGen.Schema.Rank.High, node.FindChild(3).GetValue<int>());
@@ -197,6 +203,9 @@ namespace Lunar.Tests
 			Assert.Equal("Ann", (string)again.Name);
 			Assert.Equal(1.25f, (float)again.Speed);
 			Assert.Equal("Axe", (string)again.Weapon.Title);
+			Assert.Equal(5000000000L, (long)again.Gold);
+			Assert.Equal(72.5, (double)again.Weight);
+			Assert.Equal('x', (char)again.Mark);
 			Assert.Equal("High", (string)again.GetValueForNode(node.FindChild(3)));
 		}
 

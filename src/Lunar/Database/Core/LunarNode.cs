@@ -488,7 +488,7 @@ namespace Lunar.Database.Core
 							        _objValue = val;
 							        _kind = LunarValueKind.File;
 							    }
-                                else if (val is float || val is byte || val is uint || val is ulong)
+                                else if (val is float || val is byte || val is uint || val is ulong || val is long || val is double || val is char)
                                 {
                                     // No kind of their own: kept as invariant text, which GetValue parses back.
                                     this.SetValue<string>(Convert.ToString(val, CultureInfo.InvariantCulture));
@@ -558,7 +558,7 @@ namespace Lunar.Database.Core
 				return (T)(object)_objValue;
 			}
 
-			if (typeof(T) == typeof(float) || typeof(T) == typeof(byte) || typeof(T) == typeof(uint) || typeof(T) == typeof(ulong))
+			if (typeof(T) == typeof(float) || typeof(T) == typeof(byte) || typeof(T) == typeof(uint) || typeof(T) == typeof(ulong) || typeof(T) == typeof(long) || typeof(T) == typeof(double) || typeof(T) == typeof(char))
 			{
 				string text = GetValue<string>();
 				return (T)Convert.ChangeType(string.IsNullOrEmpty(text) ? "0" : text, typeof(T), CultureInfo.InvariantCulture);

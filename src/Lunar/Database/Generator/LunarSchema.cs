@@ -107,9 +107,21 @@ namespace Lunar.Database.Generator
                 {
                     return "uint";
                 }
+                else if (type == typeof(Int64))
+                {
+                    return "long";
+                }
+                else if (type == typeof(double))
+                {
+                    return "double";
+                }
+                else if (type == typeof(char))
+                {
+                    return "char";
+                }
                 else
                 {
-                    // Unlisted primitives such as long, double or char come out as "???" plus the
+                    // Unlisted primitives such as short, sbyte or ushort come out as "???" plus the
                     // type name. The generated file will not compile until a case is added here.
                     return "???" + type.Name;
                 }
