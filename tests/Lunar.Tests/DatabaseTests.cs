@@ -12,6 +12,7 @@ using Xunit;
 namespace DbGen.Schema
 {
 	public enum Rank { Low, High }
+	public enum Slot { Head = 1, Hand = 4 }
 
 	public class Hero
 	{
@@ -26,6 +27,7 @@ namespace DbGen.Schema
 		public long gold;
 		public double weight;
 		public char mark;
+		[LunarDictionary(typeof(Slot), 0)] public int slots;
 	}
 
 	public class Item
@@ -232,6 +234,14 @@ namespace Lunar.Tests
 			hero.RemoveCharm();
 			Assert.True(node.FindChild(7).isHidden);
 			Assert.Equal(4, (int)hero.AddCharm());
+
+			// Dictionary entries live under their enum member's value.
+			hero.HeadSlot = 3;
+			hero.HandSlot = 7;
+			Assert.Equal(3, (int)hero.HeadSlot);
+			Assert.Equal(7, node.FindChild(12).FindChild((ulong)DbGen.Schema.Slot.Hand).GetValue<int>());
+			dynamic again = Activator.CreateInstance(generated.Value.GetType("DbGen.Model.Hero"), node);
+			Assert.Equal(3, (int)again.HeadSlot);
 
 			LunarNode items = node.FindChild(6);
 			Assert.Equal(items.Key, (ulong)hero.GetKeyForLabel((string)hero.GetLabelForNode(items)));

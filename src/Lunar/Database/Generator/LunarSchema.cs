@@ -419,19 +419,19 @@ namespace Lunar.Database.Generator
                     {
                         string dictType = ConvertTypeName(lda.EnumType);
                         string[] enumKeys = Enum.GetNames(lda.EnumType);
-                        // Enum members from minValue on get a child pre-created under their index,
-                        // so every dictionary entry exists after construction. The index is the
-                        // member's declaration position, not its numeric value.
+                        // Enum members from minValue on get a child pre-created under their numeric
+                        // value, the key OnChildAdd casts back to the member, so every dictionary
+                        // entry exists after construction.
                         for (int i = lda.minValue; i < enumKeys.Length; i++)
                         {
                             string key = UppercaseFirst(enumKeys[i]);
                             if (primitiveExpressed)
                             {
-                                file.AddLine(4, "this._collection["+idTypeName+"." + key+ "] = ("+lunarType+") this.TargetNode.CreateChild("+i+");");
+                                file.AddLine(4, "this._collection["+idTypeName+"." + key+ "] = ("+lunarType+") this.TargetNode.CreateChild((ulong)"+idTypeName+"." + key+");");
                             }
                             else
                             {
-                                file.AddLine(4, "this._collection["+idTypeName+"." + key + "] = new " + lunarType + "(this.TargetNode.CreateChild(" + i + "));");
+                                file.AddLine(4, "this._collection["+idTypeName+"." + key + "] = new " + lunarType + "(this.TargetNode.CreateChild((ulong)" + idTypeName + "." + key + "));");
                             }
                         }
                     }
