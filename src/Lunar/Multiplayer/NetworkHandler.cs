@@ -38,8 +38,8 @@ namespace Lunar.Multiplayer
             {
                 // This is a client
                 var serverIp = NetworkUtility.AddressFromName(serverHost);
-                // If the host has no IPv4 address, _client stays null and the receive thread's
-                // first use of Client will throw.
+                // A host with no IPv4 address fails here, as an unknown one does in
+                // AddressFromName, before a receive thread starts without a socket.
                 if (serverIp != null)
                 {
                     _serverEndPoint = new IPEndPoint(serverIp, port);
@@ -48,6 +48,10 @@ namespace Lunar.Multiplayer
                     // Connecting fixes the peer, which is why SendMessage must use the
                     // endpoint-less Send overload in client mode.
                     _client.Connect(_serverEndPoint);
+                }
+                else
+                {
+                    throw new SocketException((int)SocketError.AddressFamilyNotSupported);
                 }
             }
             else
