@@ -12,6 +12,7 @@ using Xunit;
 namespace DbGen.Schema
 {
 	public enum Rank { Low, High }
+	public enum Slot { Head = 1, Hand = 4 }
 
 	public class Hero
 	{
@@ -23,6 +24,10 @@ namespace DbGen.Schema
 		public Item items;
 		[LunarNullable] public int charm;
 		public Lunar.Orm.Bitmap face;
+		public long gold;
+		public double weight;
+		public char mark;
+		[LunarDictionary(typeof(Slot), 0)] public int slots;
 	}
 
 	public class Item
@@ -187,6 +192,9 @@ namespace Lunar.Tests
 			hero.Speed = 1.25f;
 			hero.Weapon.Title = "Axe";
 			hero.Face = new LunarBlob(new byte[] { 5 });
+			hero.Gold = 5000000000L;
+			hero.Weight = 72.5;
+			hero.Mark = 'x';
 			Assert.Equal("Ann", node.FindChild(1).GetValue<string>());
 			Assert.Equal(12, node.FindChild(2).GetValue<int>());
 			Assert.Equal((int)DbGen.Schema.Rank.High, node.FindChild(3).GetValue<int>());
@@ -197,6 +205,9 @@ namespace Lunar.Tests
 			Assert.Equal("Ann", (string)again.Name);
 			Assert.Equal(1.25f, (float)again.Speed);
 			Assert.Equal("Axe", (string)again.Weapon.Title);
+			Assert.Equal(5000000000L, (long)again.Gold);
+			Assert.Equal(72.5, (double)again.Weight);
+			Assert.Equal('x', (char)again.Mark);
 			Assert.Equal("High", (string)again.GetValueForNode(node.FindChild(3)));
 		}
 
@@ -223,6 +234,14 @@ namespace Lunar.Tests
 			hero.RemoveCharm();
 			Assert.True(node.FindChild(7).isHidden);
 			Assert.Equal(4, (int)hero.AddCharm());
+
+			// Dictionary entries live under their enum member's value.
+			hero.HeadSlot = 3;
+			hero.HandSlot = 7;
+			Assert.Equal(3, (int)hero.HeadSlot);
+			Assert.Equal(7, node.FindChild(12).FindChild((ulong)DbGen.Schema.Slot.Hand).GetValue<int>());
+			dynamic again = Activator.CreateInstance(generated.Value.GetType("DbGen.Model.Hero"), node);
+			Assert.Equal(3, (int)again.HeadSlot);
 
 			LunarNode items = node.FindChild(6);
 			Assert.Equal(items.Key, (ulong)hero.GetKeyForLabel((string)hero.GetLabelForNode(items)));
