@@ -442,7 +442,7 @@ namespace Lunar.Tests
 							for (int i = 0; i < fa.Width; i++)
 							{
 								SpritePixel pa = fa.Data.GetPixelAt(i, j), pb = fb.Data.GetPixelAt(i, j);
-								Assert.Equal((pa.hue, pa.shade, pa.opaque), (pb.hue, pb.shade, pb.opaque));
+								Assert.Equal((pa.hue, pa.shade, pa.mask, pa.opaque), (pb.hue, pb.shade, pb.mask, pb.opaque));
 							}
 					}
 				}

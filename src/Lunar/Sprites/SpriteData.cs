@@ -143,13 +143,14 @@ namespace Lunar.Sprites
         }
 
         /// <summary>
-        /// Builds three digit strings, one character per pixel. Hue is written minus one, which
-        /// Load adds back. Mask is never written.
+        /// Builds four digit strings, one character per pixel. Hue is written minus one, which
+        /// Load adds back.
         /// </summary>
-        private void GetDataAsString(out string hues, out string shades, out string alphas)
+        private void GetDataAsString(out string hues, out string shades, out string masks, out string alphas)
         {
             hues = string.Empty;
             shades = string.Empty;
+            masks = string.Empty;
             alphas = string.Empty;
 
             int numpix = this._width * this._height;
@@ -163,6 +164,7 @@ namespace Lunar.Sprites
                 // Repeated string concatenation grows quadratically with the pixel count.
                 hues += hue.ToString();
                 shades += shade.ToString();
+                masks += this._pixelData[i].mask.ToString();
                 alphas += alpha.ToString();
             }
         }
@@ -175,12 +177,13 @@ namespace Lunar.Sprites
             result.AddValue("width", this._width.ToString());
             result.AddValue("height", this._height.ToString());
 
-            string hues, shades, alphas;
+            string hues, shades, masks, alphas;
 
-            this.GetDataAsString(out hues, out shades, out alphas);
+            this.GetDataAsString(out hues, out shades, out masks, out alphas);
 
             result.AddValue("hue", hues);
             result.AddValue("shade", shades);
+            result.AddValue("mask", masks);
             result.AddValue("alpha", alphas);
 
             return result;
@@ -192,9 +195,9 @@ namespace Lunar.Sprites
         /// </summary>
         public uint GetCRC32()
         {
-            string hues, shades, alphas;
+            string hues, shades, masks, alphas;
 
-            GetDataAsString(out hues, out shades, out alphas);
+            GetDataAsString(out hues, out shades, out masks, out alphas);
 
             string concat = hues + "_" + shades + "_" + alphas;
 
