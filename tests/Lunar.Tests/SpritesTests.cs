@@ -220,11 +220,18 @@ namespace Lunar.Tests
 			world.alphaMask = 3;
 			var shadow = SpriteUtils.BuildShadow(world, 2f);
 			Assert.Equal(CanvasRenderLayerKind.Shadow, shadow.outputLayer);
+			var clipped = SpritePiece.Allocate();
+			clipped.SetFrame(frame);
+			clipped.coordMode = CoordKind.World;
+			clipped.offsetX = 12;
+			clipped.clip = true;
+			clipped.clip_x2 = -1;
 			bank.TryRebuildAtlas();
 
 			var buffer = new SpriteBuffer(canvas);
 			buffer.Merge(screen);
 			buffer.Merge(world);
+			buffer.Merge(clipped);
 			buffer.Merge(shadow);
 			buffer.Merge(new SpriteLine(0, 0, 10, 0, Hue.Red, 0, CoordKind.Screen));
 			buffer.Merge(new SpriteCircle(20, 10, 10, Hue.Blue, 0, CoordKind.Screen));
@@ -246,6 +253,8 @@ namespace Lunar.Tests
 			float x = (12 - 10) * 16, y = (6 - 5) * 16, lift = 0.5f * 16;
 			Assert.Equal(new[] { new Vector3(x, y + h + lift, y + h), new Vector3(x + w, y + h + lift, y + h), new Vector3(x + w, y + lift, y), new Vector3(x, y + lift, y) }, v.Skip(4).Take(4));
 			Assert.Equal((12f, 6f, 0.5f), (world.offsetX, world.offsetY, world.offsetZ));
+			// A world piece clipped out whole adds no vertices (counted above) and keeps its offset too.
+			Assert.Equal(12f, clipped.offsetX);
 
 			// Its shadow lies flat 2 units lower, flipped upside down.
 			float sy = (6 - 2 - 5) * 16;

@@ -166,8 +166,8 @@ namespace Lunar.Sprites
             SpriteTile tile = frame.Tile;
 
             // World coordinates become screen pixels, 16 per unit relative to the camera. The
-            // fields themselves are modified here and restored at the end, so an early return
-            // before then leaves them converted.
+            // fields themselves are modified here and restored at the end, and by the clip
+            // rejection below.
             if (this.coordMode == CoordKind.World) {                                
                 this.offsetX -= camera.X;
                 this.offsetY -= camera.Y;
@@ -283,6 +283,13 @@ namespace Lunar.Sprites
                     || miny > ymax
                     || maxy < ymin)
                 {
+                    if (coordMode == CoordKind.World) {
+                        offsetX = offsetX / 16f + camera.X;
+                        offsetY = offsetY / 16f + camera.Y;
+                        offsetZ /= 16f;
+                        pivotX = pivotX / 16f + camera.X;
+                        pivotY = pivotY / 16f + camera.Y;
+                    }
                     return;
                 }
 
