@@ -322,9 +322,21 @@ namespace Lunar.Tests
 			StartTests.Frames(1);
 			Assert.Equal(4, StartTests.Drawn(player.Canvas).vertices.Length);
 			var area = bank.objects["target"].FindFrame("target", 0, 0).Data.area;
-			var texels = Enumerable.Range(0, 64 * 176).Select(i => (Color32)bank.Texture.GetPixel(area.x + i % 64, area.y + i / 64)).ToList();
+			Func<System.Collections.Generic.List<Color32>> drawn = () => Enumerable.Range(0, 64 * 176).Select(i => (Color32)bank.Texture.GetPixel(area.x + i % 64, area.y + i / 64)).ToList();
+			var texels = drawn();
 			Assert.All(texels, c => Assert.Contains((c.g, c.b, c.a), source));
 			Assert.True(texels.Select(c => c.g).Distinct().Count() > 1);
+
+			// Depth wraps every texture height (4) and roll every two widths (8): one period back
+			// of depth 1 and roll 1 draws the same.
+			view.tunnel.currentDepth = 1 - 4;
+			view.tunnel.currentRoll = 1 - 8;
+			StartTests.Frames(1);
+			texels = drawn();
+			view.tunnel.currentDepth = 1;
+			view.tunnel.currentRoll = 1;
+			StartTests.Frames(1);
+			Assert.Equal(texels, drawn());
 		}
 
 		[Fact]

@@ -166,7 +166,7 @@ namespace Lunar.Sprites
 					// Depth Calculation
 					int distance = (pixel.distance + layerOfs) / texHeight;
 					int distanceMod = pixel.distanceMod + layerOfs;
-					distanceMod = distanceMod % texHeight;
+					distanceMod = (distanceMod % texHeight + texHeight) % texHeight;
 
 					// Roll Calculation and Perspective Compensation
 					int angle     = (int)pixel.angle + roll;
@@ -174,6 +174,8 @@ namespace Lunar.Sprites
 					// sample mirrored and the wrap has no seam.
 					int angleRows  = angle / texWidth;
 					angle     = angle % texWidth;
+					// A negative roll wraps back to the previous pass.
+					if (angle < 0) { angle += texWidth; --angleRows; }
 
 					bool rowIsReversed = (angleRows % 2 != 0);
 
