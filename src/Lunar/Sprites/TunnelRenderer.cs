@@ -75,8 +75,8 @@ namespace Lunar.Sprites
 					var dy = v - halfY;
 
 					// Distance is inverse to radius, so texture rows crowd toward the centre; the
-					// exact centre divides by zero.
-					var distance = (int)(ratio * (texWidth / Mathf.Sqrt (dx * dx + dy * dy)));
+					// exact centre takes the distance of radius 1.
+					var distance = (int)(ratio * (texWidth / Mathf.Max (1f, Mathf.Sqrt (dx * dx + dy * dy))));
 					var longitude = Mathf.Atan2(dy, dx) / (Mathf.PI * 2.0f);
 
 					// Atan2 gives -0.5..0.5 turns; the quarter-turn shift moves the seam and the
