@@ -26,6 +26,7 @@ namespace Lunar.Sprites
 		public Palette.Layer paletteLayer;
 
 		private bool _needsUpdate = true;
+		private float _drawnLookX, _drawnLookY;
 
 		private int screenWidth;
 		private int screenHeight;
@@ -140,6 +141,8 @@ namespace Lunar.Sprites
 		void Update(SpriteFrame frame)
 		{
 			tunnel_tex = frame.Data.pixels;
+			_drawnLookX = lookX;
+			_drawnLookY = lookY;
 
 			int layerOfs = currentDepth;
 			int roll = currentRoll;
@@ -225,9 +228,9 @@ namespace Lunar.Sprites
 
 		public void Render(GraphicCanvas canvas)
 		{
-			// The tunnel is only redrawn after depth or roll change; otherwise the cached frame is
-			// reused.
-			if (_needsUpdate)
+			// The tunnel is only redrawn after depth, roll or look change; otherwise the cached frame
+			// is reused.
+			if (_needsUpdate || lookX != _drawnLookX || lookY != _drawnLookY)
 			{
 				_needsUpdate = false;
 
