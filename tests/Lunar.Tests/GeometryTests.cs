@@ -9,10 +9,10 @@ namespace Lunar.Tests
 {
 	public class GeometryTests
 	{
-		static TileMeshBuffer Build(TileGeometry geo, int i, int j, int height, bool makeTop)
+		static TileMeshBuffer Build(TileGeometry geo, int i, int j, int height, bool makeTop, bool invertCull = false)
 		{
 			TileMeshBuffer buffer = new TileMeshBuffer();
-			new TileMeshBuilder().MakeShape(i, j, geo, height, 0, buffer, false, makeTop, null, null, 0.5f);
+			new TileMeshBuilder().MakeShape(i, j, geo, height, 0, buffer, invertCull, makeTop, null, null, 0.5f);
 			return buffer;
 		}
 
@@ -56,6 +56,16 @@ namespace Lunar.Tests
 			Mesh mesh = new Mesh();
 			b.UpdateMesh(mesh);
 			Assert.Equal((20 + 20 * 2 * 2) * 3, mesh.triangles.Length);
+			// Walls face away from the pillar's centre (5, 5); inverted culling winds every triangle the other way round.
+			Mesh flipped = new Mesh();
+			Build(pillar, 0, 0, 1, true, true).UpdateMesh(flipped);
+			int[] t = mesh.triangles, f = flipped.triangles;
+			for (int k = 0; k < t.Length; k += 3)
+			{
+				Vector3 a = mesh.vertices[t[k]], n = Vector3.Cross(mesh.vertices[t[k + 1]] - a, mesh.vertices[t[k + 2]] - a);
+				if (Math.Abs(n.y) < 1e-4f) Assert.True(n.x * (a.x - 5) + n.z * (a.z - 5) > 0);
+				Assert.Equal(new[] { t[k + 2], t[k + 1], t[k] }, new[] { f[k], f[k + 1], f[k + 2] });
+			}
 			Assert.Equal(21 + 20 * 3 * 4, Build(pillar, 0, 0, 2, true).vertices.Count);
 			Assert.Equal(21 + 20 * 1 * 4, Build(pillar, 0, 0, 1, false).vertices.Count);
 			// Corner 1 (only NE filled): one fanned edge, visible and curved, of 5 segments: 3 corners + 4 inner points.

@@ -245,7 +245,8 @@ namespace Lunar.Geometry {
                      Vector2 pp = edgeSampler.Sample(p, 0);
                      ei = MakeVertex(i, j, x, y, h, buffer, topTextureArea, pp, Vector3.up, outlineID);
                   }
-                  buffer.AddTriangle(di, ei, ci);
+                  if(invertCull == true) buffer.AddTriangle(ci, ei, di);
+                  else buffer.AddTriangle(di, ei, ci);
                   last_ai = ei;
                   
                   if(geo.Edges[ii].hidden == false) {
@@ -257,11 +258,11 @@ namespace Lunar.Geometry {
                         // a lip in the top texture and the wall starts below it.
                         float wofs1 = (zz == height && makeTop == true ? _CLIFF_LIP_SIZE : 0);
                         if(wofs1 > 0) {
-                           MakeCliffExtrusion(i, j, x, y, zz, geo, ii, cpx, p, 1, 0, 0, wofs1, buffer, true, topTextureArea, edgeNoise, outlineID);
+                           MakeCliffExtrusion(i, j, x, y, zz, geo, ii, cpx, p, 1, 0, 0, wofs1, buffer, !invertCull, topTextureArea, edgeNoise, outlineID);
                         }
                         // The wall's outline ID is shifted by 0.1 so the shader can tell it from
                         // the top surface.
-                        MakeCliffExtrusion(i, j, x, y, zz, geo, ii, cpx, p, 0, 0, wofs1, 1, buffer, true, texArea, edgeNoise, outlineID + TileMeshBuilder.snapValue);
+                        MakeCliffExtrusion(i, j, x, y, zz, geo, ii, cpx, p, 0, 0, wofs1, 1, buffer, !invertCull, texArea, edgeNoise, outlineID + TileMeshBuilder.snapValue);
                      }
                   }
                }
