@@ -259,6 +259,8 @@ namespace Lunar.Graphics
 				Debug.LogError("Could not find shader: " + shaderName);
 				return;
 			}
+			if (_material != null)
+				DestroyImmediate(_material);
 			_material = new Material(shader);
 			_material.hideFlags = (HideFlags.DontSave);
 			_meshRenderer.material = _material;
