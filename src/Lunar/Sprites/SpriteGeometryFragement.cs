@@ -36,9 +36,8 @@ namespace Lunar.Sprites
             float dx = x2 - x1;
             float dy = y2 - y1;
 
-            // Zero-length segments divide by zero here, which yields infinite or NaN direction
-            // values.
-            float rdist = 1f / MathUtils.Distance(x1, y1, x2, y2);
+            // A zero-length segment has no direction: its corners all sit on the point.
+            float rdist = (dx == 0 && dy == 0) ? 0f : 1f / MathUtils.Distance(x1, y1, x2, y2);
 
             float dirx = -dy * rdist;
             float diry = dx * rdist;
