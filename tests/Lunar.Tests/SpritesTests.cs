@@ -220,11 +220,18 @@ namespace Lunar.Tests
 			world.alphaMask = 3;
 			var shadow = SpriteUtils.BuildShadow(world, 2f);
 			Assert.Equal(CanvasRenderLayerKind.Shadow, shadow.outputLayer);
+			var clipped = SpritePiece.Allocate();
+			clipped.SetFrame(frame);
+			clipped.coordMode = CoordKind.World;
+			clipped.offsetX = 12;
+			clipped.clip = true;
+			clipped.clip_x2 = -1;
 			bank.TryRebuildAtlas();
 
 			var buffer = new SpriteBuffer(canvas);
 			buffer.Merge(screen);
 			buffer.Merge(world);
+			buffer.Merge(clipped);
 			buffer.Merge(shadow);
 			buffer.Merge(new SpriteLine(0, 0, 10, 0, Hue.Red, 0, CoordKind.Screen));
 			buffer.Merge(new SpriteCircle(20, 10, 10, Hue.Blue, 0, CoordKind.Screen));
@@ -246,6 +253,8 @@ namespace Lunar.Tests
 			float x = (12 - 10) * 16, y = (6 - 5) * 16, lift = 0.5f * 16;
 			Assert.Equal(new[] { new Vector3(x, y + h + lift, y + h), new Vector3(x + w, y + h + lift, y + h), new Vector3(x + w, y + lift, y), new Vector3(x, y + lift, y) }, v.Skip(4).Take(4));
 			Assert.Equal((12f, 6f, 0.5f), (world.offsetX, world.offsetY, world.offsetZ));
+			// A world piece clipped out whole adds no vertices (counted above) and keeps its offset too.
+			Assert.Equal(12f, clipped.offsetX);
 
 			// Its shadow lies flat 2 units lower, flipped upside down.
 			float sy = (6 - 2 - 5) * 16;
@@ -313,9 +322,21 @@ namespace Lunar.Tests
 			StartTests.Frames(1);
 			Assert.Equal(4, StartTests.Drawn(player.Canvas).vertices.Length);
 			var area = bank.objects["target"].FindFrame("target", 0, 0).Data.area;
-			var texels = Enumerable.Range(0, 64 * 176).Select(i => (Color32)bank.Texture.GetPixel(area.x + i % 64, area.y + i / 64)).ToList();
+			Func<System.Collections.Generic.List<Color32>> drawn = () => Enumerable.Range(0, 64 * 176).Select(i => (Color32)bank.Texture.GetPixel(area.x + i % 64, area.y + i / 64)).ToList();
+			var texels = drawn();
 			Assert.All(texels, c => Assert.Contains((c.g, c.b, c.a), source));
 			Assert.True(texels.Select(c => c.g).Distinct().Count() > 1);
+
+			// Depth wraps every texture height (4) and roll every two widths (8): one period back
+			// of depth 1 and roll 1 draws the same.
+			view.tunnel.currentDepth = 1 - 4;
+			view.tunnel.currentRoll = 1 - 8;
+			StartTests.Frames(1);
+			texels = drawn();
+			view.tunnel.currentDepth = 1;
+			view.tunnel.currentRoll = 1;
+			StartTests.Frames(1);
+			Assert.Equal(texels, drawn());
 		}
 
 		[Fact]
@@ -442,7 +463,7 @@ namespace Lunar.Tests
 							for (int i = 0; i < fa.Width; i++)
 							{
 								SpritePixel pa = fa.Data.GetPixelAt(i, j), pb = fb.Data.GetPixelAt(i, j);
-								Assert.Equal((pa.hue, pa.shade, pa.opaque), (pb.hue, pb.shade, pb.opaque));
+								Assert.Equal((pa.hue, pa.shade, pa.mask, pa.opaque), (pb.hue, pb.shade, pb.mask, pb.opaque));
 							}
 					}
 				}

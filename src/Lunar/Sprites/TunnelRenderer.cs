@@ -26,6 +26,7 @@ namespace Lunar.Sprites
 		public Palette.Layer paletteLayer;
 
 		private bool _needsUpdate = true;
+		private float _drawnLookX, _drawnLookY;
 
 		private int screenWidth;
 		private int screenHeight;
@@ -75,8 +76,8 @@ namespace Lunar.Sprites
 					var dy = v - halfY;
 
 					// Distance is inverse to radius, so texture rows crowd toward the centre; the
-					// exact centre divides by zero.
-					var distance = (int)(ratio * (texWidth / Mathf.Sqrt (dx * dx + dy * dy)));
+					// exact centre takes the distance of radius 1.
+					var distance = (int)(ratio * (texWidth / Mathf.Max (1f, Mathf.Sqrt (dx * dx + dy * dy))));
 					var longitude = Mathf.Atan2(dy, dx) / (Mathf.PI * 2.0f);
 
 					// Atan2 gives -0.5..0.5 turns; the quarter-turn shift moves the seam and the
@@ -140,6 +141,8 @@ namespace Lunar.Sprites
 		void Update(SpriteFrame frame)
 		{
 			tunnel_tex = frame.Data.pixels;
+			_drawnLookX = lookX;
+			_drawnLookY = lookY;
 
 			int layerOfs = currentDepth;
 			int roll = currentRoll;
@@ -166,7 +169,7 @@ namespace Lunar.Sprites
 					// Depth Calculation
 					int distance = (pixel.distance + layerOfs) / texHeight;
 					int distanceMod = pixel.distanceMod + layerOfs;
-					distanceMod = distanceMod % texHeight;
+					distanceMod = (distanceMod % texHeight + texHeight) % texHeight;
 
 					// Roll Calculation and Perspective Compensation
 					int angle     = (int)pixel.angle + roll;
@@ -174,6 +177,8 @@ namespace Lunar.Sprites
 					// sample mirrored and the wrap has no seam.
 					int angleRows  = angle / texWidth;
 					angle     = angle % texWidth;
+					// A negative roll wraps back to the previous pass.
+					if (angle < 0) { angle += texWidth; --angleRows; }
 
 					bool rowIsReversed = (angleRows % 2 != 0);
 
@@ -223,9 +228,9 @@ namespace Lunar.Sprites
 
 		public void Render(GraphicCanvas canvas)
 		{
-			// The tunnel is only redrawn after depth or roll change; otherwise the cached frame is
-			// reused.
-			if (_needsUpdate)
+			// The tunnel is only redrawn after depth, roll or look change; otherwise the cached frame
+			// is reused.
+			if (_needsUpdate || lookX != _drawnLookX || lookY != _drawnLookY)
 			{
 				_needsUpdate = false;
 
