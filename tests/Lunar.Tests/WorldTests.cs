@@ -552,6 +552,14 @@ namespace Lunar.Tests
 			inventory.RemoveItem("gem", 2);
 			bar.Update();
 			Assert.Equal(inventory.GetAmmountOf("gem").ToString("000"), slots[1].FindWidget<UIText>("number").Content);
+			// Used up, then picked up again into another slot: the bar follows the item.
+			inventory.RemoveItem("gem", 99);
+			inventory.RemoveItem("x", 1);
+			inventory.Add("potion");
+			inventory.Add("gem", 4);
+			bar.Update();
+			Assert.Equal("004", slots[1].FindWidget<UIText>("number").Content);
+			Assert.False(slots[1].Disabled);
 			bar.PressKey(1);
 			Assert.True(bar.IsKeyPressed("gem"));
 			Assert.False(bar.IsKeyPressed("key"));

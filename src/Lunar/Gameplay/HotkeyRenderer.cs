@@ -65,9 +65,9 @@ namespace Lunar.Gameplay {
 				var spriteLayer = hw.sprite.GetLayer(2);
 
 				Item item = hotkeys.GetAt(i);
-				// The inventory slot is looked up again only when the item in the hotkey changes,
-				// so a per-frame search is avoided.
-				if (!item.Equals(hw.item)) {
+				// The inventory slot is looked up again only when the item in the hotkey changes or
+				// its slot no longer holds it, so a per-frame search is avoided.
+				if (!item.Equals(hw.item) || hw.slot == null || !hw.slot.item.Equals(item)) {
 					hw.item = item;
 					hw.slot = hotkeys.inventory.FindSlot(item);
 				}
@@ -76,16 +76,17 @@ namespace Lunar.Gameplay {
 					string spriteLayerName;
 					bool isStackable, isActive;
 					_fetchItemInfo(item, out spriteLayerName, out isStackable, out isActive);
+					int quantity = hw.slot != null ? hw.slot.quantity : 0;
 				
 					// A stackable item with no quantity left is shown disabled; a non-stackable
 					// item is never disabled here.
-					hw.sprite.Disabled = isStackable && hw.slot.quantity <= 0;
+					hw.sprite.Disabled = isStackable && quantity <= 0;
 					
 					spriteLayer.Alpha = 1f;
 					spriteLayer.Name = isActive ? spriteLayerName : "block";
 					hw.number.Hidden = !isStackable;
 					// Quantity is padded to three digits, so 7 shows as "007".
-					hw.number.Content = hw.slot.quantity.ToString("000");
+					hw.number.Content = quantity.ToString("000");
 				} else {
 					hw.sprite.Disabled = true;
 					spriteLayer.Alpha = 0f;
