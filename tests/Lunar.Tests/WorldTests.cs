@@ -413,6 +413,10 @@ namespace Lunar.Tests
 			Assert.Equal(1 + (shown.stairX >= 0 ? 1 : 0), quads.Count(q => q[4] == 1f));
 			Assert.Equal(4 + around.Count(c => c.stairX >= 0), quads.Count(q => q[4] == 0.5f));
 			Assert.Equal(quads.Count, quads.Count(q => q[4] == 1f || q[4] == 0.5f));
+			// A floor the world has not built has no size.
+			map.currentFloor = 1;
+			Assert.Equal((0, 0), (map.GetWidth(), map.GetHeight()));
+			map.currentFloor = 0;
 
 			// Radar: a dot per entity on screen with a radar hue on the target's floor; the target's
 			// own dot (frame "2", 5 px) blinks with frame "1" (3 px).

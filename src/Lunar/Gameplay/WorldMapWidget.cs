@@ -96,21 +96,20 @@ namespace Lunar.Gameplay {
 		}
 		
 		public override int GetWidth() {
-			if (world == null) {
+			if (world == null || world.GetFloor(currentFloor) == null) {
 				return 0;
 			}
 			
 			var floor = world.GetFloor(currentFloor);
 			
 			int x1, y1, x2, y2;
-			// Throws if currentFloor has no floor buffer, since GetFloor returns null.
 			floor.GetChunkRect(out x1, out y1, out x2, out y2);
 			
 			return (x2-x1) * 10;
 		}
 		
 		public override int GetHeight() {
-			if (world == null) {
+			if (world == null || world.GetFloor(currentFloor) == null) {
 				return 0;
 			}
 			
