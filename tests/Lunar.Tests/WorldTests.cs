@@ -228,7 +228,7 @@ namespace Lunar.Tests
 		[Fact]
 		public void ASeedGeneratesTwoZonesAndADungeonTheSameWayEveryTime()
 		{
-			TestWorld.Seed = 7;
+			TestWorld.Seed = 3;
 			var world = new TestWorld(null);
 			TestZone a = world.A, b = world.B;
 
@@ -280,6 +280,7 @@ namespace Lunar.Tests
 			Assert.Equal(new[] { -1 }, a.stairTargets);
 			var top = world.GetChunkAt(Mathf.FloorToInt(stairs[0].PositionX / 10), Mathf.FloorToInt(stairs[0].PositionY / 10), 0);
 			Assert.True(DungeonUtils.IsDeadEnd(top.TileID));
+			Assert.True(DungeonUtils.IsDeadEnd(world.GetChunkAt(top.Key.X, top.Key.Y, -1).TileID));
 			Assert.Equal(top.Key.X * 10 + top.stairX + 0.5f, stairs[0].PositionX);
 			Assert.Equal(stairs[0].PositionX, stairs[1].PositionX);
 			Assert.Equal(stairs[0].PositionY, stairs[1].PositionY);

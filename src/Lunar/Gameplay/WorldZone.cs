@@ -339,14 +339,13 @@ namespace Lunar.Gameplay {
 		}
 
 		/// <summary>
-		/// Looks only at floor 0 whatever this zone's Floor is, so on a dungeon zone it finds
-		/// surface chunks. Returns an empty list when none exist.
+		/// Looks at this zone's own Floor. Returns an empty list when none exist.
 		/// </summary>
 		public List<ChunkKey> GetDeadEnds() {
 			List<ChunkKey> candidates = new List<ChunkKey>();
 			for (int y = minY; y <= maxY; y++) {
 				for (int x = minX; x <= maxX; x++) {
-					ChunkKey key = new ChunkKey(x, y, 0);
+					ChunkKey key = new ChunkKey(x, y, Floor);
 					var chunk = World.GetChunkAt(key);
 					if (chunk != null && DungeonUtils.IsDeadEnd(chunk.TileID)) {
 						candidates.Add(key);
@@ -366,7 +365,7 @@ namespace Lunar.Gameplay {
 				List<ChunkKey> candidates = GetDeadEnds();
 				foreach (var other in _dungeons) {
 					List<ChunkKey> candidatesOther = other.GetDeadEnds();
-					List<ChunkKey> common = candidates.Where(o => candidatesOther.Contains(o)).ToList();
+					List<ChunkKey> common = candidates.Where(o => candidatesOther.Exists(k => k.X == o.X && k.Y == o.Y)).ToList();
 					if (common.Count > 0) {
 						ChunkKey pos = _rndGen.RandomItem<ChunkKey>(common, false);
 						Debug.Log("Created stairs in chunk " + pos);
