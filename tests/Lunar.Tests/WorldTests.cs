@@ -523,6 +523,13 @@ namespace Lunar.Tests
 			Assert.Equal(new[] { "x", "gem", "key" }, Enumerable.Range(0, 3).Select(i => inventory.GetSlot(i).item));
 			inventory.Sort((x, y) => string.CompareOrdinal(x, y) > 0);
 			Assert.Equal(new[] { "gem", "key", "x" }.OrderBy(s => s, StringComparer.Ordinal), Enumerable.Range(0, 3).Select(i => inventory.GetSlot(i).item));
+			// Many items of one rank: sorting by length alone still puts the short ones first.
+			var bag = new Inventory<string>("", 20);
+			for (int i = 0; i < 20; i++)
+				bag.Add((i % 3 == 0 ? "long" : "s") + (char)('A' + i));
+			bag.Sort((x, y) => x.Length > y.Length);
+			var lengths = Enumerable.Range(0, 20).Select(i => bag.GetSlot(i).item.Length).ToList();
+			Assert.Equal(lengths.OrderBy(l => l), lengths);
 
 			// The bar: one clone of "slot_0" per hotkey, its count in three digits.
 			var player = StartScene(1).FindPlayer(0);

@@ -320,7 +320,7 @@ namespace Lunar.Gameplay
                 {
                     return 0;
                 }
-                return comparator(x.item, y.item) ? 1 : -1;
+                return comparator(x.item, y.item) ? 1 : comparator(y.item, x.item) ? -1 : 0;
             });
         }
     }
