@@ -123,7 +123,7 @@ namespace Lunar.Tests
 			streamer.Update(0, 0);
 			Assert.Equal(1, listener.changes);
 			Assert.Equal(new ChunkKey(0, 0, 0), streamer.currentKey);
-			Assert.False(streamer.currentChunk.Ready);
+			Assert.True(streamer.currentChunk.Ready);
 			var east = streamer.GetRelativeChunk(1, 0);
 			Assert.Equal(new ChunkKey(1, 0), east.Key);
 			Assert.Same(east, streamer.GetRelativeChunk(1, 0));

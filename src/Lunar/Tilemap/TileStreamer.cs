@@ -58,7 +58,7 @@ namespace Lunar.Tilemap
 		}
 		/// <summary>
 		/// The centre chunk is returned directly when cached; every other offset goes through the
-		/// chunk cache and creates an empty chunk if it is missing.
+		/// chunk cache and creates and loads a chunk if it is missing.
 		/// </summary>
 		public TileChunk GetRelativeChunk(int ofsX, int ofsY)
 		{
@@ -201,6 +201,7 @@ namespace Lunar.Tilemap
 				return null;
 			}
 			_chunks[key] = chunk;
+			LoadChunk(chunk);
 
 			return chunk;
 		}
