@@ -83,6 +83,8 @@ namespace Lunar.Tests
 			loader.GetLayer("top").GetTileAt(10, 1, out t);
 			Assert.Equal(300 % 256, t.tileID);
 			Assert.Null(loader.GetLayer("notes"));
+			var topLayer = loader.GetLayer("top");
+			Assert.Equal(new[] { true, true, false }, new[] { topLayer.TileCompare(0, 0, 5, 2), topLayer.TileCompare(10, 1, 10, 1), topLayer.TileCompare(10, 1, 0, 0) });
 
 			// Chunk (1, 0) holds map columns 10 and 11; the rest lies outside the map.
 			var chunk = loader.ConvertToChunk(new ChunkKey(1, 0));

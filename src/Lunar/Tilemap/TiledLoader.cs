@@ -77,7 +77,7 @@ namespace Lunar.Tilemap
 		{
 			int ofs1 = OFS(x1, y1);
 			int ofs2 = OFS(x2, y2);
-			if (_tiles[ofs2].tileID > 0)
+			if (_tiles[ofs1].tileID != _tiles[ofs2].tileID)
 			{
 				return false;
 			}
