@@ -82,5 +82,9 @@ namespace UnityEngine
 		public LightShadows shadows { get; set; }
 	}
 
-	public class BoxCollider2D : Behaviour { }
+	public class BoxCollider2D : Behaviour
+	{
+		public Vector2 size { get; set; } = new Vector2(1, 1);
+		public Vector2 offset { get; set; }
+	}
 }

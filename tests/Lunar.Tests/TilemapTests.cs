@@ -208,10 +208,13 @@ namespace Lunar.Tests
 			var positions = tile.transform.Cast<Transform>().Select(t => (t.localPosition.x, t.localPosition.y)).ToList();
 			Assert.Equal(new[] { (0f, 2 * third), (0f, third), (third, third), (2 * third, third), (0f, 0f) }, positions);
 			Assert.All(tile.transform.Cast<Transform>(), t => Assert.Equal(7, t.gameObject.layer));
+			var collider = tile.transform.GetChild(0).GetComponent<BoxCollider2D>();
+			Assert.Equal((third, third, third / 2, third / 2), (collider.size.x, collider.size.y, collider.offset.x, collider.offset.y));
 			var full = new GameObject("full");
 			new ColliderBox(Shape.Full).CreateColliders(full, 0);
 			Assert.Equal(1, full.transform.childCount);
 			Assert.Equal(new Vector3(1, 1, 0), full.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh.vertices[2]);
+			Assert.Equal(new Vector2(0.5f, 0.5f), full.transform.GetChild(0).GetComponent<BoxCollider2D>().offset);
 			group.SetColliderBox(new ColliderBox(Shape.Empty));
 			Assert.False(group.IsSolid());
 		}

@@ -247,6 +247,8 @@ namespace Lunar.Tilemap
 			meshFilter.sharedMesh = mesh;
 
 			var collider = childObj.AddComponent<BoxCollider2D> ();
+			collider.size = new Vector2(xMax - xMin, yMax - yMin);
+			collider.offset = new Vector2((xMin + xMax) / 2, (yMin + yMax) / 2);
 		}
 
 		public void CreateColliders(GameObject targetObject, int collisionLayerID)
