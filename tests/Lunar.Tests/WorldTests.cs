@@ -228,7 +228,7 @@ namespace Lunar.Tests
 		[Fact]
 		public void ASeedGeneratesTwoZonesAndADungeonTheSameWayEveryTime()
 		{
-			TestWorld.Seed = 7;
+			TestWorld.Seed = 3;
 			var world = new TestWorld(null);
 			TestZone a = world.A, b = world.B;
 
@@ -280,6 +280,7 @@ namespace Lunar.Tests
 			Assert.Equal(new[] { -1 }, a.stairTargets);
 			var top = world.GetChunkAt(Mathf.FloorToInt(stairs[0].PositionX / 10), Mathf.FloorToInt(stairs[0].PositionY / 10), 0);
 			Assert.True(DungeonUtils.IsDeadEnd(top.TileID));
+			Assert.True(DungeonUtils.IsDeadEnd(world.GetChunkAt(top.Key.X, top.Key.Y, -1).TileID));
 			Assert.Equal(top.Key.X * 10 + top.stairX + 0.5f, stairs[0].PositionX);
 			Assert.Equal(stairs[0].PositionX, stairs[1].PositionX);
 			Assert.Equal(stairs[0].PositionY, stairs[1].PositionY);
@@ -413,6 +414,10 @@ namespace Lunar.Tests
 			Assert.Equal(1 + (shown.stairX >= 0 ? 1 : 0), quads.Count(q => q[4] == 1f));
 			Assert.Equal(4 + around.Count(c => c.stairX >= 0), quads.Count(q => q[4] == 0.5f));
 			Assert.Equal(quads.Count, quads.Count(q => q[4] == 1f || q[4] == 0.5f));
+			// A floor the world has not built has no size.
+			map.currentFloor = 1;
+			Assert.Equal((0, 0), (map.GetWidth(), map.GetHeight()));
+			map.currentFloor = 0;
 
 			// Radar: a dot per entity on screen with a radar hue on the target's floor; the target's
 			// own dot (frame "2", 5 px) blinks with frame "1" (3 px).
@@ -518,6 +523,13 @@ namespace Lunar.Tests
 			Assert.Equal(new[] { "x", "gem", "key" }, Enumerable.Range(0, 3).Select(i => inventory.GetSlot(i).item));
 			inventory.Sort((x, y) => string.CompareOrdinal(x, y) > 0);
 			Assert.Equal(new[] { "gem", "key", "x" }.OrderBy(s => s, StringComparer.Ordinal), Enumerable.Range(0, 3).Select(i => inventory.GetSlot(i).item));
+			// Many items of one rank: sorting by length alone still puts the short ones first.
+			var bag = new Inventory<string>("", 20);
+			for (int i = 0; i < 20; i++)
+				bag.Add((i % 3 == 0 ? "long" : "s") + (char)('A' + i));
+			bag.Sort((x, y) => x.Length > y.Length);
+			var lengths = Enumerable.Range(0, 20).Select(i => bag.GetSlot(i).item.Length).ToList();
+			Assert.Equal(lengths.OrderBy(l => l), lengths);
 
 			// The bar: one clone of "slot_0" per hotkey, its count in three digits.
 			var player = StartScene(1).FindPlayer(0);
@@ -552,6 +564,14 @@ namespace Lunar.Tests
 			inventory.RemoveItem("gem", 2);
 			bar.Update();
 			Assert.Equal(inventory.GetAmmountOf("gem").ToString("000"), slots[1].FindWidget<UIText>("number").Content);
+			// Used up, then picked up again into another slot: the bar follows the item.
+			inventory.RemoveItem("gem", 99);
+			inventory.RemoveItem("x", 1);
+			inventory.Add("potion");
+			inventory.Add("gem", 4);
+			bar.Update();
+			Assert.Equal("004", slots[1].FindWidget<UIText>("number").Content);
+			Assert.False(slots[1].Disabled);
 			bar.PressKey(1);
 			Assert.True(bar.IsKeyPressed("gem"));
 			Assert.False(bar.IsKeyPressed("key"));
