@@ -85,7 +85,7 @@ namespace Lunar.Core {
 
 			InputDevice device = InputManager.ActiveDevice;
 			// This runs every update, including when the amount is zero.
-			device.Vibrate((float) ammount);
+			device.Vibrate(ammount);
 		}
 
 		private void UpdateTarget() {

@@ -64,7 +64,7 @@ namespace Lunar.Core {
 		public static GameManager Instance {
 			get {
 				if(_instance == null) {
-					GameManager manager = GameObject.FindObjectOfType<GameManager>() as GameManager;
+					GameManager manager = GameObject.FindObjectOfType<GameManager>();
 					if(manager == null){
 						GameObject managerObj = new GameObject("GameManager");
 						manager = managerObj.AddComponent<GameManager>();

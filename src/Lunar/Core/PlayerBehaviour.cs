@@ -51,7 +51,7 @@ namespace Lunar.Core {
 				Debug.LogError("Could not find object: " + name);
 				return null;
 			}
-			GameObject obj = GameObject.Instantiate(prefab) as GameObject;
+			GameObject obj = GameObject.Instantiate(prefab);
 			// Drops the "(Clone)" suffix Instantiate adds.
 			obj.name = name;
 			// Parent must not be null. Only the root object takes the parent's layer; its children
