@@ -97,9 +97,9 @@ namespace Lunar.Core {
 				if(_canvas.renderMode == CanvasRenderMode.Render2D) {
 					// Shifts by 1/16 of half the target size. For example, a 320-wide target gives
 					// 160 * 0.0625 = 10 units.
-					float depth = 0.0625f;
-					X -= _canvas.targetWidth / 2 * depth;
-					Y -= _canvas.targetHeight / 2 * depth;
+					float unitsPerPixel = 0.0625f;
+					X -= _canvas.targetWidth / 2 * unitsPerPixel;
+					Y -= _canvas.targetHeight / 2 * unitsPerPixel;
 
 				}
 			} else {
