@@ -606,7 +606,7 @@ namespace Lunar.Database.Core
 		private void WriteValue(BinaryWriter writer)
 		{
 			// write the value to specified stream
-			writer.Write((uint)this.Version);
+			writer.Write(this.Version);
 			writer.Write((byte)_kind);
 			
 
@@ -624,7 +624,7 @@ namespace Lunar.Database.Core
 				case LunarValueKind.String:
 					{
 						string val = (string)(_objValue);
-						writer.Write((string)(val != null ? val : string.Empty));
+						writer.Write(val != null ? val : string.Empty);
 					}
 					break;
 				case LunarValueKind.File: 
@@ -654,7 +654,7 @@ namespace Lunar.Database.Core
 
 			if (this.isSearchable)
 			{
-				writer.Write((uint)this.SearchID);
+				writer.Write(this.SearchID);
 			}
 			if (this.isLocalizable)
 			{
