@@ -770,10 +770,10 @@ namespace Lunar.Database.Core
 
 			if (Parent != null && Parent.Watcher != null)
 			{
-				string l = Parent.Watcher.GetLabelForNode(this);
-				if (l != null)
+				string label = Parent.Watcher.GetLabelForNode(this);
+				if (label != null)
 				{
-					return l;
+					return label;
 				}
 			}
 			return string.Format("#{0}", _key);
