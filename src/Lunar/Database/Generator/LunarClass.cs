@@ -64,17 +64,15 @@ namespace Lunar.Database.Generator {
 
         public void Generate(string path) {
             AddLine(0, "}");
-            string dir = path;
 
-            bool exists = Directory.Exists(dir);
+            bool exists = Directory.Exists(path);
 
             if (!exists) {
-                Directory.CreateDirectory(dir);
+                Directory.CreateDirectory(path);
             }
 
-            string outFile = this.name;
             // An existing file of the same name is overwritten.
-            string outPath = dir + "/" + outFile + ".cs";
+            string outPath = path + "/" + this.name + ".cs";
 
             // If a write throws, Close is never reached and the file stays open.
             var sr = new StreamWriter(outPath);

@@ -138,8 +138,7 @@ namespace Lunar.Database.Generator
             {
                 return string.Empty;
             }
-            s = char.ToUpper(s[0]) + s.Substring(1);
-            return s;
+            return char.ToUpper(s[0]) + s.Substring(1);
         }
 
         /// <summary>
