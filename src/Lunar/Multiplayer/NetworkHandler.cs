@@ -199,7 +199,7 @@ namespace Lunar.Multiplayer
                 using (var writer = new BinaryWriter(stream))
                 {
                     // Wire format: a 2-byte opcode, then the message's own serialized fields.
-                    writer.Write((ushort)msg.GetOpcode());
+                    writer.Write(msg.GetOpcode());
                     msg.Serialize(writer);
                     writer.Flush();
 

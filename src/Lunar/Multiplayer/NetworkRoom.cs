@@ -152,7 +152,6 @@ namespace Lunar.Multiplayer
                 return false;
             }
 
-            var player = _players[ID];
             _players.Remove(ID);
 
             // Broadcast the removal
