@@ -50,9 +50,9 @@ namespace Lunar.Audio.Core {
 			//Set master volume to a more reasonable level
 			synth.MasterVolume = 1.5F;
 
-			int nsamples = synth.AudioChannels;
+			int nchannels = synth.AudioChannels;
 			int bits = 16; //Number of bits per sample
-			short framesize = (short)(nsamples * (bits / 8));
+			short framesize = (short)(nchannels * (bits / 8));
 			int wbytes = synth.SampleRate * framesize;    // full second
 			// At 48000 Hz with 2 channels of 16 bits, framesize is 4 and wbytes is 192000, so the
 			// ring is the smallest multiple of RawBufferSize holding at least 384000 values.
