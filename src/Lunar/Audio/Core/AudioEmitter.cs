@@ -83,20 +83,20 @@ namespace Lunar.Audio.Core
 
 			float x, y;
 			target.GetScreenPosition(out x, out y, true);
-			float z = x;
+			float pan = x;
 
-			if (z < 0)
+			if (pan < 0)
 			{
-				z = 0;
+				pan = 0;
 			}
-			if (z > 1)
+			if (pan > 1)
 			{
-				z = 1;
+				pan = 1;
 			}
 
 			// Maps the clamped screen x from 0..1 to a stereo pan of -1..1, so x = 0.25 pans to
 			// -0.5.
-			z = z * 2 - 1;
+			pan = pan * 2 - 1;
 
 			
 			x -= 0.5f;
@@ -117,7 +117,7 @@ namespace Lunar.Audio.Core
 			if(distance < 0.05f) distance = 0f;
 
 			audioSource.volume = distance * _volume * AudioManager.SFX_Volume;
-			audioSource.panStereo = z;
+			audioSource.panStereo = pan;
 		}
 
 		public void SetVolume(float value)
