@@ -197,8 +197,8 @@ namespace Lunar.Audio.Core {
 		public AudioEmitter PlaySFX(GameEntity entity, string sfx_name, float pitch = 1.0f, float volume = 1.0f) {
 			AudioEmitter emitter = CreateEmitter(entity);
 
-			GraphicCanvas c = entity.playerInstance.Canvas;
-			GameCamera cam = c.Camera;
+			GraphicCanvas canvas = entity.playerInstance.Canvas;
+			GameCamera cam = canvas.Camera;
 
 			float px, py;
 
@@ -206,7 +206,7 @@ namespace Lunar.Audio.Core {
 			
 			// Effects whose entity is outside the canvas are not played, and null is returned, so
 			// callers must handle null.
-			if(px < 0 || py < 0 || px > c.targetWidth || py > c.targetHeight)
+			if(px < 0 || py < 0 || px > canvas.targetWidth || py > canvas.targetHeight)
 				return null;
 
 			emitter.Play(sfx_name, false, pitch, volume);
