@@ -26,11 +26,11 @@ namespace Lunar.Audio.Core {
 					nsamples = buffer.Length - sampleCount;
 
 				//compute first part, up to the end of the circular buffer
-				int b1 = Math.Min(buffer.Length - writePosition, nsamples);
-				Array.Copy(data, 0, buffer, writePosition, b1);
-				writePosition += b1;
+				int firstPart = Math.Min(buffer.Length - writePosition, nsamples);
+				Array.Copy(data, 0, buffer, writePosition, firstPart);
+				writePosition += firstPart;
 				writePosition %= buffer.Length;
-				nwritten += b1;
+				nwritten += firstPart;
 
 				//do rest of write after wraping around
 				if(nwritten < nsamples) {
@@ -54,10 +54,10 @@ namespace Lunar.Audio.Core {
 					nread = sampleCount;
 
 				int points_read = 0;
-				int z = Math.Min(buffer.Length - readPosition, nread);
-				Array.Copy(buffer, readPosition, data, 0, z);
-				points_read += z;
-				readPosition += z;
+				int firstPart = Math.Min(buffer.Length - readPosition, nread);
+				Array.Copy(buffer, readPosition, data, 0, firstPart);
+				points_read += firstPart;
+				readPosition += firstPart;
 				readPosition %= buffer.Length;
 				if(points_read < nread) {
 					Array.Copy(buffer, readPosition, data, points_read, nread - points_read);
