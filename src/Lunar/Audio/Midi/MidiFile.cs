@@ -10,41 +10,41 @@ namespace Lunar.Audio.Midi {
     /// delta time in ticks; Division is the number of ticks per quarter note.
     /// </summary>
     public class MidiFile {
-        private byte[] d;
-        private int p;
+        private byte[] fileBytes;
+        private int position;
 
         public int Division { get; private set; }
         public MidiEvent[][] Tracks { get; private set; }
 
         public MidiFile(string path) {
-            d = File.ReadAllBytes(path);
-            p = 10;
+            fileBytes = File.ReadAllBytes(path);
+            position = 10;
             Tracks = new MidiEvent[ReadInt(2)][];
             Division = ReadInt(2);
-            p = 8 + ReadIntAt(4, 4);
+            position = 8 + ReadIntAt(4, 4);
             for(int t = 0; t < Tracks.Length; t++) {
-                p += 4;
-                int end = ReadInt(4) + p;
+                position += 4;
+                int end = ReadInt(4) + position;
                 Tracks[t] = ReadTrack(end);
-                p = end;
+                position = end;
             }
-            d = null;
+            fileBytes = null;
         }
 
         private MidiEvent[] ReadTrack(int end) {
             List<MidiEvent> events = new List<MidiEvent>();
             byte running = 0;
-            while(p < end) {
+            while(position < end) {
                 int delta = ReadVarInt();
-                byte status = d[p] >= 0x80 ? d[p++] : running;
+                byte status = fileBytes[position] >= 0x80 ? fileBytes[position++] : running;
                 if(status < 0xF0) {
                     running = status;
-                    byte data1 = d[p++];
+                    byte data1 = fileBytes[position++];
                     int cmd = status & 0xF0;
-                    byte data2 = (cmd == 0xC0 || cmd == 0xD0) ? (byte)0 : d[p++];
+                    byte data2 = (cmd == 0xC0 || cmd == 0xD0) ? (byte)0 : fileBytes[position++];
                     events.Add(new MidiEvent(delta, status, data1, data2));
                 } else if(status == 0xFF) {
-                    byte type = d[p++];
+                    byte type = fileBytes[position++];
                     byte[] data = ReadData();
                     if(type >= 0x01 && type <= 0x07)
                         events.Add(new MetaTextEvent(delta, status, type, Encoding.UTF8.GetString(data)));
@@ -65,8 +65,8 @@ namespace Lunar.Audio.Midi {
         private byte[] ReadData() {
             int length = ReadVarInt();
             byte[] data = new byte[length];
-            Array.Copy(d, p, data, 0, length);
-            p += length;
+            Array.Copy(fileBytes, position, data, 0, length);
+            position += length;
             return data;
         }
 
@@ -74,7 +74,7 @@ namespace Lunar.Audio.Midi {
             int value = 0;
             byte b;
             do {
-                b = d[p++];
+                b = fileBytes[position++];
                 value = (value << 7) | (b & 0x7F);
             } while((b & 0x80) != 0);
             return value;
@@ -83,13 +83,13 @@ namespace Lunar.Audio.Midi {
         private int ReadIntAt(int at, int bytes) {
             int value = 0;
             for(int i = 0; i < bytes; i++)
-                value = (value << 8) | d[at + i];
+                value = (value << 8) | fileBytes[at + i];
             return value;
         }
 
         private int ReadInt(int bytes) {
-            int value = ReadIntAt(p, bytes);
-            p += bytes;
+            int value = ReadIntAt(position, bytes);
+            position += bytes;
             return value;
         }
     }
