@@ -662,11 +662,11 @@ namespace Lunar.Music {
 					// tempo is written, and the song needs at least one bar.
 					int microSecondsPerBeat = MusicUtils.BeatDurationInMilisecond( theBar.tempo.start ) * 1000;
 					
-					var saw = BitConverter.GetBytes( (int)(microSecondsPerBeat) );
+					var tempoBytes = BitConverter.GetBytes( (int)(microSecondsPerBeat) );
 					
-					file.Write( saw[2] );
-					file.Write( saw[1] );
-					file.Write( saw[0] );
+					file.Write( tempoBytes[2] );
+					file.Write( tempoBytes[1] );
+					file.Write( tempoBytes[0] );
 					
 					ExportEvent( file, 0, MIDIStreamer.MIDIEvent_TimeSignature(),3 );
 					
@@ -674,13 +674,13 @@ namespace Lunar.Music {
 					// A denominator of 2 encodes a quarter note (2^2), so together with 4 this
 					// gives 4/4.
 					byte denomenator = (byte)2;
-					byte interVal = (byte)( 24 );
-					byte notesPer24Measures = (byte)( 8 );
+					byte clocksPerClick = (byte)( 24 );
+					byte thirtySecondsPerQuarter = (byte)( 8 );
 					
 					file.Write( numerator );
 					file.Write( denomenator );
-					file.Write( interVal );
-					file.Write( notesPer24Measures );
+					file.Write( clocksPerClick );
+					file.Write( thirtySecondsPerQuarter );
 					
 					ExportEvent( file, 0, MIDIStreamer.MIDIEvent_EndOfTrack(),3 );
 				}
