@@ -171,7 +171,7 @@ namespace Lunar.Music {
 		}
 		
 		public MusicalTone GetToneFromDegree( MusicalDegree degree ) {
-			return (MusicalTone)_scale[(int)degree];
+			return _scale[(int)degree];
 		}
 		
 		protected MusicalTone root;
@@ -540,7 +540,7 @@ namespace Lunar.Music {
 		// Writes a single MIDI event
 		private bool ExportEvent( BinaryWriter file, uint timestamp, uint data, int bytes ) {
 			// Variable length encode the time stamp
-			WriteVarInt( file, (uint)timestamp );
+			WriteVarInt( file, timestamp );
 			
 			// Write the data bytes
 			var b = BitConverter.GetBytes( data );
@@ -662,7 +662,7 @@ namespace Lunar.Music {
 					// tempo is written, and the song needs at least one bar.
 					int microSecondsPerBeat = MusicUtils.BeatDurationInMilisecond( theBar.tempo.start ) * 1000;
 					
-					var tempoBytes = BitConverter.GetBytes( (int)(microSecondsPerBeat) );
+					var tempoBytes = BitConverter.GetBytes( microSecondsPerBeat );
 					
 					file.Write( tempoBytes[2] );
 					file.Write( tempoBytes[1] );
