@@ -17,8 +17,7 @@ namespace Lunar.Music
         /// </summary>
         public float GetPitch(int note)
         {
-            int basePitch = 0;
-            return Mathf.Pow(2, (note + basePitch) / 12.0f);
+            return Mathf.Pow(2, note / 12.0f);
         }
     }
 }
