@@ -62,8 +62,8 @@ namespace BandStyles
                 CreateNote(pattern, 3, fifthTone, key, octave - 1, true);
                 CreateNote(pattern, 4, thirdTone, key, octave, true);
                 CreateNote(pattern, 5, secondTone, key, octave, true);
-				// Beams the eighth at slot 2 with the sixteenth after it.
-				pattern.GetEvent(2).beamed = true;
+				// Dots the eighth at slot 2, making it half again as long.
+				pattern.GetEvent(2).dotted = true;
 
 				return pattern;
 			}

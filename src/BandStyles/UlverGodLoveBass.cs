@@ -60,8 +60,8 @@ namespace BandStyles
                 CreateNote(pattern, 2, seventhTone, key, octave - 1, true);
                 CreateNote(pattern, 3, rootTone, key, octave, true);
                 CreateNote(pattern, 4, thirdTone, key, octave, true);
-                // Beams the eighth at slot 3.
-                pattern.GetEvent(3).beamed = true;
+                // Dots the eighth at slot 3.
+                pattern.GetEvent(3).dotted = true;
 
                 return pattern;
             }

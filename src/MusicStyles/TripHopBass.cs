@@ -36,8 +36,8 @@ namespace MusicStyles
                         CreateNote(pattern, 2, rootTone, key, octave, true);
                         CreateNote(pattern, 3, fourthTone, key, octave, true);
                         CreateNote(pattern, 4, thirdTone, key, octave, true);
-						// Beams the quarter at slot 3 with the eighth that follows.
-						pattern.GetEvent(3).beamed = true;
+						// Dots the quarter at slot 3, making it half again as long.
+						pattern.GetEvent(3).dotted = true;
 
 						return pattern;
                     }

@@ -779,7 +779,7 @@ namespace Lunar.Music {
 					break;
 			}
 			
-			if(evt.beamed) result *= 1.5f;
+			if(evt.dotted) result *= 1.5f;
 			// A tied follower's beats are added here, and following ties are added recursively.
 			if(evt.triplet) result *= 0.66666666f;
 			if(evt.next != null && evt.next.tied) result += GetBeatsInDuration( evt.next );

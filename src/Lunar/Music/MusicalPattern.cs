@@ -140,14 +140,14 @@ namespace Lunar.Music {
 		public int ContentCount { get { return _content.Count; } }
 		
 		public NoteDuration duration;
-		public bool beamed;
+		public bool dotted;
 		public bool tied;
 		public bool triplet;
 		public MusicalPatternEvent next;
 		
-		public MusicalPatternEvent( Kind kind, NoteDuration duration, bool beamed = false, bool tied = false ) {
+		public MusicalPatternEvent( Kind kind, NoteDuration duration, bool dotted = false, bool tied = false ) {
 			this.duration = duration;
-			this.beamed = beamed;
+			this.dotted = dotted;
 			this.tied = tied;
 			this.kind = kind;
 		}
@@ -166,7 +166,7 @@ namespace Lunar.Music {
 		public void Copy( MusicalPatternEvent other ) {
 			this.kind = other.kind;
 			this.duration = other.duration;
-			this.beamed = other.beamed;
+			this.dotted = other.dotted;
 			this.tied = other.tied;
 			this.triplet = other.triplet;
 			
@@ -233,7 +233,7 @@ namespace Lunar.Music {
 			_events = new List<MusicalPatternEvent>();
 			foreach(MusicalPatternEvent evt in other._events) 
 			{
-				MusicalPatternEvent newEvent = new MusicalPatternEvent( evt.kind, evt.duration, evt.beamed, evt.tied );
+				MusicalPatternEvent newEvent = new MusicalPatternEvent( evt.kind, evt.duration, evt.dotted, evt.tied );
 				newEvent.Copy(evt);
 				_events.Add(newEvent);
 			}
@@ -251,12 +251,12 @@ namespace Lunar.Music {
 			}
 			
 			MusicalPatternEvent src = subevents[ 0 ];
-			int beatAdded = src.beamed ? 3 : 2;
+			int beatAdded = src.dotted ? 3 : 2;
 			
 			for(int i = 0; i < beatAdded; ++i ) {
 				MusicalPatternEvent split = new MusicalPatternEvent(MusicalPatternEvent.Kind.Pause, NoteDuration.Eight );
 				split.Copy(src);
-				split.beamed = false;
+				split.dotted = false;
 				split.tied = false;
 				// Adding one to the enum moves to the next shorter duration, matching the
 				// Whole→SixtyFour order in GetBeatsInDuration.
