@@ -171,7 +171,7 @@ namespace Lunar.Music {
 		}
 		
 		public MusicalTone GetToneFromDegree( MusicalDegree degree ) {
-			return (MusicalTone)_scale[(int)degree];
+			return _scale[(int)degree];
 		}
 		
 		protected MusicalTone root;
@@ -540,7 +540,7 @@ namespace Lunar.Music {
 		// Writes a single MIDI event
 		private bool ExportEvent( BinaryWriter file, uint timestamp, uint data, int bytes ) {
 			// Variable length encode the time stamp
-			WriteVarInt( file, (uint)timestamp );
+			WriteVarInt( file, timestamp );
 			
 			// Write the data bytes
 			var b = BitConverter.GetBytes( data );
@@ -662,11 +662,11 @@ namespace Lunar.Music {
 					// tempo is written, and the song needs at least one bar.
 					int microSecondsPerBeat = MusicUtils.BeatDurationInMilisecond( theBar.tempo.start ) * 1000;
 					
-					var saw = BitConverter.GetBytes( (int)(microSecondsPerBeat) );
+					var tempoBytes = BitConverter.GetBytes( microSecondsPerBeat );
 					
-					file.Write( saw[2] );
-					file.Write( saw[1] );
-					file.Write( saw[0] );
+					file.Write( tempoBytes[2] );
+					file.Write( tempoBytes[1] );
+					file.Write( tempoBytes[0] );
 					
 					ExportEvent( file, 0, MIDIStreamer.MIDIEvent_TimeSignature(),3 );
 					
@@ -674,13 +674,13 @@ namespace Lunar.Music {
 					// A denominator of 2 encodes a quarter note (2^2), so together with 4 this
 					// gives 4/4.
 					byte denomenator = (byte)2;
-					byte interVal = (byte)( 24 );
-					byte notesPer24Measures = (byte)( 8 );
+					byte clocksPerClick = (byte)( 24 );
+					byte thirtySecondsPerQuarter = (byte)( 8 );
 					
 					file.Write( numerator );
 					file.Write( denomenator );
-					file.Write( interVal );
-					file.Write( notesPer24Measures );
+					file.Write( clocksPerClick );
+					file.Write( thirtySecondsPerQuarter );
 					
 					ExportEvent( file, 0, MIDIStreamer.MIDIEvent_EndOfTrack(),3 );
 				}
@@ -779,7 +779,7 @@ namespace Lunar.Music {
 					break;
 			}
 			
-			if(evt.beamed) result *= 1.5f;
+			if(evt.dotted) result *= 1.5f;
 			// A tied follower's beats are added here, and following ties are added recursively.
 			if(evt.triplet) result *= 0.66666666f;
 			if(evt.next != null && evt.next.tied) result += GetBeatsInDuration( evt.next );
