@@ -53,7 +53,7 @@ namespace Lunar.Tests
 			var values = new[] { "4", "9", "2" };
 			foreach (var v in values)
 				items.AddInput().text = v;
-			var first = Add(s, new CollectionsecondChannelNode());
+			var first = Add(s, new CollectionFirstNode());
 			var last = Add(s, new CollectionLastNode());
 			var size = Add(s, new CollectionSizeNode());
 			var random = Add(s, new RandomItemNode());

@@ -9,7 +9,7 @@ using Lunar.Script.Runtime;
 /// The first item is offered as Object, String and Number outputs; an empty collection gives "".
 /// </summary>
 [Node("Lunar/Collections/First")]
-public class CollectionsecondChannelNode : Node
+public class CollectionFirstNode : Node
 {
 	public override void Init (Vector2 pos)
 	{
