@@ -419,10 +419,10 @@ namespace Lunar.Script.Runtime
             {
                 for (int i = 0; i < args.Count; i++)
                 {
-                    NodeOutput input = startNode.FindOutput("Arg " + i);
+                    NodeOutput output = startNode.FindOutput("Arg " + i);
 
-                    if (input != null)
-                        input.text = args[i];
+                    if (output != null)
+                        output.text = args[i];
                 }
             }
 
