@@ -31,16 +31,16 @@ namespace Lunar.Script.Runtime {
 
             // Scans assemblies whose full name contains "Assembly", and adds this assembly if it
             // does not match.
-            var CurrentAssembly = AppDomain.CurrentDomain.GetAssemblies().Where(
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies().Where(
                 assembly => assembly.FullName.Contains("Assembly"))
                 .ToList();
 
-            if (!CurrentAssembly.Contains(Assembly.GetExecutingAssembly()))
+            if (!assemblies.Contains(Assembly.GetExecutingAssembly()))
             {
-                CurrentAssembly.Add(Assembly.GetExecutingAssembly());
+                assemblies.Add(Assembly.GetExecutingAssembly());
             }
 
-            foreach (Assembly assembly in CurrentAssembly)
+            foreach (Assembly assembly in assemblies)
             {
                 // Every concrete Node subclass must carry NodeAttribute, whose text becomes
                 // NodeInfo.path. Class names must be unique across the scanned assemblies, because
