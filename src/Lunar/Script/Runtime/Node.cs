@@ -370,17 +370,17 @@ namespace Lunar.Script.Runtime {
 		/// Call after InitBox, because InitBox resets maxInputs to minInputs. Example: 2 fixed
 		/// inputs and max 3 allow 5 inputs.
 		/// </summary>
-		protected void AllowInputExpansion (int max, string labelName, ConnectionKind typeName) {
+		protected void AllowInputExpansion (int max, string labelName, ConnectionKind type) {
 			maxInputs = minInputs + max;
 			extraInputName = labelName;
-			extraInputType = typeName;
+			extraInputType = type;
 			sizableInputs = true;
 			ResizeLines();
 		}
-		protected void AllowOutputExpansion (int max, string labelName, ConnectionKind typeName, bool linkWithInputs = false) {
+		protected void AllowOutputExpansion (int max, string labelName, ConnectionKind type, bool linkWithInputs = false) {
 			maxOutputs = minOutputs + max;
 			extraOutputName = labelName;
-			extraOutputType = typeName;
+			extraOutputType = type;
 			sizableOutputs = true;
 			this.linkWithInputs = linkWithInputs;
 			ResizeLines();
