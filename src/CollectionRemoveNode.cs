@@ -18,8 +18,7 @@ public class CollectionRemoveNode : Node
 		base.OnAddInputConnection (input, output);
 
 		if (input == collectionInput) {
-			var kind = output.body.GetCollectionKind ();
-			valueInput.type = kind;
+			valueInput.type = output.body.GetCollectionKind ();
 		}
 	}
 

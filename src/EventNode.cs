@@ -131,8 +131,7 @@ public class EventNode : Node
     
 	protected override int CountLines()
 	{
-		int lines = base.CountLines() + 1;
-		return lines;
+		return base.CountLines() + 1;
 	}      
 		
 	protected override NodeOutput AddOutput()

@@ -38,8 +38,7 @@ public class IterateNode : CounterNode
 		if (input == valuesInput)
 		{
 			// The Item output takes the element kind of whatever collection is connected.
-			ConnectionKind collectionKind = output.body.GetCollectionKind();
-			itemOutput.type = collectionKind;
+			itemOutput.type = output.body.GetCollectionKind();
 		}
 	}	
 	

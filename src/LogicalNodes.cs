@@ -27,8 +27,7 @@ public class BoolAndNode : Node
 	{
 		var a = EvaluateBool (inputA);
 		var b = EvaluateBool (inputB);
-		var r = a && b;
-		return r ? "1" : "0";
+		return a && b ? "1" : "0";
 	}
 }
 
@@ -53,8 +52,7 @@ public class BoolOrNode : Node
 	{
 		var a = EvaluateBool (inputA);
 		var b = EvaluateBool (inputB);
-		var r = a || b;
-		return r ? "1" : "0";
+		return a || b ? "1" : "0";
 	}
 }
 
@@ -79,7 +77,6 @@ public class BoolXorNode : Node
 	{
 		var a = EvaluateBool (inputA);
 		var b = EvaluateBool (inputB);
-		var r = a != b;
-		return r ? "1" : "0";
+		return a != b ? "1" : "0";
 	}
 }

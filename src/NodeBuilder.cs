@@ -48,8 +48,7 @@ public class NodeBuilder
 
     public void ConcatInput(Node newNode, Enum enumVal)
     {
-        int val = Convert.ToInt32(enumVal);
-        ConcatInput(newNode, val);
+        ConcatInput(newNode, Convert.ToInt32(enumVal));
     }
 
     public void ConcatInput(Node newNode, string val)

@@ -80,9 +80,7 @@ namespace Lunar.Script.Runtime {
                 return null;
 
             Type type = nodes[ID].type;
-            Node node = (Node)Activator.CreateInstance(type);
-
-            return node;
+            return (Node)Activator.CreateInstance(type);
         }
 
 
