@@ -26,7 +26,7 @@ public class NodeBuilder
             float xOffset = 80;
             // Uses the count taken before AddNode, so successive nodes zigzag. For example, with 4
             // nodes already present, the new one sits 20 below the last.
-            float yOffset = (targetScript.NodeCount % 2 == 0) ? ((20)) : (-20);
+            float yOffset = (targetScript.NodeCount % 2 == 0) ? 20 : -20;
 
             nextPosition = new Vector2(lastNode.rect.x + lastNode.rect.width + xOffset, lastNode.rect.y + yOffset);
         }
@@ -57,10 +57,10 @@ public class NodeBuilder
 
         if (lastNode != null)
         {
-            float xOffset = -(20);
+            float xOffset = -20;
             // Each value node sits 100 lower than the one before: the first at the last node's
             // y+120, the second at y+220.
-            float yOffset = (20) + ((lastInputIndex + 1) * 100);
+            float yOffset = 20 + (lastInputIndex + 1) * 100;
 
             nextPosition = new Vector2(lastNode.rect.x + xOffset, lastNode.rect.y + yOffset);
         }
