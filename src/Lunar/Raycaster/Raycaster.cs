@@ -783,9 +783,9 @@ namespace Lunar.Raycaster
 			this.playerInstance = playerInstance;
 			this.wangMap = wangMap;
 			this.planner = planner;
-			// Each wang tile becomes a chunkSize x chunkSize block of map cells, with DOORID
-			// doubling as that size (10). Example: a 8x6 wang map gives an 80x60 world.
-			var chunkSize = DOORID;
+			// Each wang tile becomes a chunkSize x chunkSize block of map cells, 10 on a side.
+			// Example: a 8x6 wang map gives an 80x60 world.
+			var chunkSize = 10;
 
 			mapWidth = wangMap.Width * chunkSize;
 			mapHeight = wangMap.Height * chunkSize;
@@ -966,7 +966,7 @@ namespace Lunar.Raycaster
 					{
 						spawns--;
 						var ck = rand.RandomItem(mask, true);
-						var spriteID = rand.RandomInt(0, DOORID);
+						var spriteID = rand.RandomInt(0, 10);
 						var spriteX = (ck.X + 0.5f);
 						var spriteY = (ck.Y + 0.5f);
 						switch (spriteID)
@@ -1072,7 +1072,7 @@ namespace Lunar.Raycaster
 		private void combSort()
 		{
 			// Comb sort of spriteQueue by squared distance, farthest first, so nearer sprites
-			// overwrite farther ones. The gap shrinks by DOORID/13 (10/13) each pass and skips 9
+			// overwrite farther ones. The gap shrinks by 10/13 each pass and skips 9
 			// and 10. Example for 20 sprites: gaps 15, 11, 8, 6, 4, 3, 2, 1. Passes continue at
 			// gap 1 until one makes no swap.
 			var am = sprites.Count;
@@ -1081,7 +1081,7 @@ namespace Lunar.Raycaster
 
 			while (gap > 1 || sorted)
 			{
-				gap = (gap * DOORID) / 13;
+				gap = (gap * 10) / 13;
 				if (gap == 9 || gap == 10)
 				{
 					gap = 11;
@@ -1778,7 +1778,7 @@ namespace Lunar.Raycaster
 
 		private void RenderMiniMap()
 		{
-			var chunkSize = DOORID;
+			var chunkSize = 10;
 
 			var mapScale = 2;
 
