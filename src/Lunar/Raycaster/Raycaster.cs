@@ -1077,9 +1077,9 @@ namespace Lunar.Raycaster
 			// gap 1 until one makes no swap.
 			var am = sprites.Count;
 			var gap = am;
-			bool sorted = false;
+			bool swapped = false;
 
-			while (gap > 1 || sorted)
+			while (gap > 1 || swapped)
 			{
 				gap = (gap * 10) / 13;
 				if (gap == 9 || gap == 10)
@@ -1088,7 +1088,7 @@ namespace Lunar.Raycaster
 				}
 				if (gap < 1)
 					gap = 1;
-				sorted = false;
+				swapped = false;
 
 				for (int i = 0; i < am - gap; i++)
 				{
@@ -1100,7 +1100,7 @@ namespace Lunar.Raycaster
 						var tmp = spriteQueue[i];
 						spriteQueue[i] = spriteQueue[j];
 						spriteQueue[j] = tmp;
-						sorted = true;
+						swapped = true;
 					}
 				}
 			}
