@@ -261,7 +261,7 @@ namespace Lunar.Raycaster
 							loopAnimation = false;
 
 							float bulletX, bulletY;
-							MathUtils.GetDirectionForAngle((float)(Mathf.Deg2Rad * (rotation-180)), 1, out bulletX, out bulletY);
+							MathUtils.GetDirectionForAngle(Mathf.Deg2Rad * (rotation-180), 1, out bulletX, out bulletY);
 							// The bullet flies along the negated player view direction at speed 8,
 							// as a hostile shot.
 							bulletX = -raycaster.dirX;
@@ -662,7 +662,7 @@ namespace Lunar.Raycaster
 				{
 					// Texture column computed in 8.8 fixed point against the untrimmed box, so
 					// trimming does not shift the texture.
-					var texX = (((int)((256 * (stripe - (-spriteWidth / 2 + spriteScreenX)) * tile.Width / spriteWidth) / 256)));
+					var texX = (256 * (stripe - (-spriteWidth / 2 + spriteScreenX)) * tile.Width / spriteWidth) / 256;
 					if (transformY <= 0 || stripe <= 0 || stripe >= Raycaster.screenWidth || transformY >= raycaster.ZBuffer[stripe])
 					{
 						continue;
@@ -821,8 +821,8 @@ namespace Lunar.Raycaster
 
 					// Floor id cycles through 5 to 7 every four room orders. Example: order 9
 					// gives 5 + 2 = 7. Ceiling alternates between 6 and 7 every three orders.
-					var floorID = (int)5 + (((int)roomOrder / 4) % 3);
-					var ceilingID = (int)(6 + (((int)roomOrder / 3) % 2));
+					var floorID = 5 + ((roomOrder / 4) % 3);
+					var ceilingID = 6 + ((roomOrder / 3) % 2);
 
 					var emissiveRoom = roomOrder % 9 == 8;
 					if (emissiveRoom)
@@ -853,11 +853,11 @@ namespace Lunar.Raycaster
 					{
 						for (int u = 0; u < chunkSize; u++)
 						{
-							var mapX = (int)(x * chunkSize + u);
-							var mapY = (int)(y * chunkSize + v);
+							var mapX = x * chunkSize + u;
+							var mapY = y * chunkSize + v;
 
 
-							var pixel = tileType.GetPixelAt((int)u, (int)v);
+							var pixel = tileType.GetPixelAt(u, v);
 
 							// Cells default to solid 4. Green pixels give walls 1 to 3 by room
 							// order, with 9 on every cell where (x + y) % 7 == 5. Brown pixels
@@ -867,7 +867,7 @@ namespace Lunar.Raycaster
 							switch (pixel.hue)
 							{
 								case Hue.Green:
-									solidWall = 1 + (int)(roomOrder % 3);
+									solidWall = 1 + (roomOrder % 3);
 									if ((mapX + mapY) % 7 == 5)
 									{
 										solidWall = 9;
