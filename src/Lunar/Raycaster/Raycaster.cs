@@ -319,14 +319,12 @@ namespace Lunar.Raycaster
 				{
 					return;
 				}
-				var layer = this.layer;
 
 				framesRendered++;
 				// From the third moved frame on, a bullet switches to tile 1 of its layer.
 				if (framesRendered == 3 && kind == Kind.Bullet)
 				{
-					int idx = 1;
-					tile = layer.FindTile(idx);
+					tile = layer.FindTile(1);
 					frame = tile.FindFrame(0);
 				}
 
@@ -400,10 +398,7 @@ namespace Lunar.Raycaster
 							}
 						}
 
-						var posX = block.x;
-						var posY = block.y;
-
-						raycaster.sprites.Add(new Sprite(posX, posY, "blast", Kind.Blast));
+						raycaster.sprites.Add(new Sprite(block.x, block.y, "blast", Kind.Blast));
 
 						pingID = "sfx_explosion";
 					}
@@ -447,7 +442,6 @@ namespace Lunar.Raycaster
 				{
 					return;
 				}
-				var layer = this.layer;
 
 				// Blast runs at 20 fps for frames 0 to 4 (0.25 s), then fades. Frame is
 				// (int)(alpha*3) and alpha is 1 - 3(dt - 1), so it holds at frame 3 until dt
@@ -492,9 +486,6 @@ namespace Lunar.Raycaster
 				int angleID = 0;
 				if (multiAngle)
 				{
-					var sprVec = new Vector2(-spriteX, -spriteY).normalized;
-					var dirVec = new Vector2(dirX, dirY).normalized;
-
 					var angleToDir = Mathf.Atan2(dirY, dirX) * Mathf.Rad2Deg;
 
 					while (angleToDir < 0)
@@ -571,9 +562,7 @@ namespace Lunar.Raycaster
 
 			public void Render(Raycaster raycaster, float invDet)
 			{
-				var startPos = new Vector2(this.x, this.y);
-				
-				var spritePos = startPos;
+				var spritePos = new Vector2(this.x, this.y);
 				var sprX = spritePos.x - raycaster.posX;
 				var sprY = spritePos.y - raycaster.posY;
 
@@ -581,13 +570,7 @@ namespace Lunar.Raycaster
 
 				if (this.kind == Kind.Bullet)
 				{
-					var a0 = this.startPos;
-					var a1 = spritePos;
-
-					float aOfs0 = 0;
-					float aOfs1 = 1;
-
-					DrawLine(raycaster, invDet, a0.x, a0.y, aOfs0, a1.x, a1.y, aOfs1, this.offset);
+					DrawLine(raycaster, invDet, startPos.x, startPos.y, 0, spritePos.x, spritePos.y, 1, this.offset);
 				}
 
 				// Same camera transform as the tracer. transformY is depth and sprites at or
@@ -612,11 +595,6 @@ namespace Lunar.Raycaster
 				int mapX = (int)this.x;
 				int mapY = (int)this.y;
 
-				var tile = this.tile;
-				var spriteFrame = this.frame;
-
-				var emissive = this.emissive;
-
 				var drawStartX = -spriteWidth / 2 + spriteScreenX;
 				var drawEndX = spriteWidth / 2 + spriteScreenX;
 
@@ -624,8 +602,8 @@ namespace Lunar.Raycaster
 				// Trims the draw box to the frame's non-empty area inside the tile, scaled to
 				// screen size.
 				var xScale = (float)spriteWidth / (float)tile.Width;
-				drawStartX += (int)(spriteFrame.xofs * xScale);
-				drawEndX -= (int)((tile.Width - (spriteFrame.Width + spriteFrame.xofs))  * xScale);
+				drawStartX += (int)(frame.xofs * xScale);
+				drawEndX -= (int)((tile.Width - (frame.Width + frame.xofs))  * xScale);
 
 
 				if (drawStartX < 0)
@@ -641,8 +619,8 @@ namespace Lunar.Raycaster
 				var drawStartY = -spriteHeight / 2 + Raycaster.screenHeight / 2 + vMove;
 				var drawEndY = spriteHeight / 2 + Raycaster.screenHeight / 2 + vMove;
 				var yScale = (float)spriteHeight / tile.Height;
-				drawStartY += (int)(spriteFrame.yofs * yScale);
-				drawEndY -= (int)((tile.Height - (spriteFrame.Height + spriteFrame.yofs)) * yScale);
+				drawStartY += (int)(frame.yofs * yScale);
+				drawEndY -= (int)((tile.Height - (frame.Height + frame.yofs)) * yScale);
 
 
 				//sprite off the bottom
@@ -675,7 +653,7 @@ namespace Lunar.Raycaster
 						var d = (y - vMove) - Raycaster.screenHeight / 2 + spriteHeight * 0.5f;
 						var texY = (int)(d * tile.Height / spriteHeight);
 
-						var pixel = spriteFrame.GetPixelAt(texX, texY);
+						var pixel = frame.GetPixelAt(texX, texY);
 
 						// Partial alpha is a Bayer 4x4 dither, not a blend.
 						if (this.alpha < 1.0f && !DitherUtils.ColorDither(DitherMode.Bayer4x4, stripe, y, this.alpha))
@@ -1387,8 +1365,6 @@ namespace Lunar.Raycaster
 			spritePiece.orderLayer = -400;
 
 			canvas.Add(spritePiece);
-
-			float time = Time.time;
 		}
 
 		void Update()
