@@ -187,9 +187,7 @@ namespace Lunar.Gameplay {
 			SpriteTile spriteTile = wangLayer.FindTile(index);
 			if (spriteTile == null)
 				return null;
-			SpriteFrame frame = spriteTile.FindFrame(0);
-
-			return frame;
+			return spriteTile.FindFrame(0);
 		}
 	}
 }

@@ -94,9 +94,7 @@ namespace Lunar.Gameplay
             {
                 for (int i = 0; i < 10; i++)
                 {
-                    int localX = i;
-                    int localY = j;
-                    SpritePixel p = frame.GetPixelAt(localX, localY);
+                    SpritePixel p = frame.GetPixelAt(i, j);
 
                     bool border = false;
                     if (_key.X < _zone.minX || (_key.X == _zone.minX && i < borderThickness))
@@ -235,7 +233,6 @@ namespace Lunar.Gameplay
                 ChunkKey point = Zone.PickPositionForSpawn(this, points, i, spawnKind);
                 int gx, gy;
                 LocalToGlobal(point.X, point.Y, out gx, out gy);
-                var tile = World.GetTileAt(gx, gy, Zone.Floor);
                 var e = Zone.SpawnObject(this, i, spawnKind);
                 // A null result skips that slot but still uses up one unit of the count.
                 if (e != null)
@@ -258,9 +255,6 @@ namespace Lunar.Gameplay
             _ready = true;
 
             PlayerState state = playerInstance.State;
-
-            int xx = _key.X * 10;
-            int yy = _key.Y * 10;
 
             return chunk.Load(LoadTile);
         }

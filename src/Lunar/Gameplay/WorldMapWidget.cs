@@ -165,10 +165,7 @@ namespace Lunar.Gameplay {
 						sprite.SetFrame(frame);
 						sprite.flipVertical = true;
 						
-						int imi = i;
-						int jmj = j;
-						
-						FormatPiece(ox + imi * 10, oy + jmj * 10, sprite, attributes, palette);
+						FormatPiece(ox + i * 10, oy + j * 10, sprite, attributes, palette);
 						
 						sprite.alpha *= GetExplorationAlpha(tile.Key);
 						
