@@ -143,19 +143,19 @@ namespace Lunar.Gameplay {
 				
 				for (int j=zone.minY-1; j <= zone.maxY+1; ++j) {
 					for (int i=zone.minX-1; i <= zone.maxX+1; ++i) {
-						var tile = world.GetChunkAt(i, j, currentFloor);
-						if (tile == null)
+						var chunk = world.GetChunkAt(i, j, currentFloor);
+						if (chunk == null)
 							continue;
 						
-						int vtile = tile.TileID;
-						if (vtile < 0)
+						int tileID = chunk.TileID;
+						if (tileID < 0)
 							continue;
 						
-						int variation = tile.VariationID;
+						int variation = chunk.VariationID;
 						
 						// The wang tileset holds 16 tiles per variation; tile 3 with variation 2
 						// is index 35, the same scheme as WorldWangset.
-						SpriteTile spriteTile = wangTileset.FindTile(vtile + 16 * variation);
+						SpriteTile spriteTile = wangTileset.FindTile(tileID + 16 * variation);
 						if (spriteTile == null)
 							continue;
 						
@@ -167,16 +167,16 @@ namespace Lunar.Gameplay {
 						
 						FormatPiece(ox + i * 10, oy + j * 10, sprite, attributes, palette);
 						
-						sprite.alpha *= GetExplorationAlpha(tile.Key);
+						sprite.alpha *= GetExplorationAlpha(chunk.Key);
 						
 						
 						if (sprite.alpha > 0f) {
 							canvas.Add(sprite);
 							
-							if (tile.stairX >= 0 && tile.stairY >= 0) {
+							if (chunk.stairX >= 0 && chunk.stairY >= 0) {
 								// Stair icons appear only on chunks that are at least partly
 								// revealed.
-								DrawIcon(attributes, tile.Key, "stairs");
+								DrawIcon(attributes, chunk.Key, "stairs");
 							}
 						}
 					}

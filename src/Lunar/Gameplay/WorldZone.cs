@@ -329,9 +329,9 @@ namespace Lunar.Gameplay {
 					WangTile wangTile = GetWangTileAt(x, y);
 					if (wangTile.tileID >= 0) {
 						ChunkKey key = new ChunkKey(x, y, Floor);
-						WorldChunk<TileKind, ActionKind> tile = World.GetChunkAt(key);
-						if (tile == null) {
-							tile = GenerateChunk(key, wangTile.tileID, wangTile.variationID);
+						WorldChunk<TileKind, ActionKind> chunk = World.GetChunkAt(key);
+						if (chunk == null) {
+							chunk = GenerateChunk(key, wangTile.tileID, wangTile.variationID);
 						}
 					}
 				}
