@@ -117,15 +117,15 @@ namespace Lunar.Gameplay {
 			ofs = x + y * _width;
 			cur = _tiles[ofs];
 			
-			// left, right, up, down, upleft, downleft, upright, downright
+			// left, right, up, down, downleft, downright, upleft, upright
 			WorldChunk<TileKind, ActionKind>.Tile sl = _tiles[ofs - 1];
 			WorldChunk<TileKind, ActionKind>.Tile sr = _tiles[ofs + 1];
 			WorldChunk<TileKind, ActionKind>.Tile su = _tiles[ofs + _width];
 			WorldChunk<TileKind, ActionKind>.Tile sd = _tiles[ofs - _width];
-			WorldChunk<TileKind, ActionKind>.Tile sul = _tiles[ofs - _width - 1];
-			WorldChunk<TileKind, ActionKind>.Tile sdl = _tiles[ofs - _width + 1];
-			WorldChunk<TileKind, ActionKind>.Tile sur = _tiles[ofs + _width - 1];
-			WorldChunk<TileKind, ActionKind>.Tile sdr = _tiles[ofs + _width + 1];
+			WorldChunk<TileKind, ActionKind>.Tile sdl = _tiles[ofs - _width - 1];
+			WorldChunk<TileKind, ActionKind>.Tile sdr = _tiles[ofs - _width + 1];
+			WorldChunk<TileKind, ActionKind>.Tile sul = _tiles[ofs + _width - 1];
+			WorldChunk<TileKind, ActionKind>.Tile sur = _tiles[ofs + _width + 1];
 			
 			count = 0;
 			
@@ -141,16 +141,16 @@ namespace Lunar.Gameplay {
 			if (su.kind.Equals(cur.kind))
 				count++;
 				
-			if (sul.kind.Equals(cur.kind))
-				count++;
-				
-			if (sur.kind.Equals(cur.kind))
-				count++;
-				
 			if (sdl.kind.Equals(cur.kind))
 				count++;
 				
+			if (sul.kind.Equals(cur.kind))
+				count++;
+				
 			if (sdr.kind.Equals(cur.kind))
+				count++;
+				
+			if (sur.kind.Equals(cur.kind))
 				count++;
 		}
 
