@@ -254,20 +254,17 @@ namespace Lunar.Tilemap
 		}
 		protected TileChunk CreateChunk( ChunkKey key )
 		{
-			TileChunk chunk = new TileChunk( key);
-			return chunk;
+			return new TileChunk( key);
 		}
 
 		public Vector2 ConvertScreenToWorld( Vector2 screenPos)
 		{
-			Vector2 worldPos = Vector2.zero;
 			Debug.LogError("FIXME");
 			return Vector2.zero;
 		}
 		public Vector2 ConvertChunkToWorld(TileChunk chunk, int x, int y)
 		{
-			Vector2 tilePos = new Vector2(x + (chunk.X - currentX) * 10, y + (chunk.Y - currentY) * 10);
-			return tilePos;
+			return new Vector2(x + (chunk.X - currentX) * 10, y + (chunk.Y - currentY) * 10);
 		}
 
 		/// <summary>
