@@ -111,7 +111,7 @@ namespace Lunar.Gameplay
 
         #endregion
 
-        #region New Code
+        #region Waiting and dialog
 
         protected bool _busy;
         public bool Busy { get { return _busy; } }
