@@ -261,7 +261,7 @@ namespace Lunar.Raycaster
 							loopAnimation = false;
 
 							float bulletX, bulletY;
-							MathUtils.GetDirectionForAngle((float)(Mathf.Deg2Rad * (rotation-180)), 1, out bulletX, out bulletY);
+							MathUtils.GetDirectionForAngle(Mathf.Deg2Rad * (rotation-180), 1, out bulletX, out bulletY);
 							// The bullet flies along the negated player view direction at speed 8,
 							// as a hostile shot.
 							bulletX = -raycaster.dirX;
@@ -319,14 +319,12 @@ namespace Lunar.Raycaster
 				{
 					return;
 				}
-				var layer = this.layer;
 
 				framesRendered++;
 				// From the third moved frame on, a bullet switches to tile 1 of its layer.
 				if (framesRendered == 3 && kind == Kind.Bullet)
 				{
-					int idx = 1;
-					tile = layer.FindTile(idx);
+					tile = layer.FindTile(1);
 					frame = tile.FindFrame(0);
 				}
 
@@ -400,10 +398,7 @@ namespace Lunar.Raycaster
 							}
 						}
 
-						var posX = block.x;
-						var posY = block.y;
-
-						raycaster.sprites.Add(new Sprite(posX, posY, "blast", Kind.Blast));
+						raycaster.sprites.Add(new Sprite(block.x, block.y, "blast", Kind.Blast));
 
 						pingID = "sfx_explosion";
 					}
@@ -447,7 +442,6 @@ namespace Lunar.Raycaster
 				{
 					return;
 				}
-				var layer = this.layer;
 
 				// Blast runs at 20 fps for frames 0 to 4 (0.25 s), then fades. Frame is
 				// (int)(alpha*3) and alpha is 1 - 3(dt - 1), so it holds at frame 3 until dt
@@ -492,9 +486,6 @@ namespace Lunar.Raycaster
 				int angleID = 0;
 				if (multiAngle)
 				{
-					var sprVec = new Vector2(-spriteX, -spriteY).normalized;
-					var dirVec = new Vector2(dirX, dirY).normalized;
-
 					var angleToDir = Mathf.Atan2(dirY, dirX) * Mathf.Rad2Deg;
 
 					while (angleToDir < 0)
@@ -571,9 +562,7 @@ namespace Lunar.Raycaster
 
 			public void Render(Raycaster raycaster, float invDet)
 			{
-				var startPos = new Vector2(this.x, this.y);
-				
-				var spritePos = startPos;
+				var spritePos = new Vector2(this.x, this.y);
 				var sprX = spritePos.x - raycaster.posX;
 				var sprY = spritePos.y - raycaster.posY;
 
@@ -581,13 +570,7 @@ namespace Lunar.Raycaster
 
 				if (this.kind == Kind.Bullet)
 				{
-					var a0 = this.startPos;
-					var a1 = spritePos;
-
-					float aOfs0 = 0;
-					float aOfs1 = 1;
-
-					DrawLine(raycaster, invDet, a0.x, a0.y, aOfs0, a1.x, a1.y, aOfs1, this.offset);
+					DrawLine(raycaster, invDet, startPos.x, startPos.y, 0, spritePos.x, spritePos.y, 1, this.offset);
 				}
 
 				// Same camera transform as the tracer. transformY is depth and sprites at or
@@ -612,11 +595,6 @@ namespace Lunar.Raycaster
 				int mapX = (int)this.x;
 				int mapY = (int)this.y;
 
-				var tile = this.tile;
-				var spriteFrame = this.frame;
-
-				var emissive = this.emissive;
-
 				var drawStartX = -spriteWidth / 2 + spriteScreenX;
 				var drawEndX = spriteWidth / 2 + spriteScreenX;
 
@@ -624,8 +602,8 @@ namespace Lunar.Raycaster
 				// Trims the draw box to the frame's non-empty area inside the tile, scaled to
 				// screen size.
 				var xScale = (float)spriteWidth / (float)tile.Width;
-				drawStartX += (int)(spriteFrame.xofs * xScale);
-				drawEndX -= (int)((tile.Width - (spriteFrame.Width + spriteFrame.xofs))  * xScale);
+				drawStartX += (int)(frame.xofs * xScale);
+				drawEndX -= (int)((tile.Width - (frame.Width + frame.xofs))  * xScale);
 
 
 				if (drawStartX < 0)
@@ -641,8 +619,8 @@ namespace Lunar.Raycaster
 				var drawStartY = -spriteHeight / 2 + Raycaster.screenHeight / 2 + vMove;
 				var drawEndY = spriteHeight / 2 + Raycaster.screenHeight / 2 + vMove;
 				var yScale = (float)spriteHeight / tile.Height;
-				drawStartY += (int)(spriteFrame.yofs * yScale);
-				drawEndY -= (int)((tile.Height - (spriteFrame.Height + spriteFrame.yofs)) * yScale);
+				drawStartY += (int)(frame.yofs * yScale);
+				drawEndY -= (int)((tile.Height - (frame.Height + frame.yofs)) * yScale);
 
 
 				//sprite off the bottom
@@ -662,7 +640,7 @@ namespace Lunar.Raycaster
 				{
 					// Texture column computed in 8.8 fixed point against the untrimmed box, so
 					// trimming does not shift the texture.
-					var texX = (((int)((256 * (stripe - (-spriteWidth / 2 + spriteScreenX)) * tile.Width / spriteWidth) / 256)));
+					var texX = (256 * (stripe - (-spriteWidth / 2 + spriteScreenX)) * tile.Width / spriteWidth) / 256;
 					if (transformY <= 0 || stripe <= 0 || stripe >= Raycaster.screenWidth || transformY >= raycaster.ZBuffer[stripe])
 					{
 						continue;
@@ -675,7 +653,7 @@ namespace Lunar.Raycaster
 						var d = (y - vMove) - Raycaster.screenHeight / 2 + spriteHeight * 0.5f;
 						var texY = (int)(d * tile.Height / spriteHeight);
 
-						var pixel = spriteFrame.GetPixelAt(texX, texY);
+						var pixel = frame.GetPixelAt(texX, texY);
 
 						// Partial alpha is a Bayer 4x4 dither, not a blend.
 						if (this.alpha < 1.0f && !DitherUtils.ColorDither(DitherMode.Bayer4x4, stripe, y, this.alpha))
@@ -783,9 +761,9 @@ namespace Lunar.Raycaster
 			this.playerInstance = playerInstance;
 			this.wangMap = wangMap;
 			this.planner = planner;
-			// Each wang tile becomes a chunkSize x chunkSize block of map cells, with DOORID
-			// doubling as that size (10). Example: a 8x6 wang map gives an 80x60 world.
-			var chunkSize = DOORID;
+			// Each wang tile becomes a chunkSize x chunkSize block of map cells, 10 on a side.
+			// Example: a 8x6 wang map gives an 80x60 world.
+			var chunkSize = 10;
 
 			mapWidth = wangMap.Width * chunkSize;
 			mapHeight = wangMap.Height * chunkSize;
@@ -821,8 +799,8 @@ namespace Lunar.Raycaster
 
 					// Floor id cycles through 5 to 7 every four room orders. Example: order 9
 					// gives 5 + 2 = 7. Ceiling alternates between 6 and 7 every three orders.
-					var floorID = (int)5 + (((int)roomOrder / 4) % 3);
-					var ceilingID = (int)(6 + (((int)roomOrder / 3) % 2));
+					var floorID = 5 + ((roomOrder / 4) % 3);
+					var ceilingID = 6 + ((roomOrder / 3) % 2);
 
 					var emissiveRoom = roomOrder % 9 == 8;
 					if (emissiveRoom)
@@ -853,11 +831,11 @@ namespace Lunar.Raycaster
 					{
 						for (int u = 0; u < chunkSize; u++)
 						{
-							var mapX = (int)(x * chunkSize + u);
-							var mapY = (int)(y * chunkSize + v);
+							var mapX = x * chunkSize + u;
+							var mapY = y * chunkSize + v;
 
 
-							var pixel = tileType.GetPixelAt((int)u, (int)v);
+							var pixel = tileType.GetPixelAt(u, v);
 
 							// Cells default to solid 4. Green pixels give walls 1 to 3 by room
 							// order, with 9 on every cell where (x + y) % 7 == 5. Brown pixels
@@ -867,7 +845,7 @@ namespace Lunar.Raycaster
 							switch (pixel.hue)
 							{
 								case Hue.Green:
-									solidWall = 1 + (int)(roomOrder % 3);
+									solidWall = 1 + (roomOrder % 3);
 									if ((mapX + mapY) % 7 == 5)
 									{
 										solidWall = 9;
@@ -966,7 +944,7 @@ namespace Lunar.Raycaster
 					{
 						spawns--;
 						var ck = rand.RandomItem(mask, true);
-						var spriteID = rand.RandomInt(0, DOORID);
+						var spriteID = rand.RandomInt(0, 10);
 						var spriteX = (ck.X + 0.5f);
 						var spriteY = (ck.Y + 0.5f);
 						switch (spriteID)
@@ -1072,23 +1050,23 @@ namespace Lunar.Raycaster
 		private void combSort()
 		{
 			// Comb sort of spriteQueue by squared distance, farthest first, so nearer sprites
-			// overwrite farther ones. The gap shrinks by DOORID/13 (10/13) each pass and skips 9
+			// overwrite farther ones. The gap shrinks by 10/13 each pass and skips 9
 			// and 10. Example for 20 sprites: gaps 15, 11, 8, 6, 4, 3, 2, 1. Passes continue at
 			// gap 1 until one makes no swap.
 			var am = sprites.Count;
 			var gap = am;
-			bool sorted = false;
+			bool swapped = false;
 
-			while (gap > 1 || sorted)
+			while (gap > 1 || swapped)
 			{
-				gap = (gap * DOORID) / 13;
+				gap = (gap * 10) / 13;
 				if (gap == 9 || gap == 10)
 				{
 					gap = 11;
 				}
 				if (gap < 1)
 					gap = 1;
-				sorted = false;
+				swapped = false;
 
 				for (int i = 0; i < am - gap; i++)
 				{
@@ -1100,7 +1078,7 @@ namespace Lunar.Raycaster
 						var tmp = spriteQueue[i];
 						spriteQueue[i] = spriteQueue[j];
 						spriteQueue[j] = tmp;
-						sorted = true;
+						swapped = true;
 					}
 				}
 			}
@@ -1387,8 +1365,6 @@ namespace Lunar.Raycaster
 			spritePiece.orderLayer = -400;
 
 			canvas.Add(spritePiece);
-
-			float time = Time.time;
 		}
 
 		void Update()
@@ -1778,7 +1754,7 @@ namespace Lunar.Raycaster
 
 		private void RenderMiniMap()
 		{
-			var chunkSize = DOORID;
+			var chunkSize = 10;
 
 			var mapScale = 2;
 
