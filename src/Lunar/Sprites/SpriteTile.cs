@@ -18,9 +18,9 @@ namespace Lunar.Sprites
         protected int _height;
 		private int _advanceX;
 		private bool _transparent;
-        protected bool _hasPrimary;
-        protected bool _hasthirdChannel;
-        protected bool _hasforthChannel;
+        protected bool _hasSecondChannel;
+        protected bool _hasThirdChannel;
+        protected bool _hasFourthChannel;
 
 		private List<SpriteFrame> _frames = new List<SpriteFrame>();
 		private Dictionary<string,SpriteAnimation> _animations = new Dictionary<string,SpriteAnimation>();
@@ -80,9 +80,9 @@ namespace Lunar.Sprites
 		public int Height { get { return _height; } }
 		public int AdvanceX { get { return _advanceX; } }
 		public bool Transparent { get { return _transparent; } }
-        public bool HasPrimary { get { return _hasPrimary; } }
-        public bool HasthirdChannel { get { return _hasthirdChannel; } }
-        public bool HasforthChannel { get { return _hasforthChannel; } }
+        public bool HasSecondChannel { get { return _hasSecondChannel; } }
+        public bool HasThirdChannel { get { return _hasThirdChannel; } }
+        public bool HasFourthChannel { get { return _hasFourthChannel; } }
 
 
 		public SpriteFrame InitAsRenderTarget(int width, int height, SpriteData data)
@@ -109,9 +109,9 @@ namespace Lunar.Sprites
             _transparent = root.ReadBool("alpha", false, false);
 			_width = root.ReadInt("width",0,false);
 			_height = root.ReadInt("height",0,false);
-            _hasPrimary = root.ReadBool("secondChannel", false, false);
-            _hasthirdChannel = root.ReadBool("thirdChannel", false, false);
-            _hasforthChannel = root.ReadBool("forthChannel",false, false);
+            _hasSecondChannel = root.ReadBool("secondChannel", false, false);
+            _hasThirdChannel = root.ReadBool("thirdChannel", false, false);
+            _hasFourthChannel = root.ReadBool("forthChannel",false, false);
             // Defaults to the tile width, so this must be read after width.
             _advanceX = root.ReadInt("xadvance", _width, false);
             _defaultFrame = null;
@@ -154,9 +154,9 @@ namespace Lunar.Sprites
             result.AddValue("height", _height);
             result.AddValue("xadvance", AdvanceX.ToString());
             result.AddValue("alpha", _transparent.ToString());
-            result.AddValue("secondChannel", _hasPrimary.ToString());
-            result.AddValue("thirdChannel", _hasthirdChannel.ToString());
-            result.AddValue("forthChannel", _hasforthChannel.ToString());
+            result.AddValue("secondChannel", _hasSecondChannel.ToString());
+            result.AddValue("thirdChannel", _hasThirdChannel.ToString());
+            result.AddValue("forthChannel", _hasFourthChannel.ToString());
 
 			foreach (var anim in _animations.Values) result.AddNode(anim.ToXML());
             foreach (var frame in _frames) result.AddNode(frame.ToXML()).AddValue("default", (frame == _defaultFrame).ToString());
