@@ -172,10 +172,8 @@ namespace Lunar.Sprites
 			var fc = _frames.Count;
 			if (fc <= 1) return 0;
 
-			var proponent = currentTime / animationDuration;
-			var number = ((int)proponent) % fc;
-
-            return number;
+			var cycles = currentTime / animationDuration;
+            return ((int)cycles) % fc;
 		}
 
         public int CalculateFrameNumber(float currentTime, SpriteAnimation animation, bool loop, bool reverse = false)
@@ -270,7 +268,7 @@ namespace Lunar.Sprites
         /// </summary>
         public void Cache()
         {
-            var area = SpriteBank.Instance.GetAreaForFrame(this);
+            SpriteBank.Instance.GetAreaForFrame(this);
         }
 
         public void Uncache()
