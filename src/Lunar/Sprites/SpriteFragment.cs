@@ -27,20 +27,19 @@ namespace Lunar.Sprites
         public virtual bool isValid() { return true; }
 
         /// <summary>
-        /// Scales pos about the origin, then rotates it by angle in radians. The local names s and
-        /// c hold cos and sin respectively.
+        /// Scales pos about the origin, then rotates it by angle in radians.
         /// </summary>
         public static Vector2 TransformAround(Vector2 pos, float originX, float originY, float angle, float scale)
         {
             pos.x = (pos.x - originX) * scale;
             pos.y = (pos.y - originY) * scale;
 
-            float s = Mathf.Cos(angle);
-            float c = Mathf.Sin(angle);
+            float c = Mathf.Cos(angle);
+            float s = Mathf.Sin(angle);
 
             Vector2 result;
-            result.x = originX + pos.x * s - pos.y * c;
-            result.y = originY + pos.x * c + pos.y * s;
+            result.x = originX + pos.x * c - pos.y * s;
+            result.y = originY + pos.x * s + pos.y * c;
             return result;
         }
     }
