@@ -436,11 +436,11 @@ namespace Lunar.Graphics
 			for (int i = 0; i < baseColors.Length; i++)
 			{
 				// Pixel format = 8 (shades) x 16 (different hues)
-				int hue = i % 8;
-				int shade = i / 8;
-				shade = 15 - shade;
+				int shade = i % 8;
+				int hue = i / 8;
+				hue = 15 - hue;
 
-				int n = hue + shade * 8;
+				int n = shade + hue * 8;
 				_baseColors[n] = baseColors[i];
 			}
 
