@@ -274,7 +274,7 @@ namespace Lunar.Graphics
 			else if (typeIndex > HueCount - 1)
 				typeIndex = HueCount - 1;
 
-			var entry = _baseColors[typeIndex * 8 + index];
+			var entry = _baseColors[typeIndex * ShadeCount + index];
 			return entry;
 		}
 
@@ -291,7 +291,7 @@ namespace Lunar.Graphics
 			else if (typeIndex > HueCount - 1)
 				typeIndex = HueCount - 1;
 
-			int id = typeIndex * 8 + index;
+			int id = typeIndex * ShadeCount + index;
 			
 			var cur = _baseColors[id];
 
@@ -436,11 +436,11 @@ namespace Lunar.Graphics
 			for (int i = 0; i < baseColors.Length; i++)
 			{
 				// Pixel format = 8 (shades) x 16 (different hues)
-				int shade = i % 8;
-				int hue = i / 8;
-				hue = 15 - hue;
+				int shade = i % ShadeCount;
+				int hue = i / ShadeCount;
+				hue = HueCount - 1 - hue;
 
-				int n = shade + hue * 8;
+				int n = shade + hue * ShadeCount;
 				_baseColors[n] = baseColors[i];
 			}
 
