@@ -24,8 +24,7 @@ namespace Lunar.Geometry {
 		}
 
 		private static MeshBank LoadMeshBank() {
-			MeshBank bank = new MeshBank();
-			return bank;
+			return new MeshBank();
 		}
 
 		/// <summary>

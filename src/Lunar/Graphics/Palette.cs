@@ -274,8 +274,7 @@ namespace Lunar.Graphics
 			else if (typeIndex > HueCount - 1)
 				typeIndex = HueCount - 1;
 
-			var entry = _baseColors[typeIndex * ShadeCount + index];
-			return entry;
+			return _baseColors[typeIndex * ShadeCount + index];
 		}
 
 		public void SetShade(Hue hue, int index, Color32 value)
@@ -321,17 +320,13 @@ namespace Lunar.Graphics
 			var saturatedColor = Color.Lerp(newGreyColor, brightenColor, _saturation.Value);
 
 			var targetContrast = _contrast.Value;
-			var finalColor = Color.Lerp(greyColor, saturatedColor, targetContrast);
-
-			return finalColor;
+			return Color.Lerp(greyColor, saturatedColor, targetContrast);
 		}
 
 		public static sbyte CalculateShadeDifference(byte shade, byte otherShade = MediumShade)
 		{
 			// E.g. against the medium shade, shade 7 gives 3 and shade 0 gives -4.
-			sbyte output = (sbyte)(shade - otherShade);
-
-			return output;
+			return (sbyte)(shade - otherShade);
 		}
 
 		// This is called when we need to update a palette.
