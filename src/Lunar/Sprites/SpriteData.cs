@@ -128,7 +128,7 @@ namespace Lunar.Sprites
                 float col = (float)p.hue;
                 col += 0.25f;
 
-                float shd = ((float)p.shade) / 7.0f;
+                float shd = p.shade / 7.0f;
                 float hue = col / 16;
                 float msk = ((float)p.mask) / 3;
                 float alp = p.opaque ? 1 : 0;
@@ -158,7 +158,7 @@ namespace Lunar.Sprites
             for (int i = 0; i < numpix; ++i)
             {
                 int hue = (int)this._pixelData[i].hue - 1;
-                int shade = (int)this._pixelData[i].shade;
+                int shade = this._pixelData[i].shade;
                 int alpha = (this._pixelData[i].opaque) ? 1 : 0;
 
                 // Repeated string concatenation grows quadratically with the pixel count.

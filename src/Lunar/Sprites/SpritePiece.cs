@@ -180,8 +180,8 @@ namespace Lunar.Sprites
                 this.pivotY *= 16f;
             }
 
-            int width = (int)(this.zoom * (float)frame.Width);
-            int height = (int)(this.zoom * (float)frame.Height);
+            int width = (int)(this.zoom * frame.Width);
+            int height = (int)(this.zoom * frame.Height);
 
             int x1 = (int)(frame.xofs * this.zoom);
             int y1 = (int)(frame.yofs * this.zoom);
@@ -235,7 +235,7 @@ namespace Lunar.Sprites
             // An upright world sprite also sorts by the empty space below its frame inside the
             // tile.
             if (this.coordMode == CoordKind.World && this.orientation == SpriteOrientation.Vertical) {
-                layer += (float)(tile.Height - (frame.Height + frame.yofs));
+                layer += tile.Height - (frame.Height + frame.yofs);
             }
 
             float z1, z2;
@@ -260,7 +260,7 @@ namespace Lunar.Sprites
             // The mask index is encoded in steps of 1/64, and the right-hand vertices take the
             // next step up. For example, mask 47 spans 0.734375 to 0.75.
             const float maskShiftPrecision = 1f / 64f;
-            var mask = (float)this.alphaMask * maskShiftPrecision;
+            var mask = this.alphaMask * maskShiftPrecision;
             var maskU2 = mask + maskShiftPrecision;
             float alpChanA = 1.0f;
             float alpChanB = 0.0f;
@@ -302,33 +302,33 @@ namespace Lunar.Sprites
                     if (x2 > xmax) {
                         int dif = x2 - xmax;
                         x2 = xmax;
-                        u2 -= _u * ((float)dif / (float)width);
+                        u2 -= _u * ((float)dif / width);
                     }
 
                     if (x1 < xmin) {
                         int dif = x1 - xmin;
                         x1 = xmin;
-                        u1 -= _u * ((float)dif / (float)width);
+                        u1 -= _u * ((float)dif / width);
                     }
 
                     if (y1 > ymax) {
                         int dif = y1 - ymax;
                         y1 = ymax;
-                        v1 -= _v * ((float)dif / (float)height);
+                        v1 -= _v * ((float)dif / height);
                     }
 
                     if (y2 < ymin) {
                         int dif = y2 - ymin;
                         y2 = ymin;
-                        v2 -= _v * ((float)dif / (float)height);
+                        v2 -= _v * ((float)dif / height);
                     }
                 }
             }
 
-            this.vert[0] = new Vector2((float)x1, (float)y1);
-            this.vert[1] = new Vector2((float)x2, (float)y1);
-            this.vert[2] = new Vector2((float)x2, (float)y2);
-            this.vert[3] = new Vector2((float)x1, (float)y2);
+            this.vert[0] = new Vector2(x1, y1);
+            this.vert[1] = new Vector2(x2, y1);
+            this.vert[2] = new Vector2(x2, y2);
+            this.vert[3] = new Vector2(x1, y2);
             
             bool transform = this.rotation != 0 || this.scale != 1.0f;
             if (transform) {

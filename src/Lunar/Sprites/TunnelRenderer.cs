@@ -148,7 +148,7 @@ namespace Lunar.Sprites
 			int roll = currentRoll;
 
 			int centersShiftX = (int)(screenWidth * 0.5f + (int)(screenWidth * lookX));
-			int centersShiftY = (int)(screenHeight / 2) + (int)(screenHeight * lookY);
+			int centersShiftY = screenHeight / 2 + (int)(screenHeight * lookY);
 
 			// Shifts the tunnel centre 80 pixels toward the bottom of the screen.
 			centersShiftY -= 80;
@@ -172,7 +172,7 @@ namespace Lunar.Sprites
 					distanceMod = (distanceMod % texHeight + texHeight) % texHeight;
 
 					// Roll Calculation and Perspective Compensation
-					int angle     = (int)pixel.angle + roll;
+					int angle     = pixel.angle + roll;
 					// Each full texture width the roll passes flips direction, so odd passes
 					// sample mirrored and the wrap has no seam.
 					int angleRows  = angle / texWidth;
