@@ -65,35 +65,35 @@ namespace Lunar.Sprites
                 {
                     // Each channel is one character per pixel, read in row order; a value shorter
                     // than width*height throws here, and a character that doesn't parse gives 0.
-                    for (int y = 0; y < pixs; ++y)
+                    for (int i = 0; i < pixs; ++i)
                     {
-                        string numStr = childNode.Value[y].ToString();
+                        string numStr = childNode.Value[i].ToString();
                         int outInt;
 
                         int.TryParse(numStr, out outInt);
 
                         // The file holds hue - 1, as ToXML writes it: digit 0 is Gray.
-                        this._pixelData[y].hue = (Hue)(outInt + 1);
+                        this._pixelData[i].hue = (Hue)(outInt + 1);
                     }
                 }
 
                 if (childNode.Name.Equals("shade"))
                 {
-                    for (int y = 0; y < pixs; ++y)
+                    for (int i = 0; i < pixs; ++i)
                     {
-                        string numStr = childNode.Value[y].ToString();
+                        string numStr = childNode.Value[i].ToString();
 
-                        byte.TryParse(numStr, out this._pixelData[y].shade);
+                        byte.TryParse(numStr, out this._pixelData[i].shade);
                     }
                 }
 
                 if (childNode.Name.Equals("mask"))
                 {
-                    for (int y = 0; y < pixs; ++y)
+                    for (int i = 0; i < pixs; ++i)
                     {
-                        string numStr = childNode.Value[y].ToString();
+                        string numStr = childNode.Value[i].ToString();
 
-                        byte.TryParse(numStr, out this._pixelData[y].mask);
+                        byte.TryParse(numStr, out this._pixelData[i].mask);
                     }
                 }
 
@@ -101,9 +101,9 @@ namespace Lunar.Sprites
                 // transparent.
                 if (childNode.Name.Equals("alpha"))
                 {
-                    for (int y = 0; y < pixs; ++y)
+                    for (int i = 0; i < pixs; ++i)
                     {
-                        this._pixelData[y].opaque = childNode.Value[y] == '1';
+                        this._pixelData[i].opaque = childNode.Value[i] == '1';
                     }
                 }
             }

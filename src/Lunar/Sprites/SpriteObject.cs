@@ -262,11 +262,11 @@ namespace Lunar.Sprites
 				// Layer size grows to the largest tile in each axis separately.
 				if (node.Name.Equals("tile"))
 				{
-					var newTiles = new SpriteTile(this);
-					newTiles.Load(node);
-					_tiles[newTiles.Name] = newTiles;
-					this._width = Utils.MathUtils.Max(_width, newTiles.Width);
-					this._height = Utils.MathUtils.Max(_height, newTiles.Height);
+					var newTile = new SpriteTile(this);
+					newTile.Load(node);
+					_tiles[newTile.Name] = newTile;
+					this._width = Utils.MathUtils.Max(_width, newTile.Width);
+					this._height = Utils.MathUtils.Max(_height, newTile.Height);
 					continue;
 				}
 			}

@@ -13,11 +13,11 @@ namespace Lunar.Sprites
         /// </summary>
         public static Texture2D GenerateTextureFromSprite(SpriteFrame curFrame, Graphics.Palette palette, SpriteViewMode frameMode)
 		{
-			var hugeTile = curFrame.Tile;
-			var result = new Texture2D(hugeTile.Width, hugeTile.Height, TextureFormat.ARGB32, false);
+			var tile = curFrame.Tile;
+			var result = new Texture2D(tile.Width, tile.Height, TextureFormat.ARGB32, false);
 			result.filterMode = FilterMode.Point;
 
-			var pixels = new Color32[hugeTile.Width * hugeTile.Height];
+			var pixels = new Color32[tile.Width * tile.Height];
             // In Alpha view the background is opaque black, so transparent pixels read as black
             // rather than see-through; other views start fully transparent.
             var clearColor = new Color32(0, 0, 0, frameMode == SpriteViewMode.Alpha ? (byte)(255) : (byte)(0));
@@ -34,9 +34,9 @@ namespace Lunar.Sprites
 
 					// Texture rows run bottom-up while frame rows run top-down, so Y is flipped
 					// against the tile height.
-					worldY = hugeTile.Height - 1 - worldY;
+					worldY = tile.Height - 1 - worldY;
 
-					var index = worldX + worldY * hugeTile.Width;
+					var index = worldX + worldY * tile.Width;
 					var pixel = curFrame.Data.GetPixelAt (tileX, tileY);
 
 					// Alpha view writes every pixel, including transparent ones, so the mask shows
