@@ -113,8 +113,8 @@ namespace Lunar.Geometry {
 		public XMLNode ToXML() {
 			XMLNode root = new XMLNode("node", String.Empty);
 			root.AddValue("name", _name);
-			foreach (MeshObject layer in objects.Values) {
-				root.AddNode(layer.ToXML());
+			foreach (MeshObject obj in objects.Values) {
+				root.AddNode(obj.ToXML());
 			}
 			foreach (MeshNode node in children.Values) {
 				root.AddNode(node.ToXML());

@@ -70,14 +70,14 @@ namespace Lunar.Graphics
 			}
 
 			// A timeslot is found, look up the information for both parts of the day
-			var lutSrcB = partOfDayInfo[slot.partA];
-			var lutDstB = partOfDayInfo[slot.partB];
+			var lutSrc = partOfDayInfo[slot.partA];
+			var lutDst = partOfDayInfo[slot.partB];
 
-			_lightManager.sunIntensity = Mathf.Lerp(lutSrcB.sunIntensity, lutDstB.sunIntensity, distance);
+			_lightManager.sunIntensity = Mathf.Lerp(lutSrc.sunIntensity, lutDst.sunIntensity, distance);
 			_lightManager.ForEachPalette(palette =>
 			{
-				for (int n = 0; n < lutSrcB.colors.Length; n++)
-					palette.SetShade((Lunar.Sprites.Hue)(n / Palette.ShadeCount), n % Palette.ShadeCount, Color.Lerp(lutSrcB.colors[n], lutDstB.colors[n], distance));
+				for (int n = 0; n < lutSrc.colors.Length; n++)
+					palette.SetShade((Lunar.Sprites.Hue)(n / Palette.ShadeCount), n % Palette.ShadeCount, Color.Lerp(lutSrc.colors[n], lutDst.colors[n], distance));
 			});
 		}
 		
