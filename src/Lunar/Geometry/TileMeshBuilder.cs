@@ -9,8 +9,6 @@ namespace Lunar.Geometry {
 
    public class TileMeshBuilder {
       
-      private const float snapValue = 0.1f;
-      
       private const int _SEGMENTS = 5;
       
       private const int _CLIFF_HEIGHT_UNITS = 10;
@@ -24,7 +22,7 @@ namespace Lunar.Geometry {
       public TileMeshBuilder() { }
 
       protected virtual float GetNoiseForTile(int x, int y) {
-         float scale = TileMeshBuilder.snapValue;
+         float scale = 0.1f;
          return Mathf.PerlinNoise(x * scale, y * scale);
       }
      
@@ -262,7 +260,7 @@ namespace Lunar.Geometry {
                         }
                         // The wall's outline ID is shifted by 0.1 so the shader can tell it from
                         // the top surface.
-                        MakeCliffExtrusion(i, j, x, y, zz, geo, ii, cpx, p, 0, 0, wofs1, 1, buffer, !invertCull, texArea, edgeNoise, outlineID + TileMeshBuilder.snapValue);
+                        MakeCliffExtrusion(i, j, x, y, zz, geo, ii, cpx, p, 0, 0, wofs1, 1, buffer, !invertCull, texArea, edgeNoise, outlineID + 0.1f);
                      }
                   }
                }
