@@ -37,7 +37,7 @@ namespace Lunar.Geometry {
       private int MakeVertex(int i, int j, float x, float y, float h, TileMeshBuffer buffer, SpriteAtlasArea texArea, Vector2 pp, Vector3 normal, float outlineID) {
          int idx = buffer.vofs;
          // Tile-local positions are scaled by 10 to world units, matching the tile size of 10.
-         Vector3 v = new Vector3(x + pp.x * 10f, h, y + pp.y * 10f);
+         Vector3 v = new Vector3(x + pp.x * _TILE_SIZE, h, y + pp.y * _TILE_SIZE);
          buffer.vertices.Add(v);
          buffer.normals.Add(normal);
          buffer.isBaked.Add(false);
