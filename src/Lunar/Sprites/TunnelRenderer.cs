@@ -215,14 +215,12 @@ namespace Lunar.Sprites
 			centerX = screenWidth - centersShiftX;
 			centerY = screenHeight - centersShiftY;
 
-			var canvasData = this.renderData;
-
 			var sprites = SpriteBank.Instance;
 			var area = sprites.GetAreaForFrame(renderFrame);
 
 			// The buffer is written into the shared sprite-bank texture where the render frame
 			// lives.
-			sprites.Texture.SetPixels32(area.x, area.y, canvasData.Width, canvasData.Height, buffer);
+			sprites.Texture.SetPixels32(area.x, area.y, renderData.Width, renderData.Height, buffer);
 			sprites.Texture.Apply();
 		}
 
