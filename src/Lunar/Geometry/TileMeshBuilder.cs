@@ -9,8 +9,6 @@ namespace Lunar.Geometry {
 
    public class TileMeshBuilder {
       
-      private const float snapValue = 0.1f;
-      
       private const int _SEGMENTS = 5;
       
       private const int _CLIFF_HEIGHT_UNITS = 10;
@@ -24,7 +22,7 @@ namespace Lunar.Geometry {
       public TileMeshBuilder() { }
 
       protected virtual float GetNoiseForTile(int x, int y) {
-         float scale = TileMeshBuilder.snapValue;
+         float scale = 0.1f;
          return Mathf.PerlinNoise(x * scale, y * scale);
       }
      
@@ -39,7 +37,7 @@ namespace Lunar.Geometry {
       private int MakeVertex(int i, int j, float x, float y, float h, TileMeshBuffer buffer, SpriteAtlasArea texArea, Vector2 pp, Vector3 normal, float outlineID) {
          int idx = buffer.vofs;
          // Tile-local positions are scaled by 10 to world units, matching the tile size of 10.
-         Vector3 v = new Vector3(x + pp.x * 10f, h, y + pp.y * 10f);
+         Vector3 v = new Vector3(x + pp.x * _TILE_SIZE, h, y + pp.y * _TILE_SIZE);
          buffer.vertices.Add(v);
          buffer.normals.Add(normal);
          buffer.isBaked.Add(false);
@@ -262,7 +260,7 @@ namespace Lunar.Geometry {
                         }
                         // The wall's outline ID is shifted by 0.1 so the shader can tell it from
                         // the top surface.
-                        MakeCliffExtrusion(i, j, x, y, zz, geo, ii, cpx, p, 0, 0, wofs1, 1, buffer, !invertCull, texArea, edgeNoise, outlineID + TileMeshBuilder.snapValue);
+                        MakeCliffExtrusion(i, j, x, y, zz, geo, ii, cpx, p, 0, 0, wofs1, 1, buffer, !invertCull, texArea, edgeNoise, outlineID + 0.1f);
                      }
                   }
                }

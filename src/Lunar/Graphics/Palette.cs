@@ -274,8 +274,7 @@ namespace Lunar.Graphics
 			else if (typeIndex > HueCount - 1)
 				typeIndex = HueCount - 1;
 
-			var entry = _baseColors[typeIndex * 8 + index];
-			return entry;
+			return _baseColors[typeIndex * ShadeCount + index];
 		}
 
 		public void SetShade(Hue hue, int index, Color32 value)
@@ -291,7 +290,7 @@ namespace Lunar.Graphics
 			else if (typeIndex > HueCount - 1)
 				typeIndex = HueCount - 1;
 
-			int id = typeIndex * 8 + index;
+			int id = typeIndex * ShadeCount + index;
 			
 			var cur = _baseColors[id];
 
@@ -321,17 +320,13 @@ namespace Lunar.Graphics
 			var saturatedColor = Color.Lerp(newGreyColor, brightenColor, _saturation.Value);
 
 			var targetContrast = _contrast.Value;
-			var finalColor = Color.Lerp(greyColor, saturatedColor, targetContrast);
-
-			return finalColor;
+			return Color.Lerp(greyColor, saturatedColor, targetContrast);
 		}
 
 		public static sbyte CalculateShadeDifference(byte shade, byte otherShade = MediumShade)
 		{
 			// E.g. against the medium shade, shade 7 gives 3 and shade 0 gives -4.
-			sbyte output = (sbyte)(shade - otherShade);
-
-			return output;
+			return (sbyte)(shade - otherShade);
 		}
 
 		// This is called when we need to update a palette.
@@ -436,11 +431,11 @@ namespace Lunar.Graphics
 			for (int i = 0; i < baseColors.Length; i++)
 			{
 				// Pixel format = 8 (shades) x 16 (different hues)
-				int hue = i % 8;
-				int shade = i / 8;
-				shade = 15 - shade;
+				int shade = i % ShadeCount;
+				int hue = i / ShadeCount;
+				hue = HueCount - 1 - hue;
 
-				int n = hue + shade * 8;
+				int n = shade + hue * ShadeCount;
 				_baseColors[n] = baseColors[i];
 			}
 
