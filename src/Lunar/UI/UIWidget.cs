@@ -622,16 +622,16 @@ namespace Lunar.UI
 
             _parent                 = null;
 
-            Transform           parentZ = transform.parent;
+            Transform           parentTransform = transform.parent;
 
-            while (parentZ != null)
+            while (parentTransform != null)
             {
-                _parent             = parentZ.gameObject.GetComponent<UIWidget> ();
+                _parent             = parentTransform.gameObject.GetComponent<UIWidget> ();
 
                 if (_parent != null)
                     break;
 
-                parentZ             = parentZ.parent;
+                parentTransform = parentTransform.parent;
             }
 
             if (_parent != null)
@@ -643,16 +643,16 @@ namespace Lunar.UI
             }
             else
             {
-                parentZ             = transform.parent;
+                parentTransform = transform.parent;
 
-                while (parentZ != null)
+                while (parentTransform != null)
                 {
-                    _canvas         = parentZ.gameObject.GetComponent<GraphicCanvas> ();
+                    _canvas         = parentTransform.gameObject.GetComponent<GraphicCanvas> ();
 
                     if (_canvas != null)
                         break;
 
-                    parentZ         = parentZ.parent;
+                    parentTransform = parentTransform.parent;
                 }
             }
 
