@@ -793,11 +793,9 @@ namespace Lunar.UI
                             int ox          = (px2 + px1) / 2;
                             ox              += _positionX * 16;
 
-                            int old_ox      = ox;
-
-                            int dxLeft      = GetExtraSpaceOnLeft(ox, ty1, old_ox, ty2) 
+                            int dxLeft      = GetExtraSpaceOnLeft(ox, ty1, ox, ty2) 
                                 - (_positionX > 0 ? _positionX * 2 : 0);
-                            int dxRight     = GetExtraSpaceOnRight(ox, ty1, old_ox, ty2)
+                            int dxRight     = GetExtraSpaceOnRight(ox, ty1, ox, ty2)
                                 - (_positionX < 0 ? _positionX * -2: 0);
 
                             _tilesX         = dxLeft + dxRight;
@@ -820,16 +818,14 @@ namespace Lunar.UI
                             int oy          = (py2 + py1) / 2;
                             oy              += _positionY * 16;
 
-                            int old_oy      = oy;
-
                             // Same centre scheme as the horizontal case, using the shifted
                             // vertical midpoint oy as both y bounds.
-                            int dyLeft      = GetExtraSpaceOnTop(tx1, oy, tx2, old_oy)
+                            int dyTop       = GetExtraSpaceOnTop(tx1, oy, tx2, oy)
                                 - (_positionY > 0 ? _positionY * 2 : 0);
-                            int dyRight     = GetExtraSpaceOnBottom(tx1, oy, tx2, old_oy)
+                            int dyBottom    = GetExtraSpaceOnBottom(tx1, oy, tx2, oy)
                                 - (_positionY < 0 ? _positionY * -2 : 0);
 
-                            _tilesY         = dyLeft + dyRight;
+                            _tilesY         = dyTop + dyBottom;
                             break;
                     }
                     break;
