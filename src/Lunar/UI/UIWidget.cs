@@ -844,11 +844,11 @@ namespace Lunar.UI
         /// </summary>
         protected int GetExtraSpaceOnLeft(int x1, int y1, int x2, int y2)
         {
-            GetParentRect(out var rpos_x1, out var rpos_y1, out var rpos_x2, out var rpos_y2);
+            GetParentRect(out var px1, out var py1, out var px2, out var py2);
 
             IEnumerable<UIWidget> widgets = Parent != null ? Parent.Children : canvas.Widgets;
 
-            int dx_max = 0;
+            int dx_min = 0;
 
             foreach (UIWidget widget in widgets)
             {
@@ -878,21 +878,21 @@ namespace Lunar.UI
                 int dx  = x2 - cx2;
 
                 // Takes the smallest gap, so the nearest blocking sibling sets the span.
-                dx_max  = dx_max == 0 || dx < dx_max ? dx : dx_max;
+                dx_min  = dx_min == 0 || dx < dx_min ? dx : dx_min;
             }
 
             // A gap of exactly zero is treated as "no sibling" and falls back to the parent edge.
-            if (dx_max == 0)
+            if (dx_min == 0)
             {
-                dx_max  = x2 - rpos_x1;
+                dx_min  = x2 - px1;
             }
 
             // Integer division drops part tiles: a gap of 40 units gives 2 tiles, and 2 - margin
             // after that.
-            dx_max      = dx_max / 16;
-            dx_max      -= _expandMargin;
+            dx_min      = dx_min / 16;
+            dx_min      -= _expandMargin;
 
-            return dx_max;
+            return dx_min;
         }
 
         /// <summary>
@@ -900,11 +900,11 @@ namespace Lunar.UI
         /// </summary>
         protected int GetExtraSpaceOnRight(int x1, int y1, int x2, int y2)
         {
-            GetParentRect(out var rpos_x1, out var rpos_y1, out var rpos_x2, out var rpos_y2);
+            GetParentRect(out var px1, out var py1, out var px2, out var py2);
 
             IEnumerable<UIWidget> widgets = Parent != null ? Parent.Children : canvas.Widgets;
 
-            int dx_max = 0;
+            int dx_min = 0;
 
             foreach (UIWidget widget in widgets)
             {
@@ -929,18 +929,18 @@ namespace Lunar.UI
 
                 int dx = cx1 - x1;
 
-                dx_max = dx_max == 0 || dx < dx_max ? dx : dx_max;
+                dx_min = dx_min == 0 || dx < dx_min ? dx : dx_min;
             }
 
-            if (dx_max == 0)
+            if (dx_min == 0)
             {
-                dx_max = rpos_x2 - x1;
+                dx_min = px2 - x1;
             }
 
-            dx_max = dx_max / 16;
-            dx_max -= _expandMargin;
+            dx_min = dx_min / 16;
+            dx_min -= _expandMargin;
 
-            return dx_max;
+            return dx_min;
         }
 
         /// <summary>
@@ -949,11 +949,11 @@ namespace Lunar.UI
         /// </summary>
         protected int GetExtraSpaceOnBottom(int x1, int y1, int x2, int y2)
         {
-            GetParentRect(out var rpos_x1, out var rpos_y1, out var rpos_x2, out var rpos_y2);
+            GetParentRect(out var px1, out var py1, out var px2, out var py2);
 
             IEnumerable<UIWidget> widgets = Parent != null ? Parent.Children : canvas.Widgets;
 
-            int dy_max = 0;
+            int dy_min = 0;
 
             foreach (UIWidget widget in widgets)
             {
@@ -972,18 +972,18 @@ namespace Lunar.UI
 
                 int dy = y2 - cy2;
 
-                dy_max = dy_max == 0 || dy < dy_max ? dy : dy_max;
+                dy_min = dy_min == 0 || dy < dy_min ? dy : dy_min;
             }
 
-            if (dy_max == 0)
+            if (dy_min == 0)
             {
-                dy_max = y2 - rpos_y1;
+                dy_min = y2 - py1;
             }
 
-            dy_max = dy_max / 16;
-            dy_max -= _expandMargin;
+            dy_min = dy_min / 16;
+            dy_min -= _expandMargin;
 
-            return dy_max;
+            return dy_min;
         }
 
         /// <summary>
@@ -991,11 +991,11 @@ namespace Lunar.UI
         /// </summary>
         protected int GetExtraSpaceOnTop(int x1, int y1, int x2, int y2)
         {
-            GetParentRect(out var rpos_x1, out var rpos_y1, out var rpos_x2, out var rpos_y2);
+            GetParentRect(out var px1, out var py1, out var px2, out var py2);
 
             IEnumerable<UIWidget> widgets = Parent != null ? Parent.Children : canvas.Widgets;
 
-            int dy_max = 0;
+            int dy_min = 0;
 
             foreach (UIWidget widget in widgets)
             {
@@ -1014,18 +1014,18 @@ namespace Lunar.UI
 
                 int dy = cy1 - y1;
 
-                dy_max = dy_max == 0 || dy < dy_max ? dy : dy_max;
+                dy_min = dy_min == 0 || dy < dy_min ? dy : dy_min;
             }
 
-            if (dy_max == 0)
+            if (dy_min == 0)
             {
-                dy_max = rpos_y2 - y1;
+                dy_min = py2 - y1;
             }
 
-            dy_max = dy_max / 16;
-            dy_max -= _expandMargin;
+            dy_min = dy_min / 16;
+            dy_min -= _expandMargin;
 
-            return dy_max;
+            return dy_min;
         }
         #endregion
 
