@@ -2001,18 +2001,18 @@ namespace Lunar.UI
 
             cy = canvas.targetHeight - cy;
 
-            float pxx = cx / 16f;
-            float pyy = cy / 16f;
+            float tileX = cx / 16f;
+            float tileY = cy / 16f;
 
             HorizontalAlign = WidgetHorizontalAlign.Left;
             VerticalAlign = WidgetVerticalAlign.Top;
 
-            PositionX = Mathf.FloorToInt(pxx);
-            PositionY = Mathf.FloorToInt(pyy);
+            PositionX = Mathf.FloorToInt(tileX);
+            PositionY = Mathf.FloorToInt(tileY);
 
-            BaseOffsetX = (int)(16f * MathUtils.Frac(pxx));
+            BaseOffsetX = (int)(16f * MathUtils.Frac(tileX));
             // For a y of 2.25 tiles the fraction is 4 units, so the offset becomes 16 - 4 = 12.
-            BaseOffsetY = 16 - (int)(16f * MathUtils.Frac(pyy));
+            BaseOffsetY = 16 - (int)(16f * MathUtils.Frac(tileY));
         }
         #endregion
     }
