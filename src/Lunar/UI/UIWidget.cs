@@ -700,12 +700,9 @@ namespace Lunar.UI
             piece.pivotX                    = attributes.pivotX;
             piece.pivotY                    = attributes.pivotY;
 
-            float alpha                     = attributes.alpha;
-
-
             piece.orderLayer                = Layer;
             piece.paletteLayer              = Palette;
-            piece.alpha                     = alpha;
+            piece.alpha                     = attributes.alpha;
 
 
             // The piece's order is the widget Layer plus the accumulated orderLayer, so Layer
