@@ -307,9 +307,9 @@ namespace Lunar.UI
 
                         if (bevelTile != null)
                         {
-                            SpriteFrame frame2 = bevelTile.FindFrame(0);
+                            SpriteFrame bevelFrame = bevelTile.FindFrame(0);
                             bevelPiece = SpritePiece.Allocate();
-                            bevelPiece.SetFrame(frame2);
+                            bevelPiece.SetFrame(bevelFrame);
                         }
                     }
                     
@@ -326,12 +326,12 @@ namespace Lunar.UI
 
                             if (windowTile != null)
                             {
-                                SpriteFrame frame1 = windowTile.FindFrame(0);
-                                SpritePiece piece1 = SpritePiece.Allocate();
-                                piece1.SetFrame(frame1);
-                                FormatPiece(x, y, piece1, attributes, color);
+                                SpriteFrame windowFrame = windowTile.FindFrame(0);
+                                SpritePiece windowPiece = SpritePiece.Allocate();
+                                windowPiece.SetFrame(windowFrame);
+                                FormatPiece(x, y, windowPiece, attributes, color);
 
-                                canvas.Add(piece1);
+                                canvas.Add(windowPiece);
                             }
                         }
 
