@@ -587,21 +587,21 @@ namespace Lunar.UI {
 						textAttr.PopColor();
 						break;
 					}
-					SpriteColorScheme a = textAttr.color;
-					a.secondChannel.hue = GraphicCanvas.StringToHue(currentArguments);
-					textAttr.PushColor(a);
+					SpriteColorScheme hueColor = textAttr.color;
+					hueColor.secondChannel.hue = GraphicCanvas.StringToHue(currentArguments);
+					textAttr.PushColor(hueColor);
 					break;
 				case TextAttribute.Kind.Shade:
 					if (!start) {
 						textAttr.PopColor();
 						break;
 					}
-					SpriteColorScheme b = textAttr.color;
+					SpriteColorScheme shadeColor = textAttr.color;
 					sbyte shade;
 					// An unparsable shade leaves 0.
 					SByte.TryParse(currentArguments, out shade);
-					b.secondChannel.shade = shade;
-					textAttr.PushColor(b);
+					shadeColor.secondChannel.shade = shade;
+					textAttr.PushColor(shadeColor);
 					break;
 				case TextAttribute.Kind.Image:
 					if (start) {
