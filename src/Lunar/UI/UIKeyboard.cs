@@ -288,15 +288,15 @@ namespace Lunar.UI
     /// </summary>
     private void Resize() {
 
-      int landLength = 0;
+      int lastRow = 0;
 
       foreach (UIKeyboardButton button in _buttons) {
         // Height comes from the largest row index, so the Cyrillic set, which has more letters,
         // may be taller than the Latin one.
-        landLength = Math.Max(landLength, button.y);
+        lastRow = Math.Max(lastRow, button.y);
       }
       
-      tilesY = _buttonHeight * (landLength + (verticalMargin * 2)) / 16;
+      tilesY = _buttonHeight * (lastRow + (verticalMargin * 2)) / 16;
     }
 
     private void DoBackspace() {
@@ -324,7 +324,7 @@ namespace Lunar.UI
     }
 
     public override void NavigateRight() {
-      UIKeyboardButton outp = null;
+      UIKeyboardButton nearest = null;
       
       // Moves to the nearest key to the right on the same row; at the row end nothing moves and no
       // sound plays.
@@ -334,19 +334,19 @@ namespace Lunar.UI
         if (button.y != _currentButton.y)
           continue;
         
-        if (outp == null || button.screenX < outp.screenX) {
-          outp = button;
+        if (nearest == null || button.screenX < nearest.screenX) {
+          nearest = button;
         }
       }
       
-      if (outp != null) {
-        _currentButton = outp;
+      if (nearest != null) {
+        _currentButton = nearest;
         canvas.PlaySFX("gui_cursor");
       }
     }
     
     public override void NavigateLeft() {
-      UIKeyboardButton outp = null;
+      UIKeyboardButton nearest = null;
       
       foreach (UIKeyboardButton button in _buttons) {
         if (button.screenX >= _currentButton.screenX)
@@ -354,19 +354,19 @@ namespace Lunar.UI
         if (button.y != _currentButton.y)
           continue;
 
-        if (outp == null || button.screenX > outp.screenX) {
-          outp = button;
+        if (nearest == null || button.screenX > nearest.screenX) {
+          nearest = button;
         }
       }
       
-      if (outp != null) {
-        _currentButton = outp;
+      if (nearest != null) {
+        _currentButton = nearest;
         canvas.PlaySFX("gui_cursor");
       }
     }
     
     public override void NavigateDown() {
-      UIKeyboardButton outp = null;
+      UIKeyboardButton nearest = null;
       
       // Moves within the same column; a smaller screenY is the next row down.
       foreach (UIKeyboardButton button in _buttons) {
@@ -375,19 +375,19 @@ namespace Lunar.UI
         if (button.x != _currentButton.x)
           continue;
 
-        if (outp == null || button.screenY > outp.screenY) {
-          outp = button;
+        if (nearest == null || button.screenY > nearest.screenY) {
+          nearest = button;
         }
       }
       
-      if (outp != null) {
-        _currentButton = outp;
+      if (nearest != null) {
+        _currentButton = nearest;
         canvas.PlaySFX("gui_cursor");
       }
     }
     
     public override void NavigateUp() {
-      UIKeyboardButton outp = null;
+      UIKeyboardButton nearest = null;
       
       foreach (UIKeyboardButton button in _buttons) {
         if (button.screenY <= _currentButton.screenY)
@@ -395,13 +395,13 @@ namespace Lunar.UI
         if (button.x != _currentButton.x)
           continue;
 
-        if (outp == null || button.screenY < outp.screenY) {
-          outp = button;
+        if (nearest == null || button.screenY < nearest.screenY) {
+          nearest = button;
         }
       }
       
-      if (outp != null) {
-        _currentButton = outp;
+      if (nearest != null) {
+        _currentButton = nearest;
         canvas.PlaySFX("gui_cursor");
       }
     }
