@@ -275,9 +275,9 @@ namespace Lunar.UI
         private void Open() {
             // The grid is about square: 10 colours give floor(sqrt 10) = 3 columns and 4 rows. The
             // colour list must not be empty, or tilesX is 0 and the division fails.
-            int tilesSum = (int)Mathf.Floor(Mathf.Sqrt(_colors.Count));
+            int columns = (int)Mathf.Floor(Mathf.Sqrt(_colors.Count));
 
-            tilesX = tilesSum;
+            tilesX = columns;
             tilesY = _colors.Count / tilesX;
 
             while (tilesX * tilesY < _colors.Count) {
@@ -288,8 +288,8 @@ namespace Lunar.UI
 
             // The widget is offset so the grid grows around the button. With 3 columns it moves by
             // -(2.5 * 0.5 * 16) = -20 on x and +20 on y.
-            OffsetX_Ease.SetValue(-(tilesSum - 0.5f) * 0.5f * 16);
-            OffsetY_Ease.SetValue((tilesSum - 0.5f) * 0.5f * 16);
+            OffsetX_Ease.SetValue(-(columns - 0.5f) * 0.5f * 16);
+            OffsetY_Ease.SetValue((columns - 0.5f) * 0.5f * 16);
 
             // The previous focus is saved so Close can give it back.
             _oldFocus = canvas.Focus;
