@@ -230,7 +230,7 @@ namespace Lunar.UI
 
       int lastValue = this.Value;
 
-      bool canIncrease = true;
+      bool canDecrease = true;
       int newValue = lastValue;
 
       // Steps down, wrapping from the minimum to the maximum, until the filter accepts a value;
@@ -248,7 +248,7 @@ namespace Lunar.UI
 
         if (this.filter != null)
         {
-          canIncrease = this.filter.Invoke(this, newValue);
+          canDecrease = this.filter.Invoke(this, newValue);
         }
 
         if (lastValue == newValue)
@@ -256,7 +256,7 @@ namespace Lunar.UI
           break;
         }
       }
-      while (!canIncrease);
+      while (!canDecrease);
 
       // Update content if necessary
 
