@@ -91,13 +91,13 @@ namespace Lunar.UI
             int bx = x1 + _padX * TileSize;
             int by = y1 + TileSize;
             for (int i = 0; i < _entries.Count; i++) {
-                bx += 16;
+                bx += TileSize;
 
                 ModalEntry entry = _entries[i];
                 entry.x1 = bx;
                 entry.y= by;
-                for (int axis = 0; axis < ButtonWidth; axis++) {
-                    int slice = GetSlice3(axis, 0, 3);
+                for (int column = 0; column < ButtonWidth; column++) {
+                    int slice = GetSlice3(column, 0, 3);
                     SpriteTile tile = _layer.FindTile(slice);
                     SpriteFrame frame = tile.FindFrame(0);
 
