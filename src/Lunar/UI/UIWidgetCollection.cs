@@ -56,7 +56,7 @@ namespace Lunar.UI
         {
           // Only a top-level match is prepared before it is returned.
           widget.Prepare();
-          return (T)((object)widget);
+          return (T)widget;
         }
       }
       // Deep search runs only after no top-level name matched.
@@ -64,11 +64,11 @@ namespace Lunar.UI
       {
         foreach (UIWidget widget in Widgets)
         {
-          UIWidget found = (UIWidget)widget.FindWidget<T>(name, deepSearch);
-          if (found != null) return (T)((object)found);
+          UIWidget found = widget.FindWidget<T>(name, deepSearch);
+          if (found != null) return (T)found;
         }
       }
-      return (T)((object)null);
+      return null;
     }
 
     public void Cache()
