@@ -18,14 +18,14 @@ namespace Lunar.UI
     {
       for (int i = 0; i < root.childCount; i++)
       {
-        Transform c = root.GetChild(i);
-        UIWidget w = c.GetComponent<UIWidget>();
+        Transform child = root.GetChild(i);
+        UIWidget widget = child.GetComponent<UIWidget>();
         // A child without a UIWidget is descended into; a widget's own children are never added,
         // so nested widgets stay reachable only through deep search.
-        if (w == null)
-          JoinList(c);
-        else if (w.gameObject.activeInHierarchy)
-          _widgets.Add(w);
+        if (widget == null)
+          JoinList(child);
+        else if (widget.gameObject.activeInHierarchy)
+          _widgets.Add(widget);
       }
     }
 
@@ -41,9 +41,9 @@ namespace Lunar.UI
       // treated as topmost, so the last hit wins.
       for (int i = _widgets.Count - 1; i >= 0; i--)
       {
-        UIWidget o = _widgets[i].GetWidgetAt(touchX, touchY);
-        if (o != null)
-          return o;
+        UIWidget hit = _widgets[i].GetWidgetAt(touchX, touchY);
+        if (hit != null)
+          return hit;
       }
       return null;
     }
@@ -73,8 +73,8 @@ namespace Lunar.UI
 
     public void Cache()
     {
-      foreach (UIWidget w in Widgets)
-        w.Cache();
+      foreach (UIWidget widget in Widgets)
+        widget.Cache();
     }
   }
 }
