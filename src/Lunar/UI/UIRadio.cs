@@ -78,20 +78,20 @@ namespace Lunar.UI
 
           // Disable other radios sharing the same group number
 
-          foreach (UIWidget w in this.Parent.Children)
+          foreach (UIWidget widget in this.Parent.Children)
           {
-            if (w == this)
+            if (widget == this)
             {
               continue;
             }
             
-            if (w is UIRadio)
+            if (widget is UIRadio)
             {
-              var r = (UIRadio)w;
+              var radio = (UIRadio)widget;
 
-              if (r._groupIndex == this._groupIndex)
+              if (radio._groupIndex == this._groupIndex)
               {
-                r.Selected = false;
+                radio.Selected = false;
               }
             }
           }
