@@ -35,8 +35,7 @@ namespace Lunar.UI
         }
 
         public static T CloneWidget<T>(T source) where T : UIWidget {
-            UIWidget widget = DeepClone(source);
-            return (T)widget;
+            return (T)DeepClone(source);
         }
 
         /// <summary>
