@@ -243,7 +243,7 @@ namespace Lunar.UI
       float computedOfs = this.BaseOffset + currentOffset;
 
       // A Tween period is Speed * 0.1 seconds.
-      float speed = this.Speed * 0.1f;
+      float period = this.Speed * 0.1f;
 
       switch (this.Mode)
       {
@@ -257,7 +257,7 @@ namespace Lunar.UI
 
           // Tween forward and backward based on time
 
-          float t = MathUtils.Frac(Time.time / speed);
+          float t = MathUtils.Frac(Time.time / period);
 
           if (t >= 0.5f)
           {
