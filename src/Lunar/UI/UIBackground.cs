@@ -86,10 +86,10 @@ namespace Lunar.UI
      
       for (int y = -1; y <= vCount; y++) {
         for (int x = -1; x <= hCount; x++) {
-          int frame = tile.CalculateFrameNumber(Time.time, 2.0f, true, false);
-          SpriteFrame piece = tile.FindFrame(frame);
+          int frameIndex = tile.CalculateFrameNumber(Time.time, 2.0f, true, false);
+          SpriteFrame frame = tile.FindFrame(frameIndex);
           SpritePiece item = SpritePiece.Allocate();
-          item.SetFrame(piece);
+          item.SetFrame(frame);
 
           int tx = x1 + (x * tile.Width) + offsetX;
           int ty = y1 + (y * tile.Height) + offsetY;
