@@ -54,9 +54,8 @@ namespace Lunar.UI
     private float CalculateOffset() {
       float speed = 0.2f;
       float val = Time.time * speed;
-      float sample = MathUtils.Frac(val);
       
-      return sample;
+      return MathUtils.Frac(val);
     }
     
     protected override void Render(RenderAttributes attributes) {
