@@ -132,22 +132,22 @@ namespace Lunar.UI
 				// The last second of the duration is a fade; with duration 2 and 1.5s elapsed,
 				// alpha is 1 - (1.5 - 1) = 0.5.
 				float stopTimer = decal.duration - 1;
-				float ledAlpha;
+				float fadeAlpha;
 				if (timeDiff > stopTimer)
 				{
-					ledAlpha = timeDiff - stopTimer;
-					if(ledAlpha > 1)
+					fadeAlpha = timeDiff - stopTimer;
+					if(fadeAlpha > 1)
 					{
-						ledAlpha = 1;
+						fadeAlpha = 1;
 					}
-					ledAlpha = (1.0f - ledAlpha);
+					fadeAlpha = (1.0f - fadeAlpha);
 				}
 				else
 				{
-					ledAlpha = 1f;
+					fadeAlpha = 1f;
 				}
 				// Once fully faded the slot is released for AddDecal to reuse.
-				if (ledAlpha <= 0)
+				if (fadeAlpha <= 0)
 				{
 					decal.active = false;
 					continue;
@@ -156,7 +156,7 @@ namespace Lunar.UI
 				sprite.offsetX = _decals[i].x;
 				sprite.offsetY = _decals[i].y;
 				sprite.orderLayer += attributes.orderLayer;
-				sprite.alpha = ledAlpha * attributes.alpha;
+				sprite.alpha = fadeAlpha * attributes.alpha;
 				sprite.orderLayer += decal.orderOfs;
 				sprite.rotation = decal.rotation;
 				sprite.pivotX = decal.x;
@@ -182,9 +182,9 @@ namespace Lunar.UI
 				// alpha set above; only single-frame decals keep the faded value.
 				if (decal.maxFrame > decal.minFrame)
 				{
-					ledAlpha = 1.0f;
+					fadeAlpha = 1.0f;
 				}
-				sprite.alpha = ledAlpha;
+				sprite.alpha = fadeAlpha;
 				sprite.orientation = decal.orientation;
 				sprite.coordMode = CoordKind.World;
 				sprite.alignX = SpriteAlignHorizontal.Center;
