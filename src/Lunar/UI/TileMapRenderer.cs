@@ -100,14 +100,14 @@ namespace Lunar.UI
 
 			// Frame range comes from tile 0 of the layer; a tile with 8 frames gives minFrame 0
 			// and maxFrame 7.
-			SpriteTile tileLayer = layer.FindTile(0);
-			decal.active = (tileLayer != null);
+			SpriteTile firstTile = layer.FindTile(0);
+			decal.active = (firstTile != null);
 			if (!decal.active)
 			{
 				return null;
 			}
 			decal.minFrame = 0;
-			decal.maxFrame = tileLayer.FrameCount - 1;
+			decal.maxFrame = firstTile.FrameCount - 1;
 			return decal;
 		}
 
