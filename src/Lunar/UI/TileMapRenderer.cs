@@ -100,14 +100,14 @@ namespace Lunar.UI
 
 			// Frame range comes from tile 0 of the layer; a tile with 8 frames gives minFrame 0
 			// and maxFrame 7.
-			SpriteTile tileLayer = layer.FindTile(0);
-			decal.active = (tileLayer != null);
+			SpriteTile firstTile = layer.FindTile(0);
+			decal.active = (firstTile != null);
 			if (!decal.active)
 			{
 				return null;
 			}
 			decal.minFrame = 0;
-			decal.maxFrame = tileLayer.FrameCount - 1;
+			decal.maxFrame = firstTile.FrameCount - 1;
 			return decal;
 		}
 
@@ -132,22 +132,22 @@ namespace Lunar.UI
 				// The last second of the duration is a fade; with duration 2 and 1.5s elapsed,
 				// alpha is 1 - (1.5 - 1) = 0.5.
 				float stopTimer = decal.duration - 1;
-				float ledAlpha;
+				float fadeAlpha;
 				if (timeDiff > stopTimer)
 				{
-					ledAlpha = timeDiff - stopTimer;
-					if(ledAlpha > 1)
+					fadeAlpha = timeDiff - stopTimer;
+					if(fadeAlpha > 1)
 					{
-						ledAlpha = 1;
+						fadeAlpha = 1;
 					}
-					ledAlpha = (1.0f - ledAlpha);
+					fadeAlpha = (1.0f - fadeAlpha);
 				}
 				else
 				{
-					ledAlpha = 1f;
+					fadeAlpha = 1f;
 				}
 				// Once fully faded the slot is released for AddDecal to reuse.
-				if (ledAlpha <= 0)
+				if (fadeAlpha <= 0)
 				{
 					decal.active = false;
 					continue;
@@ -156,7 +156,7 @@ namespace Lunar.UI
 				sprite.offsetX = _decals[i].x;
 				sprite.offsetY = _decals[i].y;
 				sprite.orderLayer += attributes.orderLayer;
-				sprite.alpha = ledAlpha * attributes.alpha;
+				sprite.alpha = fadeAlpha * attributes.alpha;
 				sprite.orderLayer += decal.orderOfs;
 				sprite.rotation = decal.rotation;
 				sprite.pivotX = decal.x;
@@ -182,9 +182,9 @@ namespace Lunar.UI
 				// alpha set above; only single-frame decals keep the faded value.
 				if (decal.maxFrame > decal.minFrame)
 				{
-					ledAlpha = 1.0f;
+					fadeAlpha = 1.0f;
 				}
-				sprite.alpha = ledAlpha;
+				sprite.alpha = fadeAlpha;
 				sprite.orientation = decal.orientation;
 				sprite.coordMode = CoordKind.World;
 				sprite.alignX = SpriteAlignHorizontal.Center;

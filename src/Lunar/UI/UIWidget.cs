@@ -622,16 +622,16 @@ namespace Lunar.UI
 
             _parent                 = null;
 
-            Transform           parentZ = transform.parent;
+            Transform           parentTransform = transform.parent;
 
-            while (parentZ != null)
+            while (parentTransform != null)
             {
-                _parent             = parentZ.gameObject.GetComponent<UIWidget> ();
+                _parent             = parentTransform.gameObject.GetComponent<UIWidget> ();
 
                 if (_parent != null)
                     break;
 
-                parentZ             = parentZ.parent;
+                parentTransform = parentTransform.parent;
             }
 
             if (_parent != null)
@@ -643,16 +643,16 @@ namespace Lunar.UI
             }
             else
             {
-                parentZ             = transform.parent;
+                parentTransform = transform.parent;
 
-                while (parentZ != null)
+                while (parentTransform != null)
                 {
-                    _canvas         = parentZ.gameObject.GetComponent<GraphicCanvas> ();
+                    _canvas         = parentTransform.gameObject.GetComponent<GraphicCanvas> ();
 
                     if (_canvas != null)
                         break;
 
-                    parentZ         = parentZ.parent;
+                    parentTransform = parentTransform.parent;
                 }
             }
 
@@ -700,12 +700,9 @@ namespace Lunar.UI
             piece.pivotX                    = attributes.pivotX;
             piece.pivotY                    = attributes.pivotY;
 
-            float alpha                     = attributes.alpha;
-
-
             piece.orderLayer                = Layer;
             piece.paletteLayer              = Palette;
-            piece.alpha                     = alpha;
+            piece.alpha                     = attributes.alpha;
 
 
             // The piece's order is the widget Layer plus the accumulated orderLayer, so Layer
@@ -793,11 +790,9 @@ namespace Lunar.UI
                             int ox          = (px2 + px1) / 2;
                             ox              += _positionX * 16;
 
-                            int old_ox      = ox;
-
-                            int dxLeft      = GetExtraSpaceOnLeft(ox, ty1, old_ox, ty2) 
+                            int dxLeft      = GetExtraSpaceOnLeft(ox, ty1, ox, ty2) 
                                 - (_positionX > 0 ? _positionX * 2 : 0);
-                            int dxRight     = GetExtraSpaceOnRight(ox, ty1, old_ox, ty2)
+                            int dxRight     = GetExtraSpaceOnRight(ox, ty1, ox, ty2)
                                 - (_positionX < 0 ? _positionX * -2: 0);
 
                             _tilesX         = dxLeft + dxRight;
@@ -820,16 +815,14 @@ namespace Lunar.UI
                             int oy          = (py2 + py1) / 2;
                             oy              += _positionY * 16;
 
-                            int old_oy      = oy;
-
                             // Same centre scheme as the horizontal case, using the shifted
                             // vertical midpoint oy as both y bounds.
-                            int dyLeft      = GetExtraSpaceOnTop(tx1, oy, tx2, old_oy)
+                            int dyTop       = GetExtraSpaceOnTop(tx1, oy, tx2, oy)
                                 - (_positionY > 0 ? _positionY * 2 : 0);
-                            int dyRight     = GetExtraSpaceOnBottom(tx1, oy, tx2, old_oy)
+                            int dyBottom    = GetExtraSpaceOnBottom(tx1, oy, tx2, oy)
                                 - (_positionY < 0 ? _positionY * -2 : 0);
 
-                            _tilesY         = dyLeft + dyRight;
+                            _tilesY         = dyTop + dyBottom;
                             break;
                     }
                     break;
@@ -848,11 +841,11 @@ namespace Lunar.UI
         /// </summary>
         protected int GetExtraSpaceOnLeft(int x1, int y1, int x2, int y2)
         {
-            GetParentRect(out var rpos_x1, out var rpos_y1, out var rpos_x2, out var rpos_y2);
+            GetParentRect(out var px1, out var py1, out var px2, out var py2);
 
             IEnumerable<UIWidget> widgets = Parent != null ? Parent.Children : canvas.Widgets;
 
-            int dx_max = 0;
+            int dx_min = 0;
 
             foreach (UIWidget widget in widgets)
             {
@@ -882,21 +875,21 @@ namespace Lunar.UI
                 int dx  = x2 - cx2;
 
                 // Takes the smallest gap, so the nearest blocking sibling sets the span.
-                dx_max  = dx_max == 0 || dx < dx_max ? dx : dx_max;
+                dx_min  = dx_min == 0 || dx < dx_min ? dx : dx_min;
             }
 
             // A gap of exactly zero is treated as "no sibling" and falls back to the parent edge.
-            if (dx_max == 0)
+            if (dx_min == 0)
             {
-                dx_max  = x2 - rpos_x1;
+                dx_min  = x2 - px1;
             }
 
             // Integer division drops part tiles: a gap of 40 units gives 2 tiles, and 2 - margin
             // after that.
-            dx_max      = dx_max / 16;
-            dx_max      -= _expandMargin;
+            dx_min      = dx_min / 16;
+            dx_min      -= _expandMargin;
 
-            return dx_max;
+            return dx_min;
         }
 
         /// <summary>
@@ -904,11 +897,11 @@ namespace Lunar.UI
         /// </summary>
         protected int GetExtraSpaceOnRight(int x1, int y1, int x2, int y2)
         {
-            GetParentRect(out var rpos_x1, out var rpos_y1, out var rpos_x2, out var rpos_y2);
+            GetParentRect(out var px1, out var py1, out var px2, out var py2);
 
             IEnumerable<UIWidget> widgets = Parent != null ? Parent.Children : canvas.Widgets;
 
-            int dx_max = 0;
+            int dx_min = 0;
 
             foreach (UIWidget widget in widgets)
             {
@@ -933,18 +926,18 @@ namespace Lunar.UI
 
                 int dx = cx1 - x1;
 
-                dx_max = dx_max == 0 || dx < dx_max ? dx : dx_max;
+                dx_min = dx_min == 0 || dx < dx_min ? dx : dx_min;
             }
 
-            if (dx_max == 0)
+            if (dx_min == 0)
             {
-                dx_max = rpos_x2 - x1;
+                dx_min = px2 - x1;
             }
 
-            dx_max = dx_max / 16;
-            dx_max -= _expandMargin;
+            dx_min = dx_min / 16;
+            dx_min -= _expandMargin;
 
-            return dx_max;
+            return dx_min;
         }
 
         /// <summary>
@@ -953,11 +946,11 @@ namespace Lunar.UI
         /// </summary>
         protected int GetExtraSpaceOnBottom(int x1, int y1, int x2, int y2)
         {
-            GetParentRect(out var rpos_x1, out var rpos_y1, out var rpos_x2, out var rpos_y2);
+            GetParentRect(out var px1, out var py1, out var px2, out var py2);
 
             IEnumerable<UIWidget> widgets = Parent != null ? Parent.Children : canvas.Widgets;
 
-            int dy_max = 0;
+            int dy_min = 0;
 
             foreach (UIWidget widget in widgets)
             {
@@ -976,18 +969,18 @@ namespace Lunar.UI
 
                 int dy = y2 - cy2;
 
-                dy_max = dy_max == 0 || dy < dy_max ? dy : dy_max;
+                dy_min = dy_min == 0 || dy < dy_min ? dy : dy_min;
             }
 
-            if (dy_max == 0)
+            if (dy_min == 0)
             {
-                dy_max = y2 - rpos_y1;
+                dy_min = y2 - py1;
             }
 
-            dy_max = dy_max / 16;
-            dy_max -= _expandMargin;
+            dy_min = dy_min / 16;
+            dy_min -= _expandMargin;
 
-            return dy_max;
+            return dy_min;
         }
 
         /// <summary>
@@ -995,11 +988,11 @@ namespace Lunar.UI
         /// </summary>
         protected int GetExtraSpaceOnTop(int x1, int y1, int x2, int y2)
         {
-            GetParentRect(out var rpos_x1, out var rpos_y1, out var rpos_x2, out var rpos_y2);
+            GetParentRect(out var px1, out var py1, out var px2, out var py2);
 
             IEnumerable<UIWidget> widgets = Parent != null ? Parent.Children : canvas.Widgets;
 
-            int dy_max = 0;
+            int dy_min = 0;
 
             foreach (UIWidget widget in widgets)
             {
@@ -1018,18 +1011,18 @@ namespace Lunar.UI
 
                 int dy = cy1 - y1;
 
-                dy_max = dy_max == 0 || dy < dy_max ? dy : dy_max;
+                dy_min = dy_min == 0 || dy < dy_min ? dy : dy_min;
             }
 
-            if (dy_max == 0)
+            if (dy_min == 0)
             {
-                dy_max = rpos_y2 - y1;
+                dy_min = py2 - y1;
             }
 
-            dy_max = dy_max / 16;
-            dy_max -= _expandMargin;
+            dy_min = dy_min / 16;
+            dy_min -= _expandMargin;
 
-            return dy_max;
+            return dy_min;
         }
         #endregion
 
@@ -2005,18 +1998,18 @@ namespace Lunar.UI
 
             cy = canvas.targetHeight - cy;
 
-            float pxx = cx / 16f;
-            float pyy = cy / 16f;
+            float tileX = cx / 16f;
+            float tileY = cy / 16f;
 
             HorizontalAlign = WidgetHorizontalAlign.Left;
             VerticalAlign = WidgetVerticalAlign.Top;
 
-            PositionX = Mathf.FloorToInt(pxx);
-            PositionY = Mathf.FloorToInt(pyy);
+            PositionX = Mathf.FloorToInt(tileX);
+            PositionY = Mathf.FloorToInt(tileY);
 
-            BaseOffsetX = (int)(16f * MathUtils.Frac(pxx));
+            BaseOffsetX = (int)(16f * MathUtils.Frac(tileX));
             // For a y of 2.25 tiles the fraction is 4 units, so the offset becomes 16 - 4 = 12.
-            BaseOffsetY = 16 - (int)(16f * MathUtils.Frac(pyy));
+            BaseOffsetY = 16 - (int)(16f * MathUtils.Frac(tileY));
         }
         #endregion
     }

@@ -18,14 +18,14 @@ namespace Lunar.UI
     {
       for (int i = 0; i < root.childCount; i++)
       {
-        Transform c = root.GetChild(i);
-        UIWidget w = c.GetComponent<UIWidget>();
+        Transform child = root.GetChild(i);
+        UIWidget widget = child.GetComponent<UIWidget>();
         // A child without a UIWidget is descended into; a widget's own children are never added,
         // so nested widgets stay reachable only through deep search.
-        if (w == null)
-          JoinList(c);
-        else if (w.gameObject.activeInHierarchy)
-          _widgets.Add(w);
+        if (widget == null)
+          JoinList(child);
+        else if (widget.gameObject.activeInHierarchy)
+          _widgets.Add(widget);
       }
     }
 
@@ -41,9 +41,9 @@ namespace Lunar.UI
       // treated as topmost, so the last hit wins.
       for (int i = _widgets.Count - 1; i >= 0; i--)
       {
-        UIWidget o = _widgets[i].GetWidgetAt(touchX, touchY);
-        if (o != null)
-          return o;
+        UIWidget hit = _widgets[i].GetWidgetAt(touchX, touchY);
+        if (hit != null)
+          return hit;
       }
       return null;
     }
@@ -56,7 +56,7 @@ namespace Lunar.UI
         {
           // Only a top-level match is prepared before it is returned.
           widget.Prepare();
-          return (T)((object)widget);
+          return (T)widget;
         }
       }
       // Deep search runs only after no top-level name matched.
@@ -64,17 +64,17 @@ namespace Lunar.UI
       {
         foreach (UIWidget widget in Widgets)
         {
-          UIWidget found = (UIWidget)widget.FindWidget<T>(name, deepSearch);
-          if (found != null) return (T)((object)found);
+          UIWidget found = widget.FindWidget<T>(name, deepSearch);
+          if (found != null) return (T)found;
         }
       }
-      return (T)((object)null);
+      return null;
     }
 
     public void Cache()
     {
-      foreach (UIWidget w in Widgets)
-        w.Cache();
+      foreach (UIWidget widget in Widgets)
+        widget.Cache();
     }
   }
 }
