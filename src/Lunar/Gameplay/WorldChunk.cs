@@ -64,8 +64,8 @@ namespace Lunar.Gameplay
         /// </summary>
         public void LocalToGlobal(int i, int j, out int tx, out int ty)
         {
-            tx = (Key.X * 10) + i;
-            ty = (Key.Y * 10) + j;
+            tx = (Key.X * GameManager.ChunkSize) + i;
+            ty = (Key.Y * GameManager.ChunkSize) + j;
         }
 
         /// <summary>
@@ -90,9 +90,9 @@ namespace Lunar.Gameplay
             // the edge chunks.
             int borderThickness = 2;
 
-            for (int j = 0; j < 10; j++)
+            for (int j = 0; j < GameManager.ChunkSize; j++)
             {
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < GameManager.ChunkSize; i++)
                 {
                     SpritePixel p = frame.GetPixelAt(i, j);
 
@@ -101,7 +101,7 @@ namespace Lunar.Gameplay
                     {
                         border = true;
                     }
-                    else if (_key.X > _zone.maxX || (_key.X == _zone.maxX && i >= 10 - borderThickness))
+                    else if (_key.X > _zone.maxX || (_key.X == _zone.maxX && i >= GameManager.ChunkSize - borderThickness))
                     {
                         border = true;
                     }
@@ -109,7 +109,7 @@ namespace Lunar.Gameplay
                     {
                         border = true;
                     }
-                    else if (_key.Y > _zone.maxY || (_key.Y == _zone.maxY && j >= 10 - borderThickness))
+                    else if (_key.Y > _zone.maxY || (_key.Y == _zone.maxY && j >= GameManager.ChunkSize - borderThickness))
                     {
                         border = true;
                     }
@@ -141,9 +141,9 @@ namespace Lunar.Gameplay
         /// </summary>
         public void ForEachTile(Action<Tile, int, int> iterator)
         {
-            for (int j = 0; j < 10; j++)
+            for (int j = 0; j < GameManager.ChunkSize; j++)
             {
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < GameManager.ChunkSize; i++)
                 {
                     if (i == stairX && j == stairY)
                     {
@@ -172,9 +172,9 @@ namespace Lunar.Gameplay
             List<ChunkKey> innerPoints = new List<ChunkKey>();
             List<ChunkKey> outerPoints = new List<ChunkKey>();
 
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < GameManager.ChunkSize; i++)
             {
-                for (int j = 0; j < 10; j++)
+                for (int j = 0; j < GameManager.ChunkSize; j++)
                 {
                     // The loops here run i over rows and j over columns, so j is compared with
                     // stairX and stored as the X of the point.
@@ -280,7 +280,7 @@ namespace Lunar.Gameplay
         {
             LocalToGlobal(0, 0, out x1, out y1);
             // The rect is inclusive, so its far corner is local (9, 9).
-            int max = 10 - 1;
+            int max = GameManager.ChunkSize - 1;
             LocalToGlobal(max, max, out x2, out y2);
         }
     }

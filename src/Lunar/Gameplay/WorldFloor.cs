@@ -77,10 +77,10 @@ namespace Lunar.Gameplay {
 			
 			// Bounds are stored in tiles at 10 tiles per chunk: zone chunks 0..3 become tiles
 			// -20..50, a width of 71.
-			_minX *= 10;
-			_minY *= 10;
-			_maxX *= 10;
-			_maxY *= 10;
+			_minX *= GameManager.ChunkSize;
+			_minY *= GameManager.ChunkSize;
+			_maxX *= GameManager.ChunkSize;
+			_maxY *= GameManager.ChunkSize;
 			
 			_width = _maxX - _minX + 1;
 			_height = _maxY - _minY + 1;
@@ -176,10 +176,10 @@ namespace Lunar.Gameplay {
 		}
 		
 		public void GetChunkRect(out int x1, out int y1, out int x2, out int y2) {
-			x1 = _minX / 10;
-			y1 = _minY / 10;
-			x2 = _maxX / 10;
-			y2 = _maxY / 10;
+			x1 = _minX / GameManager.ChunkSize;
+			y1 = _minY / GameManager.ChunkSize;
+			x2 = _maxX / GameManager.ChunkSize;
+			y2 = _maxY / GameManager.ChunkSize;
 		}
 		
 		private int GetTileOffset(int x, int y) {

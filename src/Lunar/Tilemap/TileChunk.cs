@@ -1,11 +1,12 @@
 using UnityEngine;
+using Lunar.Core;
 using Lunar.Sprites;
 
 namespace Lunar.Tilemap
 {
 	public class TileChunk : TileRect
 	{
-		public const int TilesPerChunk = 10 * 10;
+		public const int TilesPerChunk = GameManager.ChunkSize * GameManager.ChunkSize;
 
 		private ChunkKey _key;
 
@@ -37,7 +38,7 @@ namespace Lunar.Tilemap
 			get { return _key.Floor; }
 		}
 
-		public TileChunk(ChunkKey key) : base(10, 10)
+		public TileChunk(ChunkKey key) : base(GameManager.ChunkSize, GameManager.ChunkSize)
 		{
 			_key = key;
 			_ready = false;
@@ -70,8 +71,8 @@ namespace Lunar.Tilemap
 		public static void WorldToChunk(int tx, int ty, out int chunkX, out int chunkY)
 		{
 			// Floor division, so -5 gives chunk -1 and -10 gives -1 as well.
-			chunkX = Mathf.FloorToInt(tx / 10f);
-			chunkY = Mathf.FloorToInt(ty / 10f);
+			chunkX = Mathf.FloorToInt(tx / (float)GameManager.ChunkSize);
+			chunkY = Mathf.FloorToInt(ty / (float)GameManager.ChunkSize);
 		}
 
 		/// <summary>

@@ -238,8 +238,8 @@ namespace Lunar.Tilemap
 			{
 				return -1.0f;
 			}
-			tx -= 10 * chunk.X;
-			ty -= 10 * chunk.Y;
+			tx -= GameManager.ChunkSize * chunk.X;
+			ty -= GameManager.ChunkSize * chunk.Y;
 
 			return chunk.GetTileWeight(tx, ty);
 		}
@@ -264,7 +264,7 @@ namespace Lunar.Tilemap
 		}
 		public Vector2 ConvertChunkToWorld(TileChunk chunk, int x, int y)
 		{
-			return new Vector2(x + (chunk.X - currentX) * 10, y + (chunk.Y - currentY) * 10);
+			return new Vector2(x + (chunk.X - currentX) * GameManager.ChunkSize, y + (chunk.Y - currentY) * GameManager.ChunkSize);
 		}
 
 		/// <summary>
@@ -280,8 +280,8 @@ namespace Lunar.Tilemap
 			{
 				return null;
 			}
-			tx -= x * 10;
-			ty -= y * 10;
+			tx -= x * GameManager.ChunkSize;
+			ty -= y * GameManager.ChunkSize;
 			return chunk.GetTileAt(tx, ty);
 		}
 
@@ -295,8 +295,8 @@ namespace Lunar.Tilemap
 			int globalY = Mathf.FloorToInt(worldY);
 			int cx, cy;
 			GetChunkCoords(globalX, globalY, out cx, out cy);
-			tx = globalX - cx * 10;
-			ty = globalY - cy * 10;
+			tx = globalX - cx * GameManager.ChunkSize;
+			ty = globalY - cy * GameManager.ChunkSize;
 			key = new ChunkKey(cx, cy, _currentFloor);
 		}
 
@@ -307,8 +307,8 @@ namespace Lunar.Tilemap
 		{
 			ChunkKey key;
 			GetLocalTileCoords(worldX, worldY, out tx, out ty, out key);
-			tx += key.X * 10;
-			ty += key.Y * 10;
+			tx += key.X * GameManager.ChunkSize;
+			ty += key.Y * GameManager.ChunkSize;
 		}
 
 		public ChunkKey GetChunkKeyFromGlobalCoords(float worldX, float worldY)

@@ -1,3 +1,4 @@
+using Lunar.Core;
 using Lunar.Sprites;
 using Lunar.Utils;
 using Lunar.XML;
@@ -322,8 +323,8 @@ namespace Lunar.Tilemap
 			{
 			for (int i = 0; i < chunk.GetWidth(); i++)
 			{
-					int mapX = key.X * 10 + i;
-					int mapY = key.Y * 10 + j;
+					int mapX = key.X * GameManager.ChunkSize + i;
+					int mapY = key.Y * GameManager.ChunkSize + j;
 					if (mapX < 0 || mapY < 0 || mapX >= Width || mapY >= Height)
 						continue;
 					TileGroup group = chunk.GetTileAt(i, j);

@@ -219,8 +219,8 @@ namespace Lunar.UI
 			//
 			//Determine current position of camera in chunk space
 			//
-			int cx = Mathf.FloorToInt(camera.X / 10.0f);
-			int cy = Mathf.FloorToInt(camera.Y / 10.0f);
+			int cx = Mathf.FloorToInt(camera.X / GameManager.ChunkSize);
+			int cy = Mathf.FloorToInt(camera.Y / GameManager.ChunkSize);
 			streamer.Update(cx, cy);
 			if (attributes.renderMode == CanvasRenderMode.Render3D)
 			{
@@ -262,8 +262,8 @@ namespace Lunar.UI
 			int tileCountY = canvas.targetHeight / tilePixelWidth + 2;
 			// Camera position in tiles relative to the streamer's current chunk origin; it may lie
 			// outside 0..9 until normalized below.
-			int camTX = ((int)(canvas.Camera.X)) - streamer.currentX * 10;
-			int camTY = ((int)(canvas.Camera.Y)) - streamer.currentY * 10;
+			int camTX = ((int)(canvas.Camera.X)) - streamer.currentX * GameManager.ChunkSize;
+			int camTY = ((int)(canvas.Camera.Y)) - streamer.currentY * GameManager.ChunkSize;
 			float alpha = attributes.alpha;
 			for (int ty = -1; ty < tileCountY; ty++)
 			{
@@ -280,22 +280,22 @@ namespace Lunar.UI
 					// becomes 7 in the chunk to the left, 14 becomes 4 in the chunk to the right.
 					while (tileOfsX < 0)
 					{
-						tileOfsX += 10;
+						tileOfsX += GameManager.ChunkSize;
 						localOfsX--;
 					}
-					while (tileOfsX >= 10)
+					while (tileOfsX >= GameManager.ChunkSize)
 					{
-						tileOfsX -= 10;
+						tileOfsX -= GameManager.ChunkSize;
 						localOfsX++;
 					}
-					while ( tileOfsY >= 10)
+					while ( tileOfsY >= GameManager.ChunkSize)
 					{ 
-						tileOfsY -= 10;
+						tileOfsY -= GameManager.ChunkSize;
 						localOfsY++;
 					}
 					while (tileOfsY < 0)
 					{
-						tileOfsY += 10;
+						tileOfsY += GameManager.ChunkSize;
 						localOfsY--;
 					}
 					//
@@ -326,7 +326,7 @@ namespace Lunar.UI
 					//
 					if (_markActive)
 					{
-						if (targetChunk.X * 10 + tileOfsX == _markX && targetChunk.Y * 10 + tileOfsY == _markY)
+						if (targetChunk.X * GameManager.ChunkSize + tileOfsX == _markX && targetChunk.Y * GameManager.ChunkSize + tileOfsY == _markY)
 						{
 							continue;
 						}
@@ -335,8 +335,8 @@ namespace Lunar.UI
 					//
 					//Determine the position of the tile chunk in world space
 					//
-					float tilePosX = targetChunk.X * 10;
-					float tilePosY = targetChunk.Y * 10;
+					float tilePosX = targetChunk.X * GameManager.ChunkSize;
+					float tilePosY = targetChunk.Y * GameManager.ChunkSize;
 
 					//
 					//Render tile
@@ -403,9 +403,9 @@ namespace Lunar.UI
 				//
 				//Go through all tiles
 				//
-				for (int j = 0; j < 10; j++)
+				for (int j = 0; j < GameManager.ChunkSize; j++)
 				{
-				for (int i = 0; i < 10; i++)
+				for (int i = 0; i < GameManager.ChunkSize; i++)
 				{
 					TileGroup tile = targetChunk.GetTileAt(i, j);
 
@@ -533,8 +533,8 @@ namespace Lunar.UI
 		public void OnWarp()
 		{
 			GameCamera camera = playerInstance.Camera;
-			camera.X = 10 * streamer.currentX;
-			camera.Y = 10 * streamer.currentY;
+			camera.X = GameManager.ChunkSize * streamer.currentX;
+			camera.Y = GameManager.ChunkSize * streamer.currentY;
 			needsChunkUpdate = true;
 		}
 	}
